@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface ArmedI:IMarkEnnemy
+{
+    BulletWeaponMultiSeq Weapons { get; }
+    BulletWeaponMultiSeq[] WeaponsDifficulty { get; }
+
+}

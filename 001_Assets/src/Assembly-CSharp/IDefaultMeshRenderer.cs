@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public interface IDefaultMeshRenderer : IDefaultRenderer {
+    void Init(Shader s, Texture t, Texture alphatex);
+}

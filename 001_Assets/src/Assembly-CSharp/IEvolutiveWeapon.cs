@@ -1,0 +1,4 @@
+public interface IWeapon : IMultiSeq<ISequence<IBulletWeaponScriptableROOT>> {
+    void ForEach(System.Action<IBulletWeaponScriptableROOT> f);
+    void Preload();
+}

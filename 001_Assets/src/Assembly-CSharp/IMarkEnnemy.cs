@@ -1,0 +1,3 @@
+public interface IMarkEnnemy {
+    void MarkActiveEnnemies(bool[] buffer);
+}

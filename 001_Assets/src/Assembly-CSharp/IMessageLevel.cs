@@ -1,0 +1,6 @@
+public interface IMessageLevel : IEnnemyWaveRoot {
+    bool isWarningBoss { get;  }
+	string Message { get; }
+	bool playSound { get; }
+	RefAudioClip sound { get; }
+}

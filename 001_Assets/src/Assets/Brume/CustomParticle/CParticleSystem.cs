@@ -1,0 +1,10 @@
+using CustomParticle;
+using UnityEngine;
+
+namespace CustomParticle
+{
+    public class CParticleSystem : MonoBehaviour
+    {
+        private Particule.IParticuleRenderer _renderer;
+    }
+}

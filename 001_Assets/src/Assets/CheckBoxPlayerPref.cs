@@ -1,0 +1,23 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CheckBoxPlayerPref : MonoBehaviour
+{
+    public ScriptFieldPlayerPreferenceBool preference;
+    public bool valueToEnable = true;
+
+    void Start()
+    {
+        preference.f.onchange += onChange;
+        onChange(preference.f.val);
+    }
+
+    void onChange(bool val)
+    {
+        GetComponent<Image>().enabled = val == valueToEnable;
+    }
+    public void OnClickButton()
+    {
+        preference.f.val = !preference.f.val;
+    }
+}

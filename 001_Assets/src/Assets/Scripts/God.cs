@@ -1,0 +1,3 @@
+public static class GodMode {
+    public static bool Enabled = false;
+}

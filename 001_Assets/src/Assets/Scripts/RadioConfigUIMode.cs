@@ -1,0 +1,3 @@
+public class RadioConfigUIMode : RadioPlayerPrefEnum<Data.ConfigUIMode, PlayerPreferenceEnumConfigUIMode, ScriptFieldPlayerPreferenceEnumConfigUIMode> 
+{
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+using System;
+using Random = UnityEngine.Random;
+
+using MEC;
+using TMPro;
+using UnityEngine.UI;
+
+
+public class VolcanicBullet {
+}
+
+public class VolcanicEruptionItem : WeaponItem{
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class KillIfNoTestMode : MonoBehaviour {
+
+	void Awake () {
+        Destroy(this.gameObject);
+	}
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class PcController : MonoBehaviour {
+	public KeyCode ActiveWeapon;
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class LookAt : MonoBehaviour
+{
+    public Transform cam;
+
+    void LateUpdate()
+    {
+        transform.LookAt(cam);
+    }
+
+}
