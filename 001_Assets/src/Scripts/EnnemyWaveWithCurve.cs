@@ -5,17 +5,6 @@ using System.Collections.Generic;
 
 using WimpNet;
 
-public interface IEnnemyWaveWithCurve : IEnnemyWave, TimedObject
-{
-	float percentSilent {get;}
-
-	EnnemyWaveWithCurve.IPhase GetPhase(int i);
-
-	int phasesLength {get;}
-
-	int nPerCircle {get;}
-}
-
 [System.Serializable]
 public class EnnemyWaveWithCurve : EnnemyWave, IEnnemyWaveRoot, IEnnemyWaveWithCurve, IMarkEnnemy
 {

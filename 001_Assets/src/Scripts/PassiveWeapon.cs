@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Bullets;
+using static Bullets;
 
 public class PassiveWeapon : MonoBehaviour {
 	public BulletWeaponMultiSeq bms;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Bullets;
+using static Bullets;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using WimpNet;
-using MUFC;
 
 
 public class EnnemyParam : ScriptableObject, ArmedI<IWeapon>, IEnnemyParam, IMarkEnnemy

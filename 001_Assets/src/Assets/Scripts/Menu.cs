@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Ionic.Zip;
-using MUFC;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using RouletteShop;
+using static RouletteShop;
 
 public class SelectAvatar : MonoBehaviour {
     public ItemConfig config;

@@ -1,12 +1,5 @@
 using System;
 
-public interface IObservable<A>
-{
-	void addObserver(Action<A> act);
-	A Get();
-	void removeObserver(Action<A> act);
-}
-
 public class MapPlayerPrefInt : IObservable<int>
 {
 	System.Func<int, int> f;

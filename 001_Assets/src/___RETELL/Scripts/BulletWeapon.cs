@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Security;
-using PapierAMusique;
+using static PapierAMusique;
 using UnityEngine;
 using UnityEngine.Serialization;
-using Happy;
 using WimpNet;
 
 

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using PapierAMusique;
+using static PapierAMusique;
 using UnityEngine;
 using WimpNet;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using AndroidPlugin;
-using LitJson;
 using System.Text;
 using Ionic.Zlib;
 

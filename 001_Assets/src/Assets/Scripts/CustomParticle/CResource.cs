@@ -51,15 +51,4 @@ namespace CustomParticle
         }
     }
 
-    public interface IResource<T>
-    {
-        bool used
-        {
-            get;set;
-        }
-
-        int poolIndex { get; }
-
-        void InitResource(int poolIndex, CPool<T> pool);
-    }
 }

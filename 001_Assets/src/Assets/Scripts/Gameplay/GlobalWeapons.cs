@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ConfigIngame;
+using static ConfigIngame;
 using System;
 
 //lie tout les items

@@ -3,8 +3,6 @@ using UnityEngine;
 using System;
 using Random = UnityEngine.Random;
 
-using MEC;
-using TMPro;
 using UnityEngine.UI;
 
 [Serializable]

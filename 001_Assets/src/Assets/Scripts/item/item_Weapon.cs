@@ -6,8 +6,6 @@ using UnityEngine.UI;
 
 using Random = UnityEngine.Random;
 
-using MEC;
-using TMPro;
 
 [Serializable]
 public class WeaponItem {

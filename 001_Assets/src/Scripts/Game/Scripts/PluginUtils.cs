@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using MUFC;using AndroidPlugin;
+using AndroidPlugin;
 
 public class PluginUtils:MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MUFC;
 
 [RequireComponent(typeof(AdvancedButton))]
 public class RadioPlayerPref : MonoBehaviour

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using MUFC;
 
 #pragma warning disable 1690
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MUFC;
 
 [ExecuteInEditMode]
 public class TextStyleApply : MonoBehaviour {

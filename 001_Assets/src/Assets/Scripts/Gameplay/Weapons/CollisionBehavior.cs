@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ConfigIngame;
+using static ConfigIngame;
 
 public static class CollisionBehavior {
 	#region Generic

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using WimpNet;
 
-public abstract class EnnemyWaveFlat : IEnnemyWaveRoot {
+public abstract class EnnemyWaveFlat : IEnnemyWaveRoot, IEnnemyWave {
     public int pauseBetweenInt {
         get; set;
     }
