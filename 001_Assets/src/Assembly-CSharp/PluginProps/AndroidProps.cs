@@ -46,6 +46,6 @@ namespace PluginProps {
 
 
 	public enum InAppType {
-		InAppNoPayment, InAppNoWantToBuy, InAppWantToBuy, InAppFailed, InAppRestored, InAppRestoredFailed, InAppBuyed, InAppRefound
+		InAppNoPayment, InAppNoWantToBuy, InAppWantToBuy, InAppFailed, InAppRestored, InAppRestoredFailed, InAppBuyed, InAppRefound, InAppCanceled, InAppConsumable
 	}
 }

@@ -344,7 +344,7 @@ public class EnnemySp : MonoBehaviour
                     if (ntickToWait > 0)
                         break;
 
-                    int count = Player.BulletShotData<BulletWeaponMultiSeq>.CircleShoot(w.bulletShape, ConfigIngame.I.ennemyBulletSpawnConfig[w.indice_spawn],
+                    int count = Player.BulletShotData0<BulletWeaponMultiSeq>.CircleShoot(w.bulletShape, ConfigIngame.I.ennemyBulletSpawnConfig[w.indice_spawn],
                         0, w.origin + w.dec[i], w.angular, 0, w.ennemy, w, null);
 
                     ntickToWait = tw.ntickToWait;

@@ -1,9 +1,9 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using AndroidPlugin.GameServices;
+using static AndroidPlugin.GameServices;
 
-using Quests = AndroidPlugin.GameServices.Quests;
+using PlayQuests = AndroidPlugin.GameServices.Quests;
 public class Quest : MonoBehaviour {
 
 	[System.Serializable]
@@ -38,7 +38,7 @@ public class Quest : MonoBehaviour {
 	[Header("UNE FOIS EN PRODUCTION, ne rien enlever, modifier ou déplacer, l'ordre est important")]
 	public List<A> recompenseA;
 	public List<B> recompenseB;
-	public event Action<Quests.Quest, List<incrementable>> onReward = delegate {};
+	public event Action<PlayQuests.Quest, List<incrementable>> onReward = delegate {};
 	private List<incrementable> recompenses
 	{
 		get
@@ -57,12 +57,12 @@ public class Quest : MonoBehaviour {
 			return;
 		CollectionEventManager.eventGameServices_onQuestCompleted += completed;
 	}
-	void completed(Quests.Quest quest)
+	void completed(PlayQuests.Quest quest)
 	{
-		if(quest.state == Quests.Quest.State.COMPLETED)
-			if(quest.currentMilestone.state == Quests.Milestone.State.COMPLETED_AND_NOT_CLAIMED)
+		if(quest.state == PlayQuests.Quest.State.COMPLETED)
+			if(quest.currentMilestone.state == PlayQuests.Milestone.State.COMPLETED_AND_NOT_CLAIMED)
 			{
-				Quests.claim(quest.id, quest.currentMilestone.milestoneId);
+				PlayQuests.claim(quest.id, quest.currentMilestone.milestoneId);
 				data = quest.currentMilestone.reward;
 				onReward(quest, recompenses);
 				

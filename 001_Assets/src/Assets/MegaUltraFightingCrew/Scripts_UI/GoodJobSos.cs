@@ -71,7 +71,7 @@ public class GoodJobSos : MonoBehaviour
 		Recolor();
 		PluginScript.Instance.track("GoodJob/SOS/" + CommonAnalytics.GetLevelTrack(LevelSelector.LevelInfo) + "/NbRescue-" + _score.ToString("D2") + "/NbRetry-" + GameOverSos.nbRetrySOS);
 		GoodJobManager.instance.GoToSpace();
-		PlayerStats.FinishGame(isMegaJob: true);
+		PlayerStats.FinishGame(goodJob: true);
 	}
 
 	public void Play_SFX_Pastille()
@@ -142,7 +142,7 @@ public class GoodJobSos : MonoBehaviour
 			Data.WeaponType weaponType = (Data.WeaponType)Data.I.pref_sos_reward_card_type[(score != SOSManager.RankA) ? 1 : 2];
 			int id = Data.I.pref_sos_reward_card_index[(score != SOSManager.RankA) ? 1 : 2];
 			RouletteShop.ItemConfig itemConfig5 = new RouletteShop.ItemConfig();
-			itemConfig5.itemType = ((weaponType != 0) ? ((weaponType != Data.WeaponType.Actif) ? RouletteShop.ItemType.Co_op : RouletteShop.ItemType.Consommable) : RouletteShop.ItemType.Weapon);
+			itemConfig5.itemType = RouletteShop.Convert(weaponType);
 			itemConfig5.itemID = id;
 			itemConfig5.itemAmount = 1;
 			list.Add(itemConfig5);
@@ -157,7 +157,7 @@ public class GoodJobSos : MonoBehaviour
 			list.Add(itemConfig6);
 		}
 		Color rarityColor = SpritesLib.I.GetRarityColor(equateRank, SpritesLib.ColorFor.Card);
-		popup_packReward.Init_PopupContent(list, rarityColor);
+		popup_packReward.Init_PopupContent(list, rarityColor, null, null);
 	}
 
 	private void Recolor()

@@ -211,7 +211,7 @@ public class GlobalWeapons : MonoBehaviour {
 		}
 	}
 
-	public void ActiveStopOverrideWeapon(Action after, bool doWingsAnim) {
+	public void ActiveStopOverrideWeapon(Action after = null, bool doWingsAnim = true) {
 		if (!_overrideWeapon)
 			return;
 
@@ -243,7 +243,7 @@ public class GlobalWeapons : MonoBehaviour {
 		float start = PapierAMusique.I(mode).time;
 
 		if (dammages < 0)
-			dammages = ConfigIngame.ConfigIngame.I.explosion_dammage;
+			dammages = ConfigIngame.I.explosion_dammage;
 
 		while (PapierAMusique.I(mode).time - start < duration) {
 			float rad = Mathf.Clamp01((PapierAMusique.I(mode).time - start) / duration);

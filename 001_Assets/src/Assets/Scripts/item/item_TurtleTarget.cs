@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 [Serializable]
 public class TurtleTargetItem : WeaponItem {
-    public override Color hitboxColor => _weaponPerTier[Data.GetItemTiers(Data.WeaponType.Actif, index)][0].getItem(0).bulletSprite.color[0];
+    public override Color hitboxColor => (_weaponPerTier[Data.GetItemTiers(Data.WeaponType.Actif, index)][0].getItem(0) as BulletWeaponScriptable).bulletSprite.color[0];
 
     [SerializeField] int _shot;
 

@@ -127,7 +127,7 @@ public class DailyQuests : QuestsEngine<DailyQuests.ItemAddon> {
                 return new RouletteShop.ItemConfig()
                 {
                     itemID = itemID,
-                    itemType = ty == Data.WeaponType.Actif ? RouletteShop.ItemType.Actif : ty == Data.WeaponType.Passif ? RouletteShop.ItemType.Passif : RouletteShop.ItemType.Ship,
+                    itemType = ty == Data.WeaponType.Actif ? RouletteShop.ItemType.ActivWeapon : ty == Data.WeaponType.Passif ? RouletteShop.ItemType.PassivWeapon : RouletteShop.ItemType.Ship,
                     itemRarity = Data.getRarity(ty, itemID)
                 };
             }

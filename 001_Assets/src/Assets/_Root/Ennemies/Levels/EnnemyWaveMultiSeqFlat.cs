@@ -51,7 +51,7 @@ public class EnnemyWaveMultiSeqFlat : ILevel {
 
         int j = 0;
         for (int i = 0; i < Types.Length; i++) {
-            if (Types[i] != SOSSequenceType.NORMAL && Types[i] != type) {
+            if (Types[i] != SOSSequenceType.None && Types[i] != type) {
                 sequences = sequences.RemoveAt(j);
             } else
                 j++;

@@ -19,7 +19,7 @@ class ReloadingButton : MonoBehaviour
 	#endregion
 
 	#region PUBLIC METHOD
-	public void StartReloading (float duration , PapierAMusique.Mode mode , Action onEnd)
+	public void StartReloading (float duration , PapierAMusique.Mode mode , Action onEnd = null)
 	{
 		_locked = false;
 		_onEnd = onEnd;

@@ -199,7 +199,7 @@ public partial class Player
             }
         }
 
-        public bool Tick(Transform transform, ConfigIngame.BulletSpawnerConfig[] b, int bonusLevel, FXShooter shooter = null)
+        public bool Tick(Transform transform, ConfigIngame.BulletSpawnerConfig[] b, int bonusLevel = 0, FXShooter shooter = null)
         {
             checkPistes();
             bool shot = false;

@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System;
 using Ionic.Zip;
 using AndroidPlugin;
-using AndroidPlugin.GameServices.Achievements;
-using AndroidPlugin.GameServices.Leaderboards;
-using AndroidPlugin.GameServices.Quests;
-using AndroidPlugin.GameServices.Events;
+using static AndroidPlugin.GameServices.Achievements;
+using static AndroidPlugin.GameServices.Leaderboards;
+using static AndroidPlugin.GameServices.Quests;
+using static AndroidPlugin.GameServices.Events;
 using UnityEngine.Advertisements;
-using AndroidPlugin.GameServices;
-using AndroidPlugin.Inapp;
+using static AndroidPlugin.GameServices;
+using static AndroidPlugin.Inapp;
 using Event = AndroidPlugin.GameServices.Events.Event;
 
 public class CollectionEventManager : AndroidPlugin.EventHandler
@@ -64,13 +64,13 @@ public class CollectionEventManager : AndroidPlugin.EventHandler
     public static event System.Action onAchievmentsSync = () => { };
     #region Quests
      
-    public static event Action<Quest> eventGameServices_onQuestCompleted = e => { };
+    public static event Action<AndroidPlugin.GameServices.Quests.Quest> eventGameServices_onQuestCompleted = e => { };
      
     public static event Action<int, List<Event>> eventGameServices_onQuestEventResult = (i, e) => { };
      
-    public static event Action<List<Quest>> eventGameServices_onQuestsLoaded = li => { };
+    public static event Action<List<AndroidPlugin.GameServices.Quests.Quest>> eventGameServices_onQuestsLoaded = li => { };
      
-    public static event Action<Quest> eventGameServices_onQuestsClicked = e => { };
+    public static event Action<AndroidPlugin.GameServices.Quests.Quest> eventGameServices_onQuestsClicked = e => { };
 
     #endregion
 
@@ -100,10 +100,10 @@ public class CollectionEventManager : AndroidPlugin.EventHandler
     }
         
     public static Dictionary<string, int> achievments_step = new Dictionary<string, int>();
-    public override void GameServices_onLeaderboardsScoresLoaded(int statusCode, List<Score> scores)
+    public override void GameServices_onLeaderboardsScoresLoaded(int statusCode, List<AndroidPlugin.GameServices.Leaderboards.Score> scores)
     {
         Debug.Log("GameServices_onLeaderboardsScoresLoaded (" + statusCode + ", ...)");
-        foreach (Score score in scores)
+        foreach (AndroidPlugin.GameServices.Leaderboards.Score score in scores)
         {
             Debug.Log("classement : " + score.displayRank + " " + score.displayScore + " " + score.mine + " " + score.scoreHolderDisplayName);
 
@@ -165,7 +165,7 @@ public class CollectionEventManager : AndroidPlugin.EventHandler
         }
     }
 
-    public override void GameServices_onQuestCompleted(Quest quest)
+    public override void GameServices_onQuestCompleted(AndroidPlugin.GameServices.Quests.Quest quest)
     {
         eventGameServices_onQuestCompleted(quest);
     }
@@ -175,12 +175,12 @@ public class CollectionEventManager : AndroidPlugin.EventHandler
         eventGameServices_onQuestEventResult(statusCode, data);
     }
 
-    public override void GameServices_onQuestsLoaded(int statusCode, List<Quest> data)
+    public override void GameServices_onQuestsLoaded(int statusCode, List<AndroidPlugin.GameServices.Quests.Quest> data)
     {
         eventGameServices_onQuestsLoaded(data);
     }
 
-    public override void GameServices_onQuestsClicked(Quest quest)
+    public override void GameServices_onQuestsClicked(AndroidPlugin.GameServices.Quests.Quest quest)
     {
         eventGameServices_onQuestsClicked(quest);
     }
