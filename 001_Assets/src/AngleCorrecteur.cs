@@ -40,6 +40,7 @@ public class AngleCorrecteur : BulletMoverInfo
             {
                 if (explosive) explosive.interception(a);
                 bm.bullets.remove(a);
+                a--;
             }
         }
     }
@@ -53,6 +54,7 @@ public class AngleCorrecteur : BulletMoverInfo
             {
                 if (explosive) explosive.interception(a);
                 bm.bullets.remove(a);
+                a--;
             }
         }
     }

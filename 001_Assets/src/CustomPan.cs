@@ -15,6 +15,11 @@ public static class ArrayExtension
         return dest;
     }
 
+    public static void shuffle<T>(this List<T> src)
+    {
+        Utils.shuffle(src);
+    }
+
     public static List<T> flatten<T>(this List<List<T>> src)
     {
         var lst = new List<T>();

@@ -50,7 +50,7 @@ namespace UnityEngine
             for (var ty = t; ty != null && ty != typeof(Object); ty = ty.BaseType)
                 foreach (var fi in ty.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (fi.IsNotSerialized || fi.IsInitOnly) continue;
+                    if ((fi.Attributes & FieldAttributes.NotSerialized) != 0 || fi.IsInitOnly) continue;
                     bool ownEngine = ty.Assembly == engine;
                     if (ownEngine || ((fi.IsPublic || fi.IsDefined(typeof(SerializeField), true)) && Serializable(fi.FieldType, 0))) l.Add(fi);
                 }
@@ -64,9 +64,34 @@ namespace UnityEngine
             if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType(), depth + 1);
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0], depth + 1);
             if (t.Assembly == engine) return !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t);
-            return t.IsSerializable && !t.IsAbstract && !t.IsInterface && !t.IsGenericTypeDefinition && !typeof(Delegate).IsAssignableFrom(t)
+            return IsSerializable(t) && !t.IsAbstract && !t.IsInterface && !t.IsGenericTypeDefinition && !typeof(Delegate).IsAssignableFrom(t)
                 && !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>));
         }
+
+        /// <summary>What Unity's serializer does to a new component or asset: serialized fields are never null
+        /// (strings empty, arrays and lists empty, [Serializable] classes built); object references stay null.</summary>
+        internal static void InitSerialized(object o, int depth = 0)
+        {
+            if (depth > 7) return;
+            foreach (var f in Fields(o.GetType()))
+            {
+                var t = f.FieldType;
+                if (f.DeclaringType.Assembly == engine || t.IsValueType || typeof(Object).IsAssignableFrom(t)) continue;
+                object v = f.GetValue(o);
+                if (v != null)
+                {
+                    if (t != typeof(string) && !t.IsArray && !(v is System.Collections.IList)) InitSerialized(v, depth + 1);
+                    continue;
+                }
+                if (t == typeof(string)) v = "";
+                else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
+                else if (!t.IsAbstract && !t.IsInterface) { v = NewInstance(t); InitSerialized(v, depth + 1); }
+                if (v != null) f.SetValue(o, v);
+            }
+        }
+
+        static bool IsSerializable(Type t) { return (t.Attributes & TypeAttributes.Serializable) != 0; }
 
         internal static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth = 0)
         {
@@ -97,7 +122,7 @@ namespace UnityEngine
                 return nl;
             }
             if (t.IsValueType && t.Assembly == engine) return v;
-            if (t.Assembly != engine && !t.IsSerializable) return v;
+            if (t.Assembly != engine && !IsSerializable(t)) return v;
             var copy = t.IsValueType ? v : NewInstance(t);
             if (t.IsValueType) { copy = RuntimeHelpers.GetObjectValue(v); }
             CopyFields(v, copy, map, depth + 1);

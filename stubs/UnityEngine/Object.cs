@@ -146,6 +146,7 @@ namespace UnityEngine
                 return transform;
             }
             var c = (Component)Copier.NewInstance(t);
+            Copier.InitSerialized(c);
             c.gameObject = this;
             components.Add(c);
             foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
@@ -276,6 +277,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type t)
         {
             var so = (ScriptableObject)Copier.NewInstance(t);
+            Copier.InitSerialized(so);
             so.name = "";
             EngineLoop.CallMessage(so, "Awake");
             EngineLoop.CallMessage(so, "OnEnable");

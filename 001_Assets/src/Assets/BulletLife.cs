@@ -101,7 +101,7 @@ public class BulletLife : BulletMoverInfo
 		baseExplosions.Preload (ConfigIngame.I.particules_ennemiesExplosion);
 		insectExplosion.Preload (ConfigIngame.I.particules_ennemiesExplosion);
 		vaisseauxExplosions.Preload (ConfigIngame.I.particules_ennemiesExplosion);
-		insectExplosion.Preload (ConfigIngame.I.particules_ennemiesExplosion);
+		desertExplosion.Preload (ConfigIngame.I.particules_ennemiesExplosion);
 	}
 
 	void HandleRage (int index, float damage)

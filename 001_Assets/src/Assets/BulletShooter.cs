@@ -24,7 +24,7 @@ public class BulletShooter : MonoBehaviour
 		int youwait,
 		BulletEnnemyMover.Direction shotDirectionPlayer,
 		float angularShotDec,
-		bool silent)
+		bool silent = false)
 	{
 		if (bulletsShotData [indice] == null) {
 			bulletsShotData [indice] = new Player.BulletShotData0<IWeapon> ();

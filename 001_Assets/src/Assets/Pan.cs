@@ -258,6 +258,10 @@ public class Pan : MonoBehaviour
     void startAnim(bool a)
     {
         exAnim = IEAnim(a);
+        if (!ui)
+            ui = FindObjectOfType<UI>();
+        if (ui)
+            ui.Play(this);
     }
     void testInit()
     {

@@ -186,6 +186,20 @@ public class SequenceFlat<T> : ISequence<T>, DataSequences<T>
         }
     }
 
+    public static SequenceFlat<T> ConvertFrom(ISequence<T> seq)
+    {
+        T[] copy = new T[seq.ItemsLength];
+        for (int i = 0; i < copy.Length; i++)
+        {
+            copy[i] = seq.getItem(i);
+        }
+        return new SequenceFlat<T>
+        {
+            items = copy,
+            length = seq.Length
+        };
+    }
+
     public SequenceFlat<T2> ConvertAll<T2>(Converter<T, T2> f)
     {
         return new SequenceFlat<T2>

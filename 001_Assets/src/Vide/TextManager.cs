@@ -71,7 +71,7 @@ public class TextManager : MonoBehaviour {
             {
                 TextParser[] p3 = Utils.map(files.FindAll(x => x.language == l && x.filtred && x.default_), x => load(x.path,x.isBase)).ToArray();
                 {
-                    if (p3.Length == 0 && chineseswitch && l == SystemLanguage.ChineseSimplified || l == SystemLanguage.ChineseTraditional && p.Length == 0)
+                    if (p3.Length == 0 && chineseswitch && (l == SystemLanguage.ChineseSimplified || l == SystemLanguage.ChineseTraditional) && p.Length == 0)
                     {
                         return find(SystemLanguage.Chinese, false);
                     }

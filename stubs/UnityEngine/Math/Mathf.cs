@@ -120,6 +120,6 @@ namespace UnityEngine
             return delta;
         }
 
-        static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
+        public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
     }
 }

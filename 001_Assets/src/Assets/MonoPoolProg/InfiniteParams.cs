@@ -1075,6 +1075,7 @@ public class InfiniteParams
         {
           case 0:
             LevelSelector.SetLevelTrack(++InfiniteParams.InfiniteProxy.stage);
+            Data.I.pref_lastStage.val = InfiniteParams.InfiniteProxy.stage - 1;
             ConfigIngame.I.SetBgInfinitColor();
             DifficultyForInfinity.SetStage(InfiniteParams.InfiniteProxy.stage);
             InfiniteProgressionBar.instance.Restart(InfiniteParams.InfiniteProxy.stage);

@@ -253,8 +253,8 @@ public	class ConfigIngame : MonoBehaviour{
 				{
 					return	s.A-point;
 				}
-				Vector2	v=s.A-point;
-				float	c1=Vector2.Dot(s.Direction,v);
+				Vector2	v=point-s.A;
+				float	c1=Vector2.Dot(s.Direction,v)/s.Direction.sqrMagnitude;
 				if(c1<0)
 				{
 					return	(s.A-point);
@@ -337,7 +337,7 @@ public	class ConfigIngame : MonoBehaviour{
 	System.Random r;
 	public void InitBackgrounds()
 	{
-		if(Data.I.pref_lastWorld.val>backgroundsPath.Length)
+		if(Data.I.pref_lastWorld.val>=backgroundsPath.Length)
 		{
 			Debug.LogError("Background for the planet "+Data.I.pref_lastWorld.val+" doesn't exist!!!");
 			return;
@@ -371,7 +371,7 @@ public	class ConfigIngame : MonoBehaviour{
 	}
 
 	public void SetBgInfinitColor(){
-		ColorHsl	col=new	ColorHsl(UnityEngine.Random.Range(0,361),UnityEngine.Random.Range(0.5f,1f),UnityEngine.Random.Range(0.5f,1f));
+		ColorHsl	col=new	ColorHsl(UnityEngine.Random.Range(0,360),UnityEngine.Random.Range(0.5f,1f),UnityEngine.Random.Range(0.5f,1f));
 		bg_infinit.setColor (col.getRGBColor());
 	}
 

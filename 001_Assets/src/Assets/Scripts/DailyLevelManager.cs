@@ -35,6 +35,7 @@ public class DailyLevelManager : MonoBehaviour
 			Data.I.pref_daily_level_Done[i] = false;
 			Data.I.pref_daily_level_selected[i] = RandomLevel();
 		}
+		Data.I.pref_daily_level_date.val = DateTime.Today.AddDays(1);
     }
 
 

@@ -73,7 +73,7 @@ public class DragCard : MonoBehaviour
             for(int i = 0; i < others.Length; ++i)
             {
                 others[i].card.transform.SetParent(others[i].originParent);
-                others[i].card.transform.localPosition = basePos;
+                others[i].card.transform.localPosition = others[i].basePos;
                 others[i].card.transform.localScale = Vector3.one;
             }
             if(card.swapWithMe != null)

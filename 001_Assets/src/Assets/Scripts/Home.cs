@@ -35,7 +35,7 @@ public class Home : MonoBehaviour
         checkAds.CheckPub();
         SwitchIcnSound(Data.I.pref_sfxVolume.val > 0);
 		gpgsPanel.Register();
-		if (LoadingScreen.comeFrom ==LoadingScreen.LoadingTo.First)
+		if (LoadingScreen.comeFrom ==LoadingScreen.LoadingTo.Empty)
 		{
 			CommonAnalytics.TrackHome();
 		    Data.I.pref_nbLaunch.val++;

@@ -34,9 +34,9 @@ public class InGame_MessageNotif : MonoBehaviour {
 	}
 	
 	void OnChangeSide (Data.ConfigUIMode side) {
-		pan_notif = (side == Data.ConfigUIMode.LEFT) ? pan_notif_L : pan_notif_R;
-		txt_notif = (side == Data.ConfigUIMode.LEFT) ? txt_notif_L : txt_notif_R;
-		icn_notif = (side == Data.ConfigUIMode.LEFT) ? icn_notif_L : icn_notif_R;
+		pan_notif = (side == Data.ConfigUIMode.Gauche) ? pan_notif_L : pan_notif_R;
+		txt_notif = (side == Data.ConfigUIMode.Gauche) ? txt_notif_L : txt_notif_R;
+		icn_notif = (side == Data.ConfigUIMode.Gauche) ? icn_notif_L : icn_notif_R;
 	}
 
 	public void AddNotif (RouletteShop.ItemType type, int amount, int id = -1, int rarity = -1) {

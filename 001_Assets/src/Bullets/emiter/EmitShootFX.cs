@@ -290,7 +290,7 @@ public class EmitShootFX : ScriptableObject
         Init(p, false);
 
         if (timedEmission)
-            p.StartCoroutine(EmitC(p, center, color, size));
+            p.StartCoroutine(EmitC(p, center, speed, color, size));
         else if (mode == ParticlesMode.BasedOnSpeed)
         {
 
@@ -343,7 +343,7 @@ public class EmitShootFX : ScriptableObject
         }
     }
 
-    private IEnumerator EmitC(Particule p, Vector2 center, Color color,  float size)
+    private IEnumerator EmitC(Particule p, Vector2 center, float speed, Color color,  float size)
     {
         float wantedEmissions = 0; 
         float[] emissions = new float[emitersGroup.Count];
@@ -355,7 +355,7 @@ public class EmitShootFX : ScriptableObject
             {
                 if (wantedEmissions != emissions[i])
                 {
-                    emissions[i] += emitersGroup[i].disabled ? 0 : emitersGroup[i].Emit(p, center, wantedEmissions - emissions[i], color, size);
+                    emissions[i] += emitersGroup[i].disabled ? 0 : emitersGroup[i].Emit(p, center, speed, color, size, wantedEmissions - emissions[i]);
                 }
 
             }

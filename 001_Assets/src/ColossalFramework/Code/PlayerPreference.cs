@@ -804,8 +804,8 @@ public class PlayerPreferenceArrayDateTimePackaged:PlayerPreferenceArrayPackedRo
 		else
 		{
 			SerDateTime val = new SerDateTime();
-			val.i1 = PlayerPreferenceRoot.GetInt(crypt,key+".i1",defaultValue.i1);
-			val.i2 = PlayerPreferenceRoot.GetInt(crypt,key+".i2",defaultValue.i2);
+			val.i1 = PlayerPreferenceRoot.GetInt(crypt,key_(index)+".i1",defaultValue.i1);
+			val.i2 = PlayerPreferenceRoot.GetInt(crypt,key_(index)+".i2",defaultValue.i2);
 			cached_frompref.Add(index, val.d); 
 			return val.d;
 		}

@@ -287,7 +287,7 @@ public class PapierAMusique : MonoBehaviour
         {
             nb++;
             lastBattement_demo += tt;
-            tickCallbacks_demo(lastBattement);
+            tickCallbacks_demo(lastBattement_demo);
 
         }
 

@@ -211,7 +211,7 @@ public class HelpItems : MonoBehaviour
 		}
 		else
 		{
-			int price = activePrice[nbActiveUsed];
+			int price = activePrice[nbActiveUsed >= maxActive ? maxActive - 1 : nbActiveUsed];
 
 			if (Data.I.pref_coins.val >= price)
 			{

@@ -97,7 +97,7 @@ public class LoadingScreen : MonoBehaviour
     {
         if (loadingTo == LoadingTo.Home || loadingTo == LoadingTo.LevelSelector)
         {
-            return ResLoader.I.Get<Sprite>(pathIllustrations + menusBgs[Random.Range(0, menusBgs.Length - 1)]);
+            return ResLoader.I.Get<Sprite>(pathIllustrations + menusBgs[Random.Range(0, menusBgs.Length)]);
 
         }
         else if (loadingTo == LoadingTo.InGame)

@@ -106,6 +106,7 @@ public class SpritesLib : MonoBehaviour {
                itemType == RouletteShop.ItemType.Crystals    ? GetCrystal( itemID )                        :
                itemType == RouletteShop.ItemType.Consommable ? GetConsommable( itemID )                    :
                itemType == RouletteShop.ItemType.Token       ? GetToken()                                  :
+               itemType == RouletteShop.ItemType.Exp         ? GetExp()                                    :
                itemType == RouletteShop.ItemType.RandomConso ? GetRandomConso()                            : null;
     }
 

@@ -292,6 +292,13 @@ public class RouletteShop : MonoBehaviour
             if (!needToInit())
                 SelectItems();
 			Init(needToInit(),true);
+            if (firstCardPosition != Vector3.zero)
+            {
+                cardsDropRate.Clear();
+                for (int i = 0; i < cardsShop.Count && i < cardsDropPercent.Count; i++)
+                    for (int j = 0; j < cardsDropPercent[i]; j++)
+                        cardsDropRate.Add(cardsShop[i]);
+            }
     	}
     void OnEnable()
     {

@@ -68,7 +68,7 @@ public class DailyQuests : QuestsEngine<DailyQuests.ItemAddon> {
             
 
             
-            int j = propa[i];
+            int j = propa[0];
             available_quests.f[i] = j;
             var itm = items[j];
             

@@ -180,7 +180,7 @@ public class GoodJob : MonoBehaviour {
         if (!Data.I.pref_missionsDone[Data.I.pref_lastDifficulty.val, nextLevel, 0] || _test)
         {
             gainCoins += giftItems[0].itemConfig.itemType == RouletteShop.ItemType.Coins ? giftItems[0].itemConfig.itemAmount : 0;
-            gainXP = baseXP + (giftItems[0].itemConfig.itemType == RouletteShop.ItemType.Exp ? giftItems[0].itemConfig.itemAmount : 0);
+            gainXP += baseXP + (giftItems[0].itemConfig.itemType == RouletteShop.ItemType.Exp ? giftItems[0].itemConfig.itemAmount : 0);
             gainCrystals += giftItems[0].itemConfig.itemType == RouletteShop.ItemType.Crystals ? giftItems[0].itemConfig.itemAmount : 0;
 
             haveSpecialReward[0] = IsSpecial(giftItems[0].itemConfig.itemType);
@@ -372,6 +372,7 @@ public class GoodJob : MonoBehaviour {
                         case RouletteShop.ItemType.Avatar:
                             avatarID = i;
                             break;
+                        case RouletteShop.ItemType.PassivWeapon:
                         case RouletteShop.ItemType.Token:
                             passivID = i;
                             break;

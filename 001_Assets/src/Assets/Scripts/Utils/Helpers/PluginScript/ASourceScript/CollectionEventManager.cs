@@ -26,7 +26,7 @@ public class CollectionEventManager : AndroidPlugin.EventHandler
     public override void Adskit_onVideoClosed(int index)
     {
         Debug.Log("Adskit_onVideoClosed (" + index + ")");
-        onvideoend(ShowResult.Finished);
+        onvideoend(ShowResult.Skipped);
         onvideoend = r => { };
 		PluginScript.Instance.Adskit_reload(index);
     }
@@ -39,7 +39,7 @@ public class CollectionEventManager : AndroidPlugin.EventHandler
 		PluginScript.Instance.Adskit_reload(index);
     }
 
-    public override void Adskit_onVideoAdFailedToLoad(int index) { Debug.Log("Adskit_onVideoAdFailedToLoad (" + index + ")"); }
+    public override void Adskit_onVideoAdFailedToLoad(int index) { Debug.Log("Adskit_onVideoAdFailedToLoad (" + index + ")"); onvideoend(ShowResult.Failed); onvideoend = r => { }; }
     public override void Adskit_onVideoAdLeftApplication(int index) { Debug.Log("Adskit_onVideoAdLeftApplication (" + index + ")"); }
     public override void Adskit_onVideoAdOpened(int index) { Debug.Log("Adskit_onVideoAdOpened (" + index + ")"); }
     public override void Adskit_onVideoStarted(int index) { }

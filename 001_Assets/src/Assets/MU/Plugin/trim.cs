@@ -1,0 +1,5 @@
+using UnityEngine;
+
+// a string field whose spaces around are cut when edited
+public class trim : PropertyAttribute {
+}
