@@ -1,0 +1,22 @@
+using UnityEngine;
+
+/// <summary>The scenes of the game, one function each: what Unity's scene files hold.</summary>
+public static partial class Scenes
+{
+    public static void Register()
+    {
+        EngineLoop.scenes["Loading"] = Loading;
+        EngineLoop.scenes["Home"] = Home;
+        EngineLoop.scenes["LevelSelector"] = LevelSelector;
+        EngineLoop.scenes["InGame"] = InGame;
+        EngineLoop.sceneNames.AddRange(new[] { "Loading", "Home", "LevelSelector", "InGame" });
+    }
+
+    public static RectTransform Canvas(string name)
+    {
+        var go = new GameObject(name, typeof(RectTransform), typeof(Canvas));
+        var rt = (RectTransform)go.transform;
+        rt.sizeDelta = new Vector2(Screen.width, Screen.height);
+        return rt;
+    }
+}
