@@ -7,7 +7,7 @@
 //   ShortsShortLength: a 16-bit count then each int as a 16-bit short.
 // A null array or list is written as an empty one.
 // A stream made with NetStream() is written to and can be read back from its start; a stream made with
-// NetStream(data, offset, length) reads those bytes (writes go on after them).
+// NetStream(data, offset, length) reads those bytes (writes go on after them). ToArray gives the bytes written.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,6 +44,14 @@ namespace WimpNet
 		public int WritePosition
 		{
 			get { return _w; }
+		}
+
+		/// <summary>The bytes in the stream, from its start to WritePosition.</summary>
+		public byte[] ToArray()
+		{
+			byte[] b = new byte[_w];
+			Buffer.BlockCopy(_d, 0, b, 0, _w);
+			return b;
 		}
 
 		#region write
