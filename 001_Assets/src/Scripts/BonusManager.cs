@@ -21,6 +21,7 @@ public class FlatBonusItem : IBonusItem
         this.param_i = b.param_i;
         this.param_j = b.param_j;
         this.param_f = b.param_f;
+        this.aimant = b.aimant;
     }
 
     //Un Bonus représente juste l'item à afficher en ingame
