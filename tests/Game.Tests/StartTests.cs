@@ -1,0 +1,199 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The start (Loading scene, then Home), its panels and settings, translations, sound events and ResLoader.</summary>
+public class StartTests : EngineTest
+{
+    public StartTests()
+    {
+        LoadingScreen.loadingTo = LoadingScreen.comeFrom = LoadingScreen.LoadingTo.Empty;
+    }
+
+    // Starts the game as the program does and runs until Home's Start has run; gives the loading bar's values.
+    static LoadingScreen StartToHome(List<float> values = null)
+    {
+        Scenes.Register();
+        EngineLoop.LoadFirstScene("Loading");
+        var screen = Object.FindObjectOfType<LoadingScreen>();
+        Assert.True(EngineLoop.RunUntil(() => { if (screen) values?.Add(screen.loadingBar.value); return SceneManager.GetActiveScene().name == "Home"; }, 20));
+        EngineLoop.Step();
+        return screen;
+    }
+
+    [Fact]
+    public void J1_TheLoadingSceneBringsUpTheManagersAndLoadsHomeWithItsBar()
+    {
+        var values = new List<float>();
+        var screen = StartToHome(values);
+        Assert.True(values.Count >= 3 && values.Last() > values.First(), string.Join(",", values));
+        Assert.Contains(screen.background.sprite.name, screen.menusBgs);
+        var home = Object.FindObjectOfType<Home>();
+        Assert.Equal(1, Data.I.pref_nbLaunch.val);
+        Assert.True(home.icn_sound[1].activeSelf && !home.icn_sound[0].activeSelf);
+        Assert.True(home.pan_home.activeSelf && !home.pan_settings.activeSelf && !home.pan_quit.activeSelf);
+        Assert.True(SoundEventManager.I.findcfg(SoundLibrary.instance.music_mainMenus).isPlaying);
+        Assert.True(PluginScript.Instance && GameLib.I && SpritesLib.I && TextManager.translate && Cloud.I);
+        Assert.Empty(EngineLoop.exceptions);
+
+        // Play: the Loading scene comes again; its managers give way to the kept ones.
+        home.Play();
+        Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "LevelSelector", 20));
+        Assert.Single(Object.FindObjectsOfType<Data>());
+        Assert.Single(Object.FindObjectsOfType<SoundEventManager>());
+        Assert.Single(Object.FindObjectsOfType<TextManager>());
+        Assert.Equal(LoadingScreen.LoadingTo.Home, LoadingScreen.comeFrom);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    static void Click(string button) { GameObject.Find(button).GetComponent<AdvancedButton>().OnPointerClick(new PointerEventData()); }
+    static void Back() { Input.keysUp.Add(KeyCode.Escape); EngineLoop.Step(); Input.keysUp.Clear(); }
+
+    [Fact]
+    public void J24_HomePanelsPlayTheirTransitionsLockInputAndCloseWithBack()
+    {
+        StartToHome();
+        var home = Object.FindObjectOfType<Home>();
+        var ui = Object.FindObjectOfType<UI>();
+        Assert.True(EngineLoop.RunUntil(() => !ui.inAnim, 200));
+        Assert.Single(home.homePan.anim); // the first show ended with EndAnimHome
+
+        Click("Settings");
+        Assert.True(EngineLoop.RunUntil(() => home.pan_settings.activeSelf, 60));
+        var rect = (RectTransform)home.pan_settings.transform;
+        EngineLoop.Run(8); // past the click's own lock: only the transition holds the input now
+        Assert.True(ui.inAnim && rect.offsetMin.y < 0, "settings slides in from the bottom");
+        Click("Credits"); // ignored while the transition plays
+        Assert.True(EngineLoop.RunUntil(() => !ui.inAnim, 120));
+        Assert.Equal(Vector2.zero, rect.offsetMin);
+        EngineLoop.Run(30);
+        Assert.False(home.pan_credits.activeSelf);
+
+        Click("Credits");
+        Assert.True(EngineLoop.RunUntil(() => home.pan_credits.activeSelf, 60));
+        EngineLoop.RunUntil(() => !ui.inAnim, 120);
+        Back();
+        Assert.True(home.pan_settings.activeSelf && !home.pan_credits.activeSelf);
+        EngineLoop.RunUntil(() => !ui.inAnim, 120);
+        Back();
+        Assert.True(home.pan_home.activeSelf && !home.pan_settings.activeSelf);
+        EngineLoop.RunUntil(() => !ui.inAnim, 120);
+        Back(); // on the home panel, back asks to quit
+        Assert.True(home.pan_quit.activeSelf && !home.pan_home.activeSelf);
+        EngineLoop.Run(3);
+        Assert.True(home.pan_quit.transform.localScale.x < 1f);
+        EngineLoop.RunUntil(() => !ui.inAnim, 120);
+        Assert.Equal(Vector3.one, home.pan_quit.transform.localScale);
+        Click("No");
+        Assert.True(EngineLoop.RunUntil(() => home.pan_home.activeSelf, 60));
+
+        // Settings: the sound toggle and the UI-side radio change their prefs.
+        home.GoSettings();
+        EngineLoop.RunUntil(() => !ui.inAnim, 120);
+        var sound = GameObject.Find("Sound").GetComponent<Slider>();
+        Assert.Equal(1f, sound.value);
+        sound.value = 0;
+        Assert.Equal(0f, Data.I.pref_sfxVolume.val);
+        Assert.True(home.icn_sound[0].activeSelf && !home.icn_sound[1].activeSelf);
+        Assert.Equal(Data.ConfigUIMode.Gauche, Data.I.pref_uiMode.val);
+        Click("UiSideDroite");
+        Assert.True(EngineLoop.RunUntil(() => Data.I.pref_uiMode.val == Data.ConfigUIMode.Droite, 60));
+        EngineLoop.Step();
+        Assert.False(GameObject.Find("UiSideDroite").GetComponent<AdvancedButton>().interactable);
+        Assert.True(GameObject.Find("UiSideGauche").GetComponent<AdvancedButton>().interactable);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void J37_TextsShowTheSystemLanguageThenEnglishThenTheKey()
+    {
+        var language = Application.systemLanguage;
+        Application.systemLanguage = SystemLanguage.French;
+        try
+        {
+            StartToHome();
+            var settings = GameObject.Find("res_settings").GetComponent<Text>();
+            Assert.Equal("Réglages", settings.text);
+            Assert.Equal("Game design, code, art and music by the studio team.\nThanks for playing!", TextManager.translate["res_credits_text"]);
+            Assert.Equal("res_unknown", TextManager.translate["res_unknown"]);
+            Assert.Equal("Se connecter", GameObject.Find("Connect").GetComponentInChildren<Text>().text);
+
+            var picker = new GameObject("Fonts").AddComponent<FontPicker>();
+            picker.defaultFont = settings.font = new Font();
+            picker.specials = new List<FontPicker.SpecialCase> { new FontPicker.SpecialCase { lang = SystemLanguage.French, font = new Font() } };
+            var fontText = settings.gameObject.AddComponent<FontText>();
+            EngineLoop.Step();
+            Assert.Same(picker.specials[0].font, settings.font);
+
+            Application.systemLanguage = SystemLanguage.English;
+            TextManager.LanguageChanged();
+            Assert.Equal("Settings", settings.text);
+            Assert.Empty(EngineLoop.exceptions);
+        }
+        finally { Application.systemLanguage = language; }
+    }
+
+    [Fact]
+    public void J38_SoundEventsPlayLoopFadeAndLockAndTheLibraryPlaysTheMenuMusic()
+    {
+        StartToHome();
+        var sounds = SoundEventManager.I;
+        var lib = SoundLibrary.instance;
+        var menus = sounds.findcfg(lib.music_mainMenus);
+        var menusSource = menus.source;
+        EngineLoop.Run(120); // twice the clip's length
+        Assert.True(menus.isPlaying && menusSource.isPlaying && menusSource.loop && menusSource.volume == 1f);
+
+        var shot = sounds.PlayMulti(new RefAudioClip { username = "Coins" }).source;
+        EngineLoop.Step();
+        Assert.True(shot.isPlaying && !shot.loop);
+        EngineLoop.Run(70);
+        Assert.False(shot.isPlaying);
+
+        var coins = new RefAudioClip { username = "Coins" };
+        Assert.True(sounds.PlayLocked(coins));
+        Assert.False(sounds.PlayLocked(coins));
+        EngineLoop.Run(4);
+        Assert.True(sounds.PlayLocked(coins));
+
+        lib.RestartWithPlanetSelectorMusic(); // the menu music fades out
+        EngineLoop.Run(2);
+        Assert.True(menus.isPlaying && menusSource.volume < 1f);
+        EngineLoop.Run(10);
+        Assert.False(menus.isPlaying || menusSource.isPlaying);
+        var selector = sounds.findcfg(lib.music_planetSelector);
+        Assert.True(selector.isPlaying);
+
+        Data.I.pref_sfxVolume.val = 0; // the sound setting scales every event
+        EngineLoop.Step();
+        Assert.Equal(0f, selector.source.volume);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void J39_ResLoaderKeepsWhatItLoadedAndRunsQueuedLoadsInTurn()
+    {
+        Scenes.Register();
+        EngineLoop.LoadFirstScene("Loading");
+        var res = ResLoader.I;
+        var first = res.Get<Sprite>("Illustrations/planet0");
+        Resources.UnloadUnusedAssets();
+        Assert.NotSame(first, Resources.Load<Sprite>("Illustrations/planet0"));
+        Assert.Same(first, res.Get<Sprite>("Illustrations/planet0"));
+
+        var done = new List<string>();
+        res.WithRes<TextAsset>("lang/en", t => done.Add("en " + Time.frameCount));
+        res.WithRes<TextAsset>("lang/fr", t => done.Add("fr " + Time.frameCount));
+        res.WithRes<Sprite>("Illustrations/planet0", s => { Assert.Same(first, s); done.Add("planet0 " + Time.frameCount); });
+        int start = Time.frameCount;
+        EngineLoop.RunUntil(() => done.Count == 3, 20);
+        Assert.Equal(new[] { "en", "fr", "planet0" }, done.Select(d => d.Split(' ')[0]));
+        var frames = done.Select(d => int.Parse(d.Split(' ')[1])).ToArray();
+        Assert.True(frames[0] > start && frames[1] > frames[0], string.Join(",", done));
+        Assert.StartsWith("msgid", res.Get<TextAsset>("lang/en").text);
+    }
+}
