@@ -86,11 +86,7 @@ namespace UnityEngine
             foreach (var c in Behaviours()) if (started.Contains(c) && Runs(c)) Call(c, "LateUpdate", null);
             foreach (var g in dirtyGraphics.ToArray()) { dirtyGraphics.Remove(g); if (g && g.isActiveAndEnabled) Guard(g.Rebuild); }
             RunCoroutines(true);
-            while (pendingDestroy.Count > 0)
-            {
-                var list = pendingDestroy.ToArray(); pendingDestroy.Clear();
-                foreach (var o in list) if (o) DestroyNow(o);
-            }
+            ApplyDestroys();
             if (pendingAsync != null)
             {
                 var a = pendingAsync;
@@ -100,6 +96,15 @@ namespace UnityEngine
             if (pendingScene != null) { var s = pendingScene; pendingScene = null; SwitchScene(s); }
         }
 
+        static void ApplyDestroys()
+        {
+            while (pendingDestroy.Count > 0)
+            {
+                var list = pendingDestroy.ToArray(); pendingDestroy.Clear();
+                foreach (var o in list) if (o) DestroyNow(o);
+            }
+        }
+
         static void SwitchScene(string name)
         {
             foreach (var g in objects.ToArray())
@@ -107,6 +112,7 @@ namespace UnityEngine
             activeScene = name;
             if (scenes.TryGetValue(name, out var build)) build();
             else Debug.LogWarning("Scene '" + name + "' has no builder");
+            ApplyDestroys();
         }
 
         static bool Runs(Component c) { return c && c is Behaviour b && b.enabled && c.gameObject.activeInHierarchy; }
