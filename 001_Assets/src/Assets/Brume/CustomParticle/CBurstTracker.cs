@@ -81,7 +81,7 @@ namespace CustomParticle
                 return false;
             }
 
-            return true;
+            return _emitted >= _count;
         }
 
         private void Emit(int index, RendererInfos infos)
