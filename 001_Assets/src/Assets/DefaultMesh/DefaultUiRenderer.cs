@@ -112,7 +112,7 @@ public class DefaultUiRenderer : MaskableGraphic, IDefaultRenderer, IDefaultUiRe
 
         float w = _gameWindow.w - _gameWindow.y;
 
-        Vector2 ws = Vector2.one * w;
+        Vector2 ws = new Vector2(_gameWindow.z - _gameWindow.x, w);
         Vector2 scaleScreen = new Vector2(1 / ws.x, 1 / ws.y);
 
         scale = new Vector2(
