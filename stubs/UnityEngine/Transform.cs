@@ -161,10 +161,19 @@ namespace UnityEngine
             get { return new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_LocalPosition.z); }
             set { m_AnchoredPosition = value; m_LocalPosition.z = value.z; hasChanged = true; }
         }
-        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; hasChanged = true; } }
-        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; hasChanged = true; } }
-        public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; hasChanged = true; } }
+        public Vector2 anchorMin { get { return m_AnchorMin; } set { if (m_AnchorMin == value) return; m_AnchorMin = value; hasChanged = true; DimensionsChanged(); } }
+        public Vector2 anchorMax { get { return m_AnchorMax; } set { if (m_AnchorMax == value) return; m_AnchorMax = value; hasChanged = true; DimensionsChanged(); } }
+        public Vector2 sizeDelta { get { return m_SizeDelta; } set { if (m_SizeDelta == value) return; m_SizeDelta = value; hasChanged = true; DimensionsChanged(); } }
         public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; hasChanged = true; } }
+
+        // Unity's OnRectTransformDimensionsChange: sent to this object and to the children whose size follows it.
+        void DimensionsChanged()
+        {
+            if (go == null) return;
+            foreach (var c in go.components.ToArray()) if (c is Behaviour && EngineLoop.IsAwake(c)) EngineLoop.CallMessage(c, "OnRectTransformDimensionsChange");
+            foreach (var t in children.ToArray())
+                if (t is RectTransform r && r.m_AnchorMin != r.m_AnchorMax) r.DimensionsChanged();
+        }
 
         public Rect rect
         {
@@ -184,7 +193,7 @@ namespace UnityEngine
                 var d = value - offsetMin;
                 m_SizeDelta -= d;
                 m_AnchoredPosition += Vector2.Scale(d, Vector2.one - m_Pivot);
-                hasChanged = true;
+                hasChanged = true; DimensionsChanged();
             }
         }
         public Vector2 offsetMax
@@ -195,7 +204,7 @@ namespace UnityEngine
                 var d = value - offsetMax;
                 m_SizeDelta += d;
                 m_AnchoredPosition += Vector2.Scale(d, m_Pivot);
-                hasChanged = true;
+                hasChanged = true; DimensionsChanged();
             }
         }
 
