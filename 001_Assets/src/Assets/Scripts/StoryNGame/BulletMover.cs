@@ -17,7 +17,7 @@ public class BulletMover : MonoBehaviour
 	BulletMoverInfo[] _bulletmoversinfos;
 	public BulletMoverInfo[] bulletmoversinfos {
 		get {
-			if (_bulletmoversinfos == null) {
+			if (_bulletmoversinfos == null || _bulletmoversinfos.Length == 0) {
 				_bulletmoversinfos = GetComponents<BulletMoverInfo>();
 			}
 			return _bulletmoversinfos;
