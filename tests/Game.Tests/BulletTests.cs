@@ -278,24 +278,36 @@ public class BulletTests : EngineTest
         return w;
     }
 
-    [Fact]
-    public void PlayerShotsKillAnEnemyThatScoresAndDropsItsBonus()
+    /// <summary>An enemy of a wave that drops its bonus, spawned as EnnemySp.HandleWave spawns one (its place is its phase's offset).</summary>
+    BonusItem Spawn(Vector2 at, params EnnemyWaveWithCurve.Phase[] phases)
     {
-        Game();
-        // an enemy of a wave that drops its bonus, spawned as EnnemySp.HandleWave spawns one
         var ennemy = ScriptableObject.CreateInstance<EnnemyParam>();
         ennemy.life = 3; ennemy.scoreIncrement = 25; ennemy.ennemyType = EnnemyParam.EnnemyType.Base;
         var item = ScriptableObject.CreateInstance<BonusItem>();
         item.type = BonusItem.BonusType.PowerUp;
         var wave = ScriptableObject.CreateInstance<EnnemyWaveWithCurve>();
-        wave.ennemy = ennemy; wave.BonusMode = BonusMode.All; wave.bonuses = new[] { item };
-        int id = ennemies.AddBullet(0, new Vector2(0.5f, 0.7f), 0, wave, false, Vector2.zero, 0, 0, 0, 0, 0);
+        wave.ennemy = ennemy; wave.BonusMode = BonusMode.All; wave.bonuses = new[] { item }; wave.phases = phases;
+        int id = ennemies.AddBullet(0, at, 0, wave, false, at, 0, 0, 0, 0, 0);
         life.AddBullet(id, ennemy); keeper.AddBullet(id, ennemy); spawner.AddBullet(id, wave);
+        return item;
+    }
+
+    void Shoot(int n)
+    {
+        for (int i = 0; i < n; i++) shots.AddBullet(0, Vector2.up, new Vector2(0.5f, 0.5f - 0.1f * i), Mathf.PI / 2, 0, 0, 0, Weapon(BulletWeaponScriptable.Kind.Player), 0);
+    }
+
+    [Fact]
+    public void PlayerShotsKillAnEnemyThatScoresAndDropsItsBonus()
+    {
+        Game();
+        var item = Spawn(new Vector2(0.5f, 0.7f));
+        int id = 0;
         float full = life.life[id];
         Assert.Equal(3 * ConfigIngame.level_bonus, full);
 
         // three shots of the ship's weapon going up under it, one after the other
-        for (int i = 0; i < 3; i++) shots.AddBullet(0, Vector2.up, new Vector2(0.5f, 0.5f - 0.1f * i), Mathf.PI / 2, 0, 0, 0, Weapon(BulletWeaponScriptable.Kind.Player), 0);
+        Shoot(3);
         float damage = shots.GetComponent<BulletDamageMover>().damage[0];
         Assert.Equal(config.currentWeaponDamage, damage, 4);
 
@@ -318,6 +330,20 @@ public class BulletTests : EngineTest
         EngineLoop.Run(10);
         Assert.Equal(0, ennemies.bullets.count);
         Assert.True(bonus.bullets.bullets[0].center.y < 0.7f);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void AnImmortalEnemyTakesNoDamageAndLetsTheShotsThrough()
+    {
+        Game();
+        Spawn(new Vector2(0.5f, 0.7f), new EnnemyWaveWithCurve.Phase { immortel = true });
+        float full = life.life[0];
+        Shoot(1);
+        Assert.True(EngineLoop.RunUntil(() => shots.bullets.count == 0 || shots.bullets.bullets[0].center.y > 0.8f, 60));
+        Assert.Equal(1, shots.bullets.count);
+        Assert.Equal(full, life.life[0]);
+        Assert.Equal(new Vector2(0.5f, 0.7f), ennemies.bullets.bullets[0].center);
         Assert.Empty(EngineLoop.exceptions);
     }
 
