@@ -1,8 +1,8 @@
 // Stand-in for the AndroidPlugin native plugin (not here): Core, the plugin's entry point. It keeps the game's
 // EventHandler and hands it the plugin's callbacks. Not an Amazon build, a phone of 320 dpi, the country of the
 // current culture, version code 1; share, browser and store page are printed and recorded.
-// Callbacks are called at once, inside the call that causes them, unless deferCallbacks is set: then they wait
-// until runCallbacks(), which a host calls once per frame, as the phone delivers them on a later frame.
+// Callbacks reach the game as on the phone: not inside the call that causes them but on the next frame, when the
+// engine stand-in's frame loop calls runCallbacks(). A test may clear deferCallbacks to have them called at once.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -14,8 +14,8 @@ namespace AndroidPlugin
 		static EventHandler handler;
 		static readonly Queue<Action<EventHandler>> pending = new Queue<Action<EventHandler>>();
 
-		/// <summary>When set, callbacks wait for runCallbacks() instead of being called at once. Off by default.</summary>
-		public static bool deferCallbacks;
+		/// <summary>When set, callbacks wait for runCallbacks() instead of being called at once. On by default.</summary>
+		public static bool deferCallbacks = true;
 
 		/// <summary>What share, showBrowser and showGooglePlayGamePage were asked, in order.</summary>
 		public static readonly List<string> opened = new List<string>();
@@ -86,15 +86,24 @@ namespace AndroidPlugin
 			get { return 1; }
 		}
 
-		/// <summary>Calls the callbacks that deferCallbacks held back, those waiting when it is called; returns how many.</summary>
-		public static int runCallbacks()
+		/// <summary>Calls the callbacks that deferCallbacks held back, those waiting when it is called; returns how many.
+		/// Each is a message of its own: onError, when given, gets what one throws and the next ones still run.</summary>
+		public static int runCallbacks(Action<Exception> onError = null)
 		{
 			int n = pending.Count;
 			for (int i = 0; i < n; i++)
 			{
 				Action<EventHandler> c = pending.Dequeue();
-				if (handler != null)
+				if (handler == null)
+					continue;
+				try
+				{
 					c(handler);
+				}
+				catch (Exception e) when (onError != null)
+				{
+					onError(e);
+				}
 			}
 			return n;
 		}
@@ -104,7 +113,7 @@ namespace AndroidPlugin
 		{
 			handler = null;
 			pending.Clear();
-			deferCallbacks = false;
+			deferCallbacks = true;
 			opened.Clear();
 			Adskit.reset();
 			Analytics.reset();

@@ -1,6 +1,7 @@
 // Stand-in for Unity's player loop (Unity is not here): calls the scripts' messages by name
 // (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy), runs coroutines and Invoke,
 // advances Time by a fixed step, applies Destroy at the end of the frame and builds the scenes the game loads.
+// Each frame starts by handing the game the callbacks the AndroidPlugin stand-in holds, as the phone's plugin does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -66,6 +67,7 @@ namespace UnityEngine
         public static void Step()
         {
             Time.Advance();
+            AndroidPlugin.Core.runCallbacks(Log);
             foreach (var c in Behaviours())
                 if (!started.Contains(c) && Runs(c))
                 {
@@ -223,12 +225,14 @@ namespace UnityEngine
         static void Guard(Action a)
         {
             try { a(); }
-            catch (Exception e)
-            {
-                while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
-                exceptions.Add(e);
-                Debug.LogException(e);
-            }
+            catch (Exception e) { Log(e); }
+        }
+
+        static void Log(Exception e)
+        {
+            while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
+            exceptions.Add(e);
+            Debug.LogException(e);
         }
 
         // ---- coroutines ----

@@ -142,6 +142,10 @@ public class Data : MonoBehaviour
 	public PlayerPreferenceTransaction pref_crystals = new PlayerPreferenceTransaction { key = "pref_crystals" };
 	public PlayerPreference pref_playerExp = new PlayerPreference { key = "pref_playerExp" };
 	public PlayerPreferenceFloat pref_reward_coins_multiplier = new PlayerPreferenceFloat { key = "pref_reward_coins_multiplier", defaultValue = 1f };
+	//times each exclusive pack of the in-app shop was bought (what ExclusivePack.packBuyed points at)
+	public PlayerPreference pref_pack1Buyed = new PlayerPreference { key = "pref_pack1Buyed" };
+	public PlayerPreference pref_pack2Buyed = new PlayerPreference { key = "pref_pack2Buyed" };
+	public PlayerPreference pref_pack3Buyed = new PlayerPreference { key = "pref_pack3Buyed" };
 
 	[Header("Cards")]
 	public PlayerPreferenceArrayInt pref_nbShip = new PlayerPreferenceArrayInt { key = "pref_nbShip" };

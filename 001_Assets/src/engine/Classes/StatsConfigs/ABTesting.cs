@@ -19,7 +19,7 @@ public class ABTesting : MonoBehaviour {
 					int roll = Random.Range (0, s);
 					for (int g = 0; g < ngroups; g++) {
 						if (roll < repartitions [g]) {
-							this.group_ = g;
+							this.group_ = g + 1;
 							break;
 						} else
 							roll -= repartitions [g];

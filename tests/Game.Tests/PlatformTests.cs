@@ -1,0 +1,250 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Plugin = AndroidPlugin;
+
+public class PlatformTests : EngineTest
+{
+    public PlatformTests()
+    {
+        Plugin.Core.reset();
+        SecurePrefs.reloadKey();
+    }
+
+    // A component on its own object, with the fields the scene gives it; Awake runs once the object is active.
+    static T Make<T>(Transform parent = null, params (string field, object value)[] fields) where T : Component
+    {
+        var go = new GameObject(typeof(T).Name, typeof(RectTransform));
+        go.SetActive(false);
+        if (parent) go.transform.SetParent(parent, false);
+        var c = go.AddComponent<T>();
+        foreach (var f in fields) Set(c, f.field, f.value);
+        go.SetActive(true);
+        return c;
+    }
+
+    static void Set(object o, string field, object value)
+    {
+        for (var t = o.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null) { f.SetValue(o, value); return; }
+        }
+        throw new MissingFieldException(o.GetType().Name, field);
+    }
+
+    // A screen part as its scene holds it: T on its own object and, `depth` levels down, every empty object field of
+    // the game's components pointing at a child object made for it (or at the parent that has that component).
+    static T Build<T>(Action<T> scene = null, int depth = 2, bool active = true) where T : Component
+    {
+        var go = new GameObject(typeof(T).Name, typeof(RectTransform));
+        go.SetActive(false);
+        var c = go.AddComponent<T>();
+        scene?.Invoke(c);
+        Fill(c, depth);
+        go.SetActive(active);
+        return c;
+    }
+
+    static Component Fill(Component c, int depth)
+    {
+        for (var t = c.GetType(); t.Assembly == typeof(Data).Assembly; t = t.BaseType)
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                var ft = f.FieldType;
+                if (f.IsDefined(typeof(NonSerializedAttribute)) || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || (f.GetValue(c) as UnityEngine.Object) != null
+                    || !(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && depth > 0)) continue;
+                Component up = null;
+                for (var p = c.transform.parent; p && !up; p = p.parent) up = ft == typeof(GameObject) ? null : p.GetComponent(ft);
+                if (up) { f.SetValue(c, up); continue; }
+                var child = new GameObject(f.Name, typeof(RectTransform));
+                child.transform.SetParent(c.transform, false);
+                f.SetValue(c, ft == typeof(GameObject) ? child : typeof(Transform).IsAssignableFrom(ft) ? child.transform : Fill(child.AddComponent(ft), depth - 1));
+            }
+        return c;
+    }
+
+    static T Field<T>(string singletonField) where T : ScriptFieldRoot, new()
+    {
+        return new T { isSingleton = true, singletonTy = "Data", singletonInstance = "I", singletonField = singletonField };
+    }
+
+    [Fact]
+    public void GameServicesSignInUnlockScoreAndEventsReachThePlugin()
+    {
+        var d = SavedDataTests.Boot();
+        var ach = Make<AchievmentPlayerPref>();
+        ach.observers.Add(new AchievmentPlayerPref.A { achievment = "killer", maximum = 100, preference = Field<ScriptFieldIntObservable>("pref_quests_total_killed") });
+        var quests = Make<QuestEvents>();
+        quests.propertiesSimple.Add(new QuestEvents.Props { vnt = "kills", pref = Field<ScriptFieldPlayerPreference>("pref_quests_total_killed") });
+        Plugin.GameServices.Events.values["CgkE_kills"] = 0; // the events the game declared to the service
+        var panel = Make<GPGSPanel>(null, ("_achievementButton", Make<AdvancedButton>()));
+        EngineLoop.Run(2);
+        Assert.False(panel.achievement.interactable);
+
+        panel.Connect();
+        EngineLoop.Run(2);
+        Assert.True(Plugin.GameServices.isSignedIn());
+        Assert.True(panel.achievement.interactable);
+        Assert.Contains(Plugin.Analytics.tracked, t => t.EndsWith("/GameServices/Connect"));
+
+        d.pref_quests_total_killed.val = 120;
+        PluginScript.Instance.submitScore("best", 4200);
+        EngineLoop.Run(60 * 11);
+        Assert.Contains("CgkI_killer", Plugin.GameServices.Achievements.unlocked);
+        Assert.Equal(4200, Plugin.GameServices.Leaderboards.best["CgkI_best"]);
+        Assert.Equal(120, Plugin.GameServices.Events.values["CgkE_kills"]);
+        panel.Achievements();
+        Assert.Equal(1, Plugin.GameServices.Achievements.shown);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void AnalyticsABGroupAppOfTheDayAndNotifications()
+    {
+        var d = SavedDataTests.Boot();
+        CommonAnalytics.TrackNewGame(new CommonAnalytics.ModePackLevel("Normal", 2, 7));
+        CommonAnalytics.TrackBuyOk("pack_starter");
+        Assert.Equal(new[] { "NewGame/Normal/0002-0007", "InApp/BuyOk/pack_starter" }, Plugin.Analytics.tracked.ToArray()[^2..]);
+
+        // The A/B group is drawn once (here the first of two) and kept by the next runs, whatever their odds.
+        Make<ABTesting>(null, ("ngroups", 2), ("repartitions", new[] { 1, 0 }), ("version", "v1"));
+        EngineLoop.Reset(dataPath);
+        SavedDataTests.Boot();
+        Make<ABTesting>(null, ("ngroups", 2), ("repartitions", new[] { 0, 1 }), ("version", "v1"));
+        Assert.Equal(new[] { "ABTesting/group1/versionv1", "ABTesting/group1/versionv1" }, Plugin.Analytics.tracked.FindAll(t => t.StartsWith("ABTesting")));
+
+        // The SOS notification is scheduled for the date the next SOS opens, with its text.
+        d = Data.I;
+        var date = DateTime.Now.AddHours(3);
+        d.pref_next_sos_available_date.val = date;
+        Make<NotificationSOS>(null, ("notifString", "Astronauts need you!"), ("_enable", true));
+        var alert = Assert.Single(Plugin.Alerts.scheduled);
+        Assert.Equal("Astronauts need you!", alert.content);
+        Assert.True(Math.Abs((alert.date - date).TotalSeconds) < 2);
+
+        // The app of the day the plugin offers: its click is logged and opens its page.
+        Plugin.Mmusia.appOfTheDay = "x§http://icons.example/a.png§app42§http://store.example/app42";
+        var aotd = AppOfTheDayU5.Instance;
+        EngineLoop.Run(90);
+        aotd.Clicked();
+        Assert.Contains("logAppOfDayClick app42", Plugin.Mmusia.calls);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    // What the shop screens share: the sprites, the texts, the reward popup (hidden until a reward shows) and the help popup.
+    static (PopupReward popup, HelpButton help) Shop()
+    {
+        var lib = Make<SpritesLib>(null, ("rarityColor", new Color[3]), ("rarityBGColor", new Color[3]), ("rarityTextColor", new Color[3]),
+            ("card_background", new Sprite[11]), ("crystals", new Sprite[1]), ("coins", new Sprite[1]),
+            ("l_avatars", new[] { new SpritesLib.Avatars(), new SpritesLib.Avatars(), new SpritesLib.Avatars(), new SpritesLib.Avatars(), new SpritesLib.Avatars(), new SpritesLib.Avatars() }));
+        Make<TextManager>();
+        var card = Build<ShopItem>(i => i.gameObject.AddComponent<AspectRatioFitter>(), 1, false);
+        var popup = Build<PopupReward>(p => { Set(p, "pan_popupGift", p.gameObject); p.prefab_shopItem = card; }, 2, false);
+        var help = Build<HelpButton>();
+        Make<Text>(help.icn.transform);
+        return (popup, help);
+    }
+
+    [Fact]
+    public void BannersFollowCheckAdsAndARewardedVideoPaysOnlyWhenFinished()
+    {
+        var d = SavedDataTests.Boot();
+        var (popup, help) = Shop();
+        var canvas = Scenes.Canvas("Canvas").gameObject.AddComponent<CanvasScaler>();
+        var banner = Make<AdsSprite>(canvas.transform, ("canvas", canvas.GetComponent<Canvas>()), ("indexPubPluginScript", 0));
+        var ads = Make<CheckAds>(null, ("adsSprites", new[] { banner }));
+        var top = Build<TopUI>(t =>
+        {
+            t.isPreLevelTopUI = true;
+            t.giftsParam = popup;
+            t.helpButton = help;
+            t.txt_inAppPrices = new[] { Make<Text>(t.transform), Make<Text>(t.transform) };
+        }, 1);
+        EngineLoop.Run(2);
+
+        ads.CheckPub();
+        Assert.True(Plugin.Adskit.banners[0].shown);
+        ads.HidePub();
+        Assert.False(Plugin.Adskit.banners[0].shown);
+        ads.ShowPub(0);
+        Assert.True(Plugin.Adskit.banners[0].shown);
+        d.pref_inAppBuyed.val = 1;
+        ads.CheckPub();
+        Assert.False(Plugin.Adskit.banners[0].shown);
+        Assert.False(banner.gameObject.activeSelf);
+
+        foreach (var result in new[] { Plugin.Adskit.VideoResult.Skipped, Plugin.Adskit.VideoResult.Finished, Plugin.Adskit.VideoResult.Failed })
+        {
+            Plugin.Adskit.videoResult = result;
+            Assert.True(VideoReward.Instance.IsReady());
+            top.BuyCoinsWithVideo();
+            EngineLoop.Run(60);
+            Assert.Equal(result == Plugin.Adskit.VideoResult.Skipped ? 0 : 10000, d.pref_coins.val);
+            Assert.Equal(result != Plugin.Adskit.VideoResult.Finished, help.pan_helpPopup.activeSelf);
+            help.pan_helpPopup.SetActive(false);
+        }
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    // The in-app shop: one crystals in-app and one pack of five avatars, with its cards and its reward popup.
+    static InAppManager InAppShop(PopupReward popup, HelpButton help)
+    {
+        var lots = new ExclusivePack.Lot[5];
+        for (int i = 0; i < 5; i++)
+            lots[i] = new ExclusivePack.Lot { itemType = RouletteShop.ItemType.Avatar, itemID = i + 1, linkedItem = Build<ShopItem>(null, 1) };
+        var pack = Make<ExclusivePack>(null, ("packBuyed", Field<ScriptFieldPlayerPreference>("pref_pack1Buyed")), ("all_lots", lots));
+        var packs = Make<Packs>(null, ("exclusivesPacks", new[] { pack }), ("packs", new[] { new Packs.PackSlot { pack = pack } }), ("packsMainColor", new[] { Color.red }));
+        var items = new ShopItem[5];
+        for (int i = 0; i < 5; i++) items[i] = Build<ShopItem>(null, 1);
+        var packPopup = Build<PopupPackReward>(p => p.items = items, 1);
+        return Make<InAppManager>(null, ("ref_crystals", new[] { new InAppRef { index = 0 } }), ("ref_packs", new[] { new InAppRef { index = 1 } }),
+            ("giftsParam", popup), ("packGiftsParam", packPopup), ("packs", packs), ("helpButton", help));
+    }
+
+    [Fact]
+    public void PurchasesRewardOnlyWhenTheStoreSaysPaidAndRestoreBringsBackThePack()
+    {
+        var d = SavedDataTests.Boot();
+        var (popup, help) = Shop();
+        var shop = InAppShop(popup, help);
+        EngineLoop.Run(2);
+
+        shop.BuyCrystals(0);
+        shop.BuyPack(0);
+        EngineLoop.Run(60);
+        Assert.Equal(0, d.pref_crystals.val);
+        Assert.Equal(0, d.pref_avatars[3]);
+        Assert.Equal(0, d.pref_inAppBuyed.val);
+        Assert.False(PluginScript.Instance.listInApp[1].paid);
+
+        Plugin.Inapp.testPaid = true;
+        shop.BuyCrystals(0);
+        EngineLoop.Run(60);
+        Assert.Equal(200, d.pref_crystals.val);
+        shop.BuyPack(0);
+        EngineLoop.Run(60);
+        Assert.Equal(1, d.pref_avatars[3]);
+        Assert.Equal(1, d.pref_pack1Buyed.val);
+        Assert.Equal(2, d.pref_inAppBuyed.val);
+        Assert.True(PluginScript.Instance.listInApp[1].paid);
+        Assert.Contains("InApp/BuyOk/pack_starter", Plugin.Analytics.tracked);
+
+        // A new phone: the store still holds the pack (the crystals were consumed); restore brings it back.
+        EngineLoop.Reset(System.IO.Path.Combine(dataPath, "new"));
+        SecurePrefs.reloadKey();
+        d = SavedDataTests.Boot();
+        (popup, help) = Shop();
+        shop = InAppShop(popup, help);
+        EngineLoop.Run(2);
+        Assert.False(PluginScript.Instance.listInApp[1].paid);
+        shop.RestorePurchases();
+        EngineLoop.Run(60);
+        Assert.True(PluginScript.Instance.listInApp[1].paid);
+        Assert.Equal(1, d.pref_avatars[3]);
+        Assert.Equal(0, d.pref_crystals.val);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+}
