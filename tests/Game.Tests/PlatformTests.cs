@@ -7,11 +7,7 @@ using Plugin = AndroidPlugin;
 
 public class PlatformTests : EngineTest
 {
-    public PlatformTests()
-    {
-        Plugin.Core.reset();
-        SecurePrefs.reloadKey();
-    }
+    public PlatformTests() { SavedDataTests.FreshPlugin(dataPath); }
 
     // A component on its own object, with the fields the scene gives it; Awake runs once the object is active.
     static T Make<T>(Transform parent = null, params (string field, object value)[] fields) where T : Component
@@ -79,23 +75,27 @@ public class PlatformTests : EngineTest
         ach.observers.Add(new AchievmentPlayerPref.A { achievment = "killer", maximum = 100, preference = Field<ScriptFieldIntObservable>("pref_quests_total_killed") });
         var quests = Make<QuestEvents>();
         quests.propertiesSimple.Add(new QuestEvents.Props { vnt = "kills", pref = Field<ScriptFieldPlayerPreference>("pref_quests_total_killed") });
-        Plugin.GameServices.Events.values["CgkE_kills"] = 0; // the events the game declared to the service
+        quests.propertiesTransaction.Add(new QuestEvents.PropsMoney { vnt = "spent", depense = true, pref = Field<ScriptFieldPlayerPreferenceTransaction>("pref_coins") });
+        d.pref_coins.val = 500;
+        Plugin.GameServices.Events.values["CgkE_kills"] = Plugin.GameServices.Events.values["CgkE_spent"] = 0; // the game's events on the service
         var panel = Make<GPGSPanel>(null, ("_achievementButton", Make<AdvancedButton>()));
         EngineLoop.Run(2);
         Assert.False(panel.achievement.interactable);
 
         panel.Connect();
-        EngineLoop.Run(2);
+        EngineLoop.Run(5);
         Assert.True(Plugin.GameServices.isSignedIn());
         Assert.True(panel.achievement.interactable);
         Assert.Contains(Plugin.Analytics.tracked, t => t.EndsWith("/GameServices/Connect"));
 
         d.pref_quests_total_killed.val = 120;
+        d.pref_coins.val = 300;
         PluginScript.Instance.submitScore("best", 4200);
         EngineLoop.Run(60 * 11);
         Assert.Contains("CgkI_killer", Plugin.GameServices.Achievements.unlocked);
         Assert.Equal(4200, Plugin.GameServices.Leaderboards.best["CgkI_best"]);
         Assert.Equal(120, Plugin.GameServices.Events.values["CgkE_kills"]);
+        Assert.Equal(200, Plugin.GameServices.Events.values["CgkE_spent"]);
         panel.Achievements();
         Assert.Equal(1, Plugin.GameServices.Achievements.shown);
         Assert.Empty(EngineLoop.exceptions);
@@ -111,7 +111,7 @@ public class PlatformTests : EngineTest
 
         // The A/B group is drawn once (here the first of two) and kept by the next runs, whatever their odds.
         Make<ABTesting>(null, ("ngroups", 2), ("repartitions", new[] { 1, 0 }), ("version", "v1"));
-        EngineLoop.Reset(dataPath);
+        SavedDataTests.NewRun(dataPath);
         SavedDataTests.Boot();
         Make<ABTesting>(null, ("ngroups", 2), ("repartitions", new[] { 0, 1 }), ("version", "v1"));
         Assert.Equal(new[] { "ABTesting/group1/versionv1", "ABTesting/group1/versionv1" }, Plugin.Analytics.tracked.FindAll(t => t.StartsWith("ABTesting")));
@@ -124,6 +124,21 @@ public class PlatformTests : EngineTest
         var alert = Assert.Single(Plugin.Alerts.scheduled);
         Assert.Equal("Astronauts need you!", alert.content);
         Assert.True(Math.Abs((alert.date - date).TotalSeconds) < 2);
+
+        // In game, a reward notice shows on the side of the UI the player chose.
+        var notice = Build<InGame_MessageNotif>(m => m.icns = new Sprite[11], 1);
+        notice.pan_notif_L.SetActive(false);
+        notice.pan_notif_R.SetActive(false);
+        EngineLoop.Step();
+        notice.AddNotif(RouletteShop.ItemType.Coins, 500);
+        Assert.True(notice.pan_notif_L.activeSelf);
+        Assert.Equal("+500", notice.txt_notif_L.text);
+        notice.HideNotif();
+        notice.EndHideNotif();
+        d.pref_uiMode.val = Data.ConfigUIMode.Droite;
+        notice.AddNotif(RouletteShop.ItemType.Crystals, 20);
+        Assert.True(notice.pan_notif_R.activeSelf);
+        Assert.Equal("+20", notice.txt_notif_R.text);
 
         // The app of the day the plugin offers: its click is logged and opens its page.
         Plugin.Mmusia.appOfTheDay = "x§http://icons.example/a.png§app42§http://store.example/app42";
@@ -145,6 +160,7 @@ public class PlatformTests : EngineTest
         var popup = Build<PopupReward>(p => { Set(p, "pan_popupGift", p.gameObject); p.prefab_shopItem = card; }, 2, false);
         var help = Build<HelpButton>();
         Make<Text>(help.icn.transform);
+        help.pan_helpPopup.SetActive(false);
         return (popup, help);
     }
 
@@ -233,8 +249,7 @@ public class PlatformTests : EngineTest
         Assert.Contains("InApp/BuyOk/pack_starter", Plugin.Analytics.tracked);
 
         // A new phone: the store still holds the pack (the crystals were consumed); restore brings it back.
-        EngineLoop.Reset(System.IO.Path.Combine(dataPath, "new"));
-        SecurePrefs.reloadKey();
+        SavedDataTests.NewRun(System.IO.Path.Combine(dataPath, "new"));
         d = SavedDataTests.Boot();
         (popup, help) = Shop();
         shop = InAppShop(popup, help);

@@ -21,6 +21,7 @@ public class SavedDataTests : EngineTest
         plugin.listAchievements.Add(new PluginProps.Achievement { idIOS = "killer", idAndroid = "CgkI_killer" });
         plugin.listLeaderboards.Add(new PluginProps.Leaderboard { idIOS = "best", idAndroid = "CgkI_best" });
         plugin.listEvents.Add(new PluginProps.ServicesEvent { name = "kills", idAndroid = "CgkE_kills" });
+        plugin.listEvents.Add(new PluginProps.ServicesEvent { name = "spent", idAndroid = "CgkE_spent" });
         var data = go.AddComponent<Data>();
         var cloud = go.AddComponent<Cloud>();
         cloud.zipCompression = true;
@@ -29,17 +30,22 @@ public class SavedDataTests : EngineTest
         return data;
     }
 
-    public SavedDataTests()
+    public SavedDataTests() { FreshPlugin(dataPath); }
+
+    // A plugin that remembers nothing, its cloud slots kept in the test's folder; the ciphering key of this profile.
+    internal static void FreshPlugin(string dataPath)
     {
         AndroidPlugin.Core.reset();
-        SecurePrefs.reloadKey();
         AndroidPlugin.GameServices.AppState.folder = Path.Combine(dataPath, "cloud");
+        SecurePrefs.reloadKey();
     }
 
-    // A new run: the engine forgets every object and reads the prefs back from their file.
-    void Restart()
+    // A new run: the engine forgets every object and reads the prefs back from the given folder (another one is
+    // another phone or a reinstall); the plugin's store and cloud keep what they hold.
+    internal static void NewRun(string path)
     {
-        EngineLoop.Reset(dataPath);
+        Directory.CreateDirectory(path);
+        EngineLoop.Reset(path);
         SecurePrefs.reloadKey();
     }
 
@@ -58,9 +64,10 @@ public class SavedDataTests : EngineTest
         d.pref_quests_killed_by_difficulty[9, 1] = 12;
         d.pref_missionsDone[1, 3, 2] = true;
         d.pref_quests_killed[5] = 40;
+        Assert.False(File.Exists(Path.Combine(dataPath, "pref_quests_killed.data")));
         EngineLoop.Step();
 
-        Restart();
+        NewRun(dataPath);
         d = Boot();
         Assert.Equal(2, d.pref_lastDifficulty.val);
         Assert.True(d.pref_debug.val);
@@ -85,7 +92,7 @@ public class SavedDataTests : EngineTest
         var pref = new PlayerPreference { key = "pref_secret_level", crypt = true };
         pref.val = 4242;
 
-        Restart();
+        NewRun(dataPath);
         string file = File.ReadAllText(Path.Combine(dataPath, "playerprefs.txt"));
         Assert.DoesNotContain("crystals_pack_1", file);
         Assert.DoesNotContain("pref_secret_level", file);
@@ -110,10 +117,7 @@ public class SavedDataTests : EngineTest
         EngineLoop.Run(60 * 12);
         Assert.NotNull(AndroidPlugin.GameServices.AppState.stored(0));
 
-        dataPath2 = Path.Combine(dataPath, "fresh");
-        Directory.CreateDirectory(dataPath2);
-        EngineLoop.Reset(dataPath2);
-        SecurePrefs.reloadKey();
+        NewRun(Path.Combine(dataPath, "fresh"));
         d = Boot();
         Assert.Equal(0, d.pref_coins.val);
         EngineLoop.Run(60 * 3);
@@ -125,7 +129,6 @@ public class SavedDataTests : EngineTest
         Assert.Equal(new DateTime(2024, 1, 2), d.pref_lastShopReset.val);
         Assert.Empty(EngineLoop.exceptions);
     }
-    string dataPath2;
 
     [Fact]
     public void ACloudConflictIsSettledByTheBagRule()
@@ -138,10 +141,7 @@ public class SavedDataTests : EngineTest
         d.pref_nbActif[2] = 9;
         byte[] server = Cloud.I.data;
 
-        dataPath2 = Path.Combine(dataPath, "phone");
-        Directory.CreateDirectory(dataPath2);
-        EngineLoop.Reset(dataPath2);
-        SecurePrefs.reloadKey();
+        NewRun(Path.Combine(dataPath, "phone"));
         d = Boot();
         EngineLoop.Step();
         d.pref_coins.val = 5000;

@@ -184,7 +184,7 @@ public class QuestEvents : MonoBehaviour {
         {
             this.q = q;
             pref.f.onchange += changed_;
-            changed(pref.f.val);
+            changed_(pref.f.val);
         }
 
         public override string name()
