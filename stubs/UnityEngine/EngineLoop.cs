@@ -67,7 +67,7 @@ namespace UnityEngine
         public static void Step()
         {
             Time.Advance();
-            AndroidPlugin.Core.runCallbacks(Log);
+            AndroidPlugin.Core.runCallbacks(e => { exceptions.Add(e); Debug.LogException(e); });
             foreach (var c in Behaviours())
                 if (!started.Contains(c) && Runs(c))
                 {
@@ -225,14 +225,12 @@ namespace UnityEngine
         static void Guard(Action a)
         {
             try { a(); }
-            catch (Exception e) { Log(e); }
-        }
-
-        static void Log(Exception e)
-        {
-            while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
-            exceptions.Add(e);
-            Debug.LogException(e);
+            catch (Exception e)
+            {
+                while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
+                exceptions.Add(e);
+                Debug.LogException(e);
+            }
         }
 
         // ---- coroutines ----
