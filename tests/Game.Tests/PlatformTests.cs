@@ -7,7 +7,6 @@ using Plugin = AndroidPlugin;
 
 public class PlatformTests : EngineTest
 {
-    public PlatformTests() { SavedDataTests.FreshPlugin(dataPath); }
 
     // A component on its own object, with the fields the scene gives it; Awake runs once the object is active.
     static T Make<T>(Transform parent = null, params (string field, object value)[] fields) where T : Component

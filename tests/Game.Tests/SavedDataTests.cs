@@ -30,16 +30,6 @@ public class SavedDataTests : EngineTest
         return data;
     }
 
-    public SavedDataTests() { FreshPlugin(dataPath); }
-
-    // A plugin that remembers nothing, its cloud slots kept in the test's folder; the ciphering key of this profile.
-    internal static void FreshPlugin(string dataPath)
-    {
-        AndroidPlugin.Core.reset();
-        AndroidPlugin.GameServices.AppState.folder = Path.Combine(dataPath, "cloud");
-        SecurePrefs.reloadKey();
-    }
-
     // A new run: the engine forgets every object and reads the prefs back from the given folder (another one is
     // another phone or a reinstall); the plugin's store and cloud keep what they hold.
     internal static void NewRun(string path)
