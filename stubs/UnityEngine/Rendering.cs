@@ -263,7 +263,7 @@ namespace UnityEngine
     public sealed class Font : Object
     {
         public static event Action<Font> textureRebuilt;
-        public Material material { get; set; }
+        public Material material { get; set; } = new Material(Shader.Find("UI/Default Font")) { mainTexture = new Texture2D(1, 1) };
         public void RequestCharactersInTexture(string characters, int size = 0, FontStyle style = FontStyle.Normal) { }
         public bool GetCharacterInfo(char ch, out CharacterInfo info, int size, FontStyle style)
         {

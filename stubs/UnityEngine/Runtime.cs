@@ -199,7 +199,7 @@ namespace UnityEngine
         readonly byte[] data;
         public TextAsset() : this("") { }
         public TextAsset(string text) { data = System.Text.Encoding.UTF8.GetBytes(text); }
-        internal TextAsset(byte[] bytes) { data = bytes; }
+        public TextAsset(byte[] bytes) { data = bytes; }
         public string text { get { return System.Text.Encoding.UTF8.GetString(data); } }
         public byte[] bytes { get { return data; } }
         public override string ToString() { return text; }
