@@ -58,7 +58,7 @@ public class InGameTests : EngineTest
         var e = ScriptableObject.CreateInstance<EnnemyParam>();
         e.life = 300;
         e.Weapons = Weapon((Shot(BulletWeaponScriptable.Kind.Ennemy, 1, PapierAMusique.TimeUnit.Noire, 0.6f), 1));
-        e.explosionAudio = new RefAudioClip { username = "Explosion" };
+        e.explosionAudio = new RefAudioClip { username = "DefaultExplosion" };
         var down = ScriptableObject.CreateInstance<WaveCurve>();
         down.parts = new[] { new WaveCurve.WaveCurvePart { cycleTo = -1, curve = new[] { new Vector2(0, 1.4f), new Vector2(0, 1.1f),
             new Vector2(0, 0.7f), new Vector2(0, 0.3f), new Vector2(0, -0.1f), new Vector2(0, -0.4f) } } };
