@@ -42,7 +42,7 @@ namespace UnityEngine
     {
         Keyframe[] m_Keys;
 
-        public AnimationCurve() : this(new Keyframe[0]) { }
+        public AnimationCurve() { this.keys = null; }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
         public Keyframe[] keys
