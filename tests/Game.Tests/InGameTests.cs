@@ -293,6 +293,16 @@ public class InGameTests : EngineTest
         EngineLoop.Run(120);
         Assert.True(clock.paused);
         Assert.True(clock.timeScale < 0.1f);
+
+        // the finger lifted before the countdown ends: no game
+        menu.timerBeforeStart.OnPointerDown(new PointerEventData());
+        EngineLoop.Run(10);
+        Assert.False(Player.Current.papierAMusique.paused);
+        menu.timerBeforeStart.OnPointerUp(new PointerEventData());
+        EngineLoop.Run(60);
+        Assert.False(menu.timerBeforeStart.canPlay);
+        Assert.True(Player.Current.papierAMusique.paused);
+        Assert.True(menu.timerBeforeStart.pan_fingerAnim.activeSelf);
         Hold(menu);
         EngineLoop.Run(120);
         Assert.False(clock.paused);
