@@ -18,6 +18,13 @@ public static partial class Scenes
             LoadingScreen.comeFrom = LoadingScreen.LoadingTo.Empty;
         }
 
+        Managers();
+        LoadingScreenCanvas();
+    }
+
+    // The persistent managers, on one object kept on load (built again with Loading, the copies destroy themselves).
+    public static void Managers()
+    {
         var m = new GameObject("Plugin");
         m.SetActive(false);
         var plugin = m.AddComponent<PluginScript>();
@@ -28,8 +35,8 @@ public static partial class Scenes
         plugin.listAds.Add(new PluginProps.AdConfig { name = "banner", identifierAndroid = "banner", identifierOnTabletAndroid = "banner", identifierOnSmallTabletAndroid = "banner", keywords = new string[0], type = PluginProps.AdUserType.BANNER, position = PluginProps.AdUserPos.BOTTOM });
         plugin.listVideoAds.Add(new PluginProps.AdVideoConfig { adcolonyAppID = "", adcolonyZoneID = "", facebookID = "", mediationID = "video" });
         m.AddComponent<Data>();
-        m.AddComponent<GameLib>();
-        m.AddComponent<SpritesLib>();
+        GameLibCatalogue(m.AddComponent<GameLib>());
+        SpritesCatalogue(m.AddComponent<SpritesLib>());
         m.AddComponent<ResLoader>();
         m.AddComponent<DailyLevelManager>().count_days = 3;
         var gpgs = m.AddComponent<GPGSManager>();
@@ -47,8 +54,9 @@ public static partial class Scenes
         string[] inGame = { "Ammo", "BallShieldActivated", "Card", "Checkpoint", "Coins", "Crystals", "EarnCollectible", "EarnMedal", "EarnTampon",
             "Life", "MegaBomb", "MessagePowerUp", "MessageScore", "PlayerExplosion", "ShieldActivated", "ShieldDestroyed", "ShipArriving", "SwitchShip",
             "WingsStart", "WormSmokes", "BossExplosionInsect", "BossExplosionNormal" };
-        string[] others = { "click", "back", "music_menus", "music_planetSelector", "music_boss", "music_goodJob", "ambiance_beginning", "readyGo",
-            "jingle_goodJob", "InsectoidExplosion", "DefaultExplosion", "scream_base", "scream_insectoid", "scream_boss", "warning_boss",
+        // the shipped levels name their enemies' explosion as the first clip
+        string[] others = { "DefaultExplosion", "ShipShot", "MolotovLand", "click", "back", "music_menus", "music_planetSelector", "music_boss", "music_goodJob", "ambiance_beginning", "readyGo",
+            "jingle_goodJob", "InsectoidExplosion", "scream_base", "scream_insectoid", "scream_boss", "warning_boss",
             "sos_catching", "sos_catched", "sos_pastilleOK", "sos_failed", "music_planet0", "music_planet1", "music_planet2", "music_planet3",
             "music_planet4", "music_planet5", "music_planet6", "music_planet7" };
         foreach (var n in others.Concat(inGame))
@@ -69,7 +77,10 @@ public static partial class Scenes
         var cloud = m.AddComponent<Cloud>();
         cloud.dataBehaviour.Add(m.AddComponent<MyCloudBag>());
         m.SetActive(true);
+    }
 
+    static void LoadingScreenCanvas()
+    {
         var camera = new GameObject("Main Camera", typeof(Camera), typeof(AudioListener));
         var canvas = Canvas("Canvas");
         canvas.gameObject.SetActive(false);

@@ -42,7 +42,9 @@ namespace UnityEngine
         /// <summary>Forgets every object, coroutine and timer, and resets Time and the prefs (tests start from here).</summary>
         public static void Reset(string persistentDataPath = null)
         {
-            foreach (var g in objects.ToArray()) if (g && g.transform.parent == null) DestroyNow(g);
+            // objects that OnDisable/OnDestroy make on the way out go too
+            for (int pass = 0; pass < 10 && objects.Count > 0; pass++)
+                foreach (var g in objects.ToArray()) if (!g) objects.Remove(g); else if (g.transform.parent == null) DestroyNow(g);
             objects.Clear(); live.Clear(); awake.Clear(); started.Clear(); coroutines.Clear(); invokes.Clear(); delays.Clear();
             pendingDestroy.Clear(); dirtyGraphics.Clear(); resources.Clear(); exceptions.Clear(); scenes.Clear(); sceneNames.Clear();
             pendingScene = null; pendingAsync = null; activeScene = "";
