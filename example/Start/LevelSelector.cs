@@ -1,9 +1,423 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 public static partial class Scenes
 {
+    /// <summary>The main menu (cards, shops, gifts, quests, wheel, top bar) and the level map with its pre-level panel.</summary>
     public static void LevelSelector()
     {
-        Canvas("Canvas");
+        LevelSelectorManagers();
+        var k = new MenuKit(Canvas("Canvas"));
+        var root = k.root;
+        var ui = k.ui;
+
+        // top bar, help popup, reward popup
+        var help = k.Help(root);
+        var popup = k.Popup(root);
+        var top = k.TopBar(root, help, popup);
+
+        // main menu
+        var mm = k.Add<MainMenu>(root, "MainMenu");
+        mm.canvas = root.GetComponent<Canvas>();
+        mm.ui = ui;
+        mm.helpButton = help;
+        mm.checkAds = root.gameObject.AddComponent<CheckAds>();
+        mm.giftsParam = popup;
+        mm.pan_mainUI = k.Node(root, "MainUI").gameObject;
+        mm.dragParent = k.Node(root, "DragParent");
+        k.Config(mm);
+        mm.pan_dailyGifts = k.DailyGifts(root).gameObject;
+        mm.pan_quests = k.Quests(root);
+        mm.pan_buyCards = k.RouletteShop(root).gameObject;
+        mm.pan_trueShop = k.Node(root, "TrueShop", false).gameObject;
+        k.Wheel(root);
+
+        // level map
+        var ls = root.gameObject.AddComponent<LevelSelector>();
+        ls.ui = ui;
+        ls.pan_TopUI = top.gameObject;
+        ls.mainMenuSliders = new SliderWithMask[0];
+        ls.preLevel = k.PreLevel(root);
+        var map = k.Node(root, "Map");
+        ls.levels = new LevelButton[Data.nbLevels];
+        for (int i = 0; i < ls.levels.Length; i++)
+            ls.levels[i] = k.LevelButton(map, i / Data.levelsPerWorld, i % Data.levelsPerWorld);
+        k.Add<SOSManager>(root, "SOS");
+        k.Done();
+    }
+
+    /// <summary>
+    /// The persistent managers the menus need, made only when not alive yet (the Loading scene makes them when the game
+    /// starts from there): Data, GameLib (ships), SpritesLib (card art, with the GaugeAnim), PluginScript (ads on, one
+    /// rewarded video, CollectionEventManager), TextManager, SoundEventManager, SoundLibrary, Cloud, ResLoader.
+    /// </summary>
+    public static void LevelSelectorManagers()
+    {
+        if (!UnityEngine.Object.FindObjectOfType<Data>())
+            MenuKit.Manager<Data>("Data", d => { });
+        if (!UnityEngine.Object.FindObjectOfType<GameLib>())
+            MenuKit.Manager<GameLib>("GameLib", g =>
+            {
+                for (int i = 0; i < Data.nbShips; i++)
+                    g.l_weapons.Add(new GameLib.ShipWeapon { name = "Ship " + (i + 1), ship = MenuKit.Spr("ship" + i) });
+                for (int i = 0; i < Data.nbShips; i++) g.shipsOnShop.Add(i);
+                for (int i = 0; i < Data.nbActifs; i++) g.actifsOnShop.Add(i);
+                for (int i = 0; i < Data.nbAvatars; i++) g.avatarsOnShop.Add(i);
+            });
+        if (!UnityEngine.Object.FindObjectOfType<SpritesLib>())
+            MenuKit.Manager<SpritesLib>("SpritesLib", s =>
+            {
+                s.card_background = MenuKit.Sprs("cardbg", 11);
+                s.card_bord = MenuKit.Sprs("cardbord", 11);
+                s.l_avatars = new SpritesLib.Avatars[Data.nbAvatars];
+                for (int i = 0; i < s.l_avatars.Length; i++)
+                    s.l_avatars[i] = new SpritesLib.Avatars { rarity = i % 3, avatar = MenuKit.Spr("avatar" + i) };
+                s.activWeapons = new SpritesLib.Transfo[Data.nbActifs];
+                for (int i = 0; i < s.activWeapons.Length; i++)
+                    s.activWeapons[i] = new SpritesLib.Transfo { name = "Active " + (i + 1), rarity = i % 3, transfo = MenuKit.Sprs("actif" + i + "_", 3) };
+                s.passivWeapons = MenuKit.Sprs("passif", Data.nbPassifs);
+                s.coins = MenuKit.Sprs("coins", 3);
+                s.crystals = MenuKit.Sprs("crystals", 4);
+                s.consommables = MenuKit.Sprs("conso", 4);
+                s.token = MenuKit.Spr("token");
+                s.exp = MenuKit.Spr("exp");
+                s.locker = MenuKit.Spr("locker");
+                s.randomConso = MenuKit.Spr("randomconso");
+                s.planetsNames = new[] { "Mercury", "Venus", "Earth", "Mars", "Jupiter", "Saturn", "Uranus", "Neptune" };
+                s.rarityColor = s.rarityBGColor = s.rarityTextColor = new[] { Color.white, Color.green, Color.yellow };
+                s.gaugeAnim = s.gameObject.AddComponent<GaugeAnim>();
+            });
+        if (!PluginScript.Instance)
+            MenuKit.Manager<PluginScript>("Plugin", p =>
+            {
+                p.pub = true;
+                p.eventHandler = "CollectionEventManager";
+                p.listVideoAds.Add(new PluginProps.AdVideoConfig { mediationID = "video" });
+            });
+        if (!TextManager.translate)
+            MenuKit.Manager<TextManager>("TextManager", t => t.files = new List<TextManager.ConfigTranslationFile>());
+        if (!SoundEventManager.I)
+            MenuKit.Manager<SoundEventManager>("SoundEventManager", s => s.clips = new List<AudioClipConfig> { new AudioClipConfig { username = "click", clipRes = new ResRef { res = "sounds/click" }, preferenceVolumeScaler = new ScriptFieldPlayerPreferenceFloat() } });
+        if (!SoundLibrary.instance)
+            MenuKit.Manager<SoundLibrary>("SoundLibrary", s => { });
+        if (!Cloud.I)
+            MenuKit.Manager<Cloud>("Cloud", c => { });
+        UnityEngine.Object.DontDestroyOnLoad(ResLoader.I.gameObject);
+    }
+
+    /// <summary>Builds the menu objects under an inactive canvas; Done() wakes them all, as a loaded scene does.</summary>
+    public class MenuKit
+    {
+        public readonly RectTransform root;
+        public readonly UI ui;
+
+        public MenuKit(RectTransform canvas)
+        {
+            root = canvas;
+            root.gameObject.SetActive(false);
+            ui = root.gameObject.AddComponent<UI>();
+        }
+
+        public void Done() { root.gameObject.SetActive(true); }
+
+        public static void Manager<T>(string name, Action<T> set) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            set(go.AddComponent<T>());
+            go.SetActive(true);
+        }
+
+        public static Sprite Spr(string name) { return Resources.Load<Sprite>("menus/" + name); }
+        public static Sprite[] Sprs(string name, int n)
+        {
+            var s = new Sprite[n];
+            for (int i = 0; i < n; i++) s[i] = Spr(name + i);
+            return s;
+        }
+
+        public RectTransform Node(Transform parent, string name, bool active = true)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.SetActive(false);
+            var rt = (RectTransform)go.transform;
+            rt.SetParent(parent, false);
+            rt.anchorMin = Vector2.zero;
+            rt.anchorMax = Vector2.one;
+            rt.sizeDelta = Vector2.zero;
+            go.SetActive(active);
+            return rt;
+        }
+
+        public T Add<T>(Transform parent, string name, bool active = true) where T : Component
+        {
+            var rt = Node(parent, name, false);
+            var c = rt.gameObject.AddComponent<T>();
+            rt.gameObject.SetActive(active);
+            return c;
+        }
+
+        public GameObject Prefab(string name)
+        {
+            var go = new GameObject(name, typeof(RectTransform)).AsPrefab();
+            ((RectTransform)go.transform).sizeDelta = new Vector2(200, 200);
+            return go;
+        }
+
+        public Text Txt(Transform p, string name) { return Add<Text>(p, name); }
+        public Image Img(Transform p, string name) { return Add<Image>(p, name); }
+        public GameObject Go(Transform p, string name, bool active = true) { return Node(p, name, active).gameObject; }
+
+        public AdvancedButton Btn(Transform p, string name, UnityAction click = null)
+        {
+            return Clicks(Add<AdvancedButton>(p, name), click);
+        }
+
+        public AdvancedButton Clicks(AdvancedButton b, UnityAction click = null)
+        {
+            b.ui = ui;
+            b.clipSound = new RefAudioClip { username = "click" };
+            if (click != null) b.OnClick.AddListener(click);
+            return b;
+        }
+
+        public Slider Gauge(Transform p, string name) { return Add<Slider>(p, name); }
+
+        public HelpButton Help(Transform p)
+        {
+            var h = Add<HelpButton>(p, "HelpButton");
+            h.canvas = root;
+            h.pan_helpPopup = Go(h.transform, "Popup", false);
+            h.pivot_helpPopup = Node(h.transform, "Pivot");
+            h.txt_helpPopup = Txt(h.pivot_helpPopup, "Text");
+            h.icn = Img(h.pivot_helpPopup, "Icon");
+            Txt(h.icn.transform, "Extra");
+            return h;
+        }
+
+        /// <summary>The reward popup (PopupReward on the panel it opens) and the shop card it shows.</summary>
+        public PopupReward Popup(Transform p)
+        {
+            var pr = Add<PopupReward>(p, "PopupGift", false);
+            var t = pr.transform;
+            Set(pr, "pan_popupGift", pr.gameObject);
+            Set(pr, "giftHolder", Node(t, "GiftHolder"));
+            pr.gauge = Gauge(t, "Gauge");
+            Set(pr, "img_bgGauge", Img(t, "GaugeBG"));
+            Set(pr, "img_progressGauge", Img(t, "GaugeFill"));
+            Set(pr, "img_toColor", new Image[0]);
+            pr.txt_gaugeProgress = Txt(t, "GaugeText");
+            pr.newItem = Go(t, "New");
+            Set(pr, "convertHolder", Go(t, "Convert"));
+            Set(pr, "txt_convert", Txt(t, "ConvertText"));
+            pr.txt_giftType = Txt(t, "GiftType");
+            pr.txt_giftName = Txt(t, "GiftName");
+            pr.evolveCard = Add<EvolveCard>(t, "Evolve", false);
+            pr.evolveCard.popup = pr;
+            pr.evolveCard.btn_evolve = Btn(pr.evolveCard.transform, "BtnEvolve", pr.evolveCard.Evolve);
+            pr.prefab_shopItem = ShopItem();
+            return pr;
+        }
+
+        static void Set(object o, string field, object v)
+        {
+            o.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(o, v);
+        }
+
+        SelectCard cardPrefab;
+        /// <summary>The weapon card prefab.</summary>
+        public SelectCard Card()
+        {
+            if (cardPrefab) return cardPrefab;
+            var t = Prefab("Card").transform;
+            var c = t.gameObject.AddComponent<SelectCard>();
+            c.img_background = Img(t, "BG");
+            c.img_icon = Img(t, "Icon");
+            c.txt_name = Txt(t, "Name");
+            c.pastilleLevel = Img(t, "Level");
+            c.txt_level = Txt(c.pastilleLevel.transform, "Text");
+            c.gauge = Go(t, "Gauge");
+            c.sld_gauge = Gauge(c.gauge.transform, "Slider");
+            c.txt_gauge = Txt(c.gauge.transform, "Text");
+            c.icn_canEvolve = Go(t, "CanEvolve");
+            c.icn_locked = Go(t, "Locked");
+            c.icn_used_actifs = Go(t, "UsedActif");
+            c.icn_used_ship = Go(t, "UsedShip");
+            c.advBtn = Clicks(t.gameObject.AddComponent<AdvancedButton>());
+            return cardPrefab = c;
+        }
+
+        ShopItem shopItemPrefab;
+        /// <summary>The shop card prefab (roulette, rewards, gifts, quests).</summary>
+        public ShopItem ShopItem()
+        {
+            if (shopItemPrefab) return shopItemPrefab;
+            var go = Prefab("ShopItem");
+            var t = go.transform;
+            var si = go.AddComponent<ShopItem>();
+            go.AddComponent<AspectRatioFitter>();
+            go.AddComponent<LayoutElement>();
+            go.AddComponent<UpdateLayoutElement_WithAspectRatioFitter>();
+            si.itemConfig = new RouletteShop.ItemConfig();
+            si.BG_roulette = Img(t, "BGRoulette");
+            si.card_BG = Img(t, "CardBG");
+            si.card_BG.gameObject.AddComponent<AspectRatioFitter>();
+            si.card_BG_bord = Img(t, "CardBord");
+            si.card_ICN = Img(t, "Icon");
+            si.card_Desc = Txt(t, "Desc");
+            si.txt_exp = Txt(t, "Exp");
+            si.doubleCard = Go(t, "Double");
+            si.cardPrefab = Card();
+            return shopItemPrefab = si;
+        }
+
+        public TopUI TopBar(Transform p, HelpButton help, PopupReward popup)
+        {
+            var top = Add<TopUI>(p, "TopUI", false);
+            var t = top.transform;
+            top.ui = ui;
+            top.helpButton = help;
+            top.giftsParam = popup;
+            top.pan_popupGift = popup.gameObject;
+            top.xpGauge = Gauge(t, "XP");
+            top.txt_playerLevel = Txt(t, "PlayerLevel");
+            // avatars
+            var av = Prefab("Avatar");
+            var sa = av.AddComponent<SelectAvatar>();
+            sa.config = new RouletteShop.ItemConfig();
+            sa.advBtn = Clicks(av.AddComponent<AdvancedButton>(), sa.Go_SelectAvatar);
+            sa.btnImg = av.AddComponent<Image>();
+            sa.img = Img(av.transform, "Avatar");
+            sa.icn_lock = Go(av.transform, "Lock");
+            sa.currentActif = Go(av.transform, "Current");
+            top.prefab_avatar = av;
+            top.btn_avatar = Btn(t, "BtnAvatar", top.ClickAvatar);
+            top.currentAvatar = Img(top.btn_avatar.transform, "Avatar");
+            top.popup_avatarSelector = Go(t, "AvatarSelector", false);
+            top.cv_avatar = top.popup_avatarSelector.AddComponent<Canvas>();
+            top.gridSelector = Add<GridLayoutGroup>(top.popup_avatarSelector.transform, "Grid").transform;
+            top.crossSelection = Node(top.popup_avatarSelector.transform, "Cross");
+            top.btn_avatars = new List<SelectAvatar>();
+            // coins and crystals
+            top.btn_coins = Btn(t, "BtnCoins", () => top.Popup_BuyCoins(true));
+            top.popup_buyCoins = Go(t, "BuyCoins", false);
+            var bc = top.popup_buyCoins.transform;
+            top.cv_coins = top.popup_buyCoins.AddComponent<Canvas>();
+            top.txt_buyCoins = Txt(bc, "Title");
+            top.txt_buyCoinsWithVideo = Txt(bc, "VideoAmount");
+            top.btn_buyCoinsWithVideo = Btn(bc, "BtnVideo", top.BuyCoinsWithVideo).gameObject;
+            top.btn_buyCoinsWithCrystals = Btn(bc, "BtnCrystals", top.BuyCoinsWithCrystals);
+            top.txt_nbCoins = Txt(bc, "Coins");
+            top.txt_nbCrystals = Txt(bc, "Crystals");
+            top.txt_nbCoinsToBuy = Txt(bc, "CoinsToBuy");
+            top.coinSlider = Gauge(bc, "Slider");
+            top.btn_crystals = Btn(t, "BtnCrystals", () => top.Popup_BuyCrystals(true));
+            top.popup_buyCrystals = Go(t, "BuyCrystals", false);
+            top.cv_crystals = top.popup_buyCrystals.AddComponent<Canvas>();
+            top.txt_buyCrystals = Txt(top.popup_buyCrystals.transform, "Title");
+            top.txt_inApp_nbCrystals = new Text[0];
+            top.txt_inAppPrices = new Text[0];
+            top.gameObject.SetActive(true);
+            return top;
+        }
+
+        /// <summary>The config screen: the 5 card holders (3 main weapons, active, passive) and the selector that equips a card.</summary>
+        public void Config(MainMenu mm)
+        {
+            var pan = Go(root, "Config", false);
+            mm.pan_config = pan;
+            var slots = Node(pan.transform, "Slots");
+            for (int i = 0; i < 5; i++)
+            {
+                var origin = Node(slots, "Slot" + i);
+                var holder = Node(origin, "Holder");
+                var card = UnityEngine.Object.Instantiate(Card(), holder);
+                var drag = card.gameObject.AddComponent<DragCard>();
+                drag.card = card;
+                drag.originParent = holder;
+                drag.surbrillance = Go(card.transform, "Highlight", false);
+                card.advBtn.OnClick.AddListener(drag.Go_ShipSelector);
+                mm.weapons.Add(holder);
+            }
+            mm.pan_shipSelector = Go(pan.transform, "ShipSelector", false);
+            mm.targetCardPos = Node(mm.pan_shipSelector.transform, "Target");
+            mm.gridSelector = Add<GridLayoutGroup>(mm.pan_shipSelector.transform, "Grid").transform;
+            mm.prefab_gridCard = Card();
+            mm.btn_configs = new AdvancedButton[3];
+            mm.configsLocker = new GameObject[3];
+            mm.configsSelected = new GameObject[3];
+            for (int i = 0; i < 3; i++)
+            {
+                int c = i;
+                mm.btn_configs[i] = Btn(pan.transform, "Config" + i, () => mm.Select_Config(c));
+                mm.configsLocker[i] = Go(mm.btn_configs[i].transform, "Locker");
+                mm.configsSelected[i] = Go(mm.btn_configs[i].transform, "Selected");
+            }
+        }
+
+        public DailyGifts DailyGifts(Transform p) { return Add<DailyGifts>(p, "DailyGifts", false); }
+        public GameObject Quests(Transform p) { return Go(p, "Quests", false); }
+        public RouletteShop RouletteShop(Transform p) { return Add<RouletteShop>(p, "RouletteShop", false); }
+        public void Wheel(Transform p) { }
+
+        public PreLevel PreLevel(Transform p)
+        {
+            var pl = Add<PreLevel>(p, "PreLevel", false);
+            var t = pl.transform;
+            pl.pan_classic = Add<Pan>(t, "PanClassic", false);
+            pl.pan_sos = Add<Pan>(t, "PanSos", false);
+            pl.pan_classic.ui = pl.pan_sos.ui = ui;
+            pl.classicContent = Go(pl.pan_classic.transform, "Classic");
+            pl.txt_planetName = Txt(pl.classicContent.transform, "PlanetName");
+            pl.img_planetIllu = Img(pl.classicContent.transform, "Illu");
+            var paths = new string[Data.nbLevels / Data.levelsPerWorld];
+            for (int i = 0; i < paths.Length; i++) paths[i] = "menus/planet" + i;
+            Set(pl, "path_planetIllu", paths);
+            Set(pl, "path_infinitIllu", new string[0]);
+            pl.img_infinitIllu = new Image[0];
+            Set(pl, "path_SOSillu", "menus/sos");
+            pl.selectDifficulties = Add<SelectDifficulties>(pl.classicContent.transform, "Difficulties");
+            var sd = pl.selectDifficulties;
+            sd.btn_difficulties = new AdvancedButton[Data.nbDifficulties];
+            sd.lockers = new GameObject[Data.nbDifficulties];
+            sd.selected = new GameObject[Data.nbDifficulties];
+            for (int d = 0; d < Data.nbDifficulties; d++)
+            {
+                int dd = d;
+                sd.btn_difficulties[d] = Btn(sd.transform, "Difficulty" + d, () => sd.Select(dd));
+                sd.lockers[d] = Go(sd.btn_difficulties[d].transform, "Locker");
+                sd.selected[d] = Go(sd.btn_difficulties[d].transform, "Selected");
+            }
+            Btn(pl.classicContent.transform, "Play", pl.GoToInGame);
+            pl.sosContent = Go(pl.pan_sos.transform, "Sos");
+            pl.img_SOSillu = Img(pl.sosContent.transform, "Illu");
+            pl.preLevelSos = Add<PreLevelSos>(pl.sosContent.transform, "Ranks");
+            Btn(pl.sosContent.transform, "Play", pl.GoToInGame);
+            pl.gameObject.SetActive(true);
+            return pl;
+        }
+
+        public LevelButton LevelButton(Transform map, int planet, int level)
+        {
+            var b = Node(map, "Level" + planet + "-" + level, false);
+            var lb = b.gameObject.AddComponent<LevelButton>();
+            lb.planetID = planet;
+            lb.levelID = level;
+            lb.isBoosLevel = level == Data.levelsPerWorld - 1;
+            lb.coef_currentLevelSize = 1.2f;
+            lb.img_level = Img(b, "Img");
+            lb.img_level.sprite = Spr("level");
+            lb.medalBox = Go(b, "Medals");
+            lb.backgroundMedals = Go(b, "MedalsBG");
+            for (int m = 0; m < 3; m++) lb.medalsUnlocked[m] = Go(lb.medalBox.transform, "Medal" + m);
+            lb.SosIcon = Img(b, "Sos");
+            var btn = Clicks(b.gameObject.AddComponent<AdvancedButton>(), lb.ClickLevel);
+            btn.OnClickDisabled.AddListener(lb.LevelLocked);
+            b.gameObject.SetActive(true);
+            return lb;
+        }
     }
 }
