@@ -139,6 +139,7 @@ public class Roulette: MonoBehaviour
     {
       VideoReward.Instance.Show(
         (r)=>{
+          if (r != UnityEngine.Advertisements.ShowResult.Finished) return;
           allowedRun=true;
           ShowMe.Invoke();
         });

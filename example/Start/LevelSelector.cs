@@ -29,22 +29,22 @@ public static partial class Scenes
         mm.pan_mainUI = k.Node(root, "MainUI").gameObject;
         mm.dragParent = k.Node(root, "DragParent");
         k.Config(mm);
-        mm.pan_dailyGifts = k.DailyGifts(root).gameObject;
-        mm.pan_quests = k.Quests(root);
-        mm.pan_buyCards = k.RouletteShop(root).gameObject;
+        mm.pan_dailyGifts = k.Gifts(root).gameObject;
+        mm.pan_quests = k.QuestScreen(root);
+        mm.pan_buyCards = k.Shop(root).gameObject;
         mm.pan_trueShop = k.Node(root, "TrueShop", false).gameObject;
-        k.Wheel(root);
+        k.Wheel(root, popup);
 
         // level map
         var ls = root.gameObject.AddComponent<LevelSelector>();
         ls.ui = ui;
         ls.pan_TopUI = top.gameObject;
         ls.mainMenuSliders = new SliderWithMask[0];
-        ls.preLevel = k.PreLevel(root);
+        ls.preLevel = k.PreLevelPanel(root);
         var map = k.Node(root, "Map");
         ls.levels = new LevelButton[Data.nbLevels];
         for (int i = 0; i < ls.levels.Length; i++)
-            ls.levels[i] = k.LevelButton(map, i / Data.levelsPerWorld, i % Data.levelsPerWorld);
+            ls.levels[i] = k.Level(map, i / Data.levelsPerWorld, i % Data.levelsPerWorld);
         k.Add<SOSManager>(root, "SOS");
         k.Done();
     }
@@ -184,6 +184,16 @@ public static partial class Scenes
             return b;
         }
 
+        /// <summary>A closed panel with its transition; the back button closes it.</summary>
+        public Pan Panel(Transform p, string name)
+        {
+            var pan = Add<Pan>(p, name, false);
+            pan.ui = ui;
+            var go = pan.gameObject;
+            pan.GetComponent<BackButton>().vnt.AddListener(() => go.SetActive(false));
+            return pan;
+        }
+
         public Slider Gauge(Transform p, string name) { return Add<Slider>(p, name); }
 
         public HelpButton Help(Transform p)
@@ -218,7 +228,7 @@ public static partial class Scenes
             pr.evolveCard = Add<EvolveCard>(t, "Evolve", false);
             pr.evolveCard.popup = pr;
             pr.evolveCard.btn_evolve = Btn(pr.evolveCard.transform, "BtnEvolve", pr.evolveCard.Evolve);
-            pr.prefab_shopItem = ShopItem();
+            pr.prefab_shopItem = ShopCard();
             return pr;
         }
 
@@ -252,7 +262,7 @@ public static partial class Scenes
 
         ShopItem shopItemPrefab;
         /// <summary>The shop card prefab (roulette, rewards, gifts, quests).</summary>
-        public ShopItem ShopItem()
+        public ShopItem ShopCard()
         {
             if (shopItemPrefab) return shopItemPrefab;
             var go = Prefab("ShopItem");
@@ -358,18 +368,210 @@ public static partial class Scenes
             }
         }
 
-        public DailyGifts DailyGifts(Transform p) { return Add<DailyGifts>(p, "DailyGifts", false); }
-        public GameObject Quests(Transform p) { return Go(p, "Quests", false); }
-        public RouletteShop RouletteShop(Transform p) { return Add<RouletteShop>(p, "RouletteShop", false); }
-        public void Wheel(Transform p) { }
+        /// <summary>The daily gifts: a pool of 12 gifts, of which DailyGifts draws the row of 9.</summary>
+        public DailyGifts Gifts(Transform p)
+        {
+            var dg = Add<DailyGifts>(p, "DailyGifts", false);
+            dg.claimButton = Go(dg.transform, "Claim");
+            dg.noClaimButton = Go(dg.transform, "NoClaim");
+            var grid = Node(dg.transform, "Grid");
+            for (int i = 0; i < 12; i++)
+            {
+                var g = Add<GiftItem>(grid, "Gift" + i);
+                var t = g.transform;
+                g.itemConfig = i % 3 == 2 ? new RouletteShop.ItemConfig { itemType = RouletteShop.ItemType.Crystals, itemAmount = 1 + i / 3 }
+                    : new RouletteShop.ItemConfig { itemType = RouletteShop.ItemType.Coins, itemAmount = 500 * (i + 1) };
+                g.locked = Go(t, "Locked");
+                g.current = Go(t, "Current");
+                g.validate = Go(t, "Validate");
+                g.validateIcn = Go(t, "ValidateIcn");
+                g.cardBG = Go(t, "CardBG");
+                g.giftIcn = Img(t, "Icon");
+                g.txt_xp = Txt(t, "Xp");
+                g.txt_amount = Txt(t, "Amount");
+                g.prefab_shopItem = ShopCard().gameObject;
+                g.weaponParent = Node(t, "Weapon");
+                g.btn = Clicks(g.gameObject.AddComponent<AdvancedButton>());
+                g.alerady_picked = new TranslatedString { key = "res_daily_aleradypicked" };
+                g.come_back_tomorrow = new TranslatedString { key = "res_daily_comebacktomorrow" };
+                g.come_back_in_n_days = new TranslatedString { key = "res_daily_comebackinndays" };
+            }
+            return dg;
+        }
 
-        public PreLevel PreLevel(Transform p)
+        static T Field<T>(string singletonType, string instance, string field) where T : ScriptFieldRoot, new()
+        {
+            return new T { isSingleton = true, singletonTy = singletonType, singletonInstance = instance, singletonField = field };
+        }
+        static ScriptFieldPlayerPreferenceArrayInt DataArray(string field) { return Field<ScriptFieldPlayerPreferenceArrayInt>("Data", "I", field); }
+
+        /// <summary>A quest (or daily quest) counted by a Data pref, rewarded in coins or crystals.</summary>
+        static void Quest<T>(List<T> items, string name, string pref, int v0, int incr, string reward, int r0) where T : Quests.ItemAddon, new()
+        {
+            items.Add(new T
+            {
+                name = name,
+                descr = new TranslatedString { key = "quests_" + name },
+                values = new InfiniteList { v0 = v0, incr = incr, times = 1 },
+                recompenses = new InfiniteList { v0 = r0, incr = r0, times = 1 },
+                pref = new SelectIntObservable { pp_int = Field<ScriptFieldPlayerPreference>("Data", "I", pref), pp_intObs = new ScriptFieldIntObservable(), pp_tr = new ScriptFieldPlayerPreferenceTransaction(), pp_arrayInt = new ScriptFieldPlayerPreferenceArrayInt(), pp_array2DInt = new ScriptFieldPlayerPreferenceArray2DInt(), pp_array3DInt = new ScriptFieldPlayerPreferenceArray3DInt() },
+                recompense_target = new SelectIntObservable { pp_int = new ScriptFieldPlayerPreference(), pp_intObs = new ScriptFieldIntObservable(), pp_tr = new ScriptFieldPlayerPreferenceTransaction(), pp_arrayInt = Field<ScriptFieldPlayerPreferenceArrayInt>("QuestsRecompenses", "I", reward), pp_array2DInt = new ScriptFieldPlayerPreferenceArray2DInt(), pp_array3DInt = new ScriptFieldPlayerPreferenceArray3DInt() },
+            });
+        }
+
+        /// <summary>The quests screen: the quests, the daily quests (with their paid reset), and the item they spawn.</summary>
+        public GameObject QuestScreen(Transform p)
+        {
+            var pan = Go(p, "Quests", false);
+            var prefab = Prefab("QuestItem");
+            var qi = prefab.AddComponent<QuestsItem>();
+            var t = prefab.transform;
+            qi.btnContainer = Go(t, "BtnContainer");
+            qi.btn = Clicks(Add<AdvancedButton>(qi.btnContainer.transform, "Claim"), qi.Claim);
+            qi.txtBtnClaim = Txt(qi.btn.transform, "Text");
+            qi.claim = new TranslatedString { key = "res_claim" };
+            qi.txtTitle = Txt(t, "Title");
+            qi.txtNumber = Txt(t, "Number");
+            qi.prefab = ShopCard();
+            qi.cardsRecompenseHolder = Node(t, "Reward");
+            qi.cardsQuestHolder = Node(t, "Card");
+            qi.illustration = Img(t, "Illustration");
+            qi.b = Add<Bullets>(t, "Ennemy");
+            qi.toSaturate = new Image[0];
+            qi.textColors = new Text[0];
+            qi.completedObject = Go(t, "Completed");
+            qi.bg_claim = Img(t, "BGClaim");
+            qi.base_bg = Img(t, "BG");
+            qi.enabled = false;
+
+            var quests = Add<Quests>(pan.transform, "AllQuests", false);
+            quests.achievment_Rang = DataArray("pref_quests_rang");
+            quests.base_value = DataArray("pref_quests_daily_base_val");
+            quests.maxrang = DataArray("pref_quests_daily_max_rang");
+            quests.items = new List<Quests.ItemAddon>();
+            Quest(quests.items, "kill", "pref_quests_total_killed", 10, 10, "Coins", 100);
+            Quest(quests.items, "levels", "pref_quests_total_level_done", 1, 1, "Crystals", 1);
+            Quest(quests.items, "powerups", "pref_quests_count_powerup", 5, 5, "Coins", 200);
+            var qs = quests.gameObject.AddComponent<QuestsGraphicalSpawn>();
+            qs.prefab = qi;
+            qs.parent = Node(quests.transform, "List");
+            qs.q = quests;
+            qs.ui = ui;
+            quests.gameObject.SetActive(true);
+
+            var daily = Add<DailyQuests>(pan.transform, "DailyQuest", false);
+            daily.daily = true;
+            daily.achievment_Rang = DataArray("pref_quests_daily_rang");
+            daily.base_value = DataArray("pref_quests_daily_base_val");
+            daily.maxrang = DataArray("pref_quests_daily_max_rang");
+            daily.available_quests = DataArray("pref_quests_daily_picked");
+            daily.lastReset = Field<ScriptFieldPlayerPreferenceDateTime>("Data", "I", "pref_quests_daily_reset_date");
+            daily.items = new List<DailyQuests.ItemAddon>();
+            Quest(daily.items, "daily_kill", "pref_quests_total_killed", 50, 50, "Coins", 300);
+            Quest(daily.items, "daily_levels", "pref_quests_total_level_done", 2, 2, "Coins", 300);
+            Quest(daily.items, "daily_powerups", "pref_quests_count_powerup", 10, 10, "Coins", 300);
+            Quest(daily.items, "daily_deaths", "pref_quests_death", 3, 3, "Coins", 200);
+            Quest(daily.items, "daily_nodeath", "pref_quests_nodeath", 1, 1, "Crystals", 1);
+            Quest(daily.items, "daily_killall", "pref_quests_KillThemAll", 1, 1, "Crystals", 2);
+            var ds = daily.gameObject.AddComponent<DailyQuestsGraphicalSpawn>();
+            ds.prefab = qi;
+            ds.parent = Node(daily.transform, "List");
+            ds.q = daily;
+            ds.ui = ui;
+            ds.price = 5;
+            ds.money = Field<ScriptFieldPlayerPreferenceTransaction>("Data", "I", "pref_crystals");
+            ds.buttonReset = Btn(daily.transform, "BtnReset");
+            ds.txt_resetPrice = Txt(ds.buttonReset.transform, "Price");
+            daily.gameObject.SetActive(true);
+            return pan;
+        }
+        /// <summary>The card shop: 8 lots, the roulette behind its doors, pay buttons (free token, crystals, video), reset.</summary>
+        public RouletteShop Shop(Transform p)
+        {
+            var shop = Add<RouletteShop>(p, "RouletteShop", false);
+            var t = shop.transform;
+            shop.lotsParent = Add<GridLayoutGroup>(t, "Lots").transform;
+            shop.maskCanvas = Add<Canvas>(t, "Mask");
+            var roulette = Node(shop.maskCanvas.transform, "Roulette");
+            shop.hrzlLayout = Add<HorizontalLayoutGroup>(Node(roulette, "Viewport"), "Cards");
+            shop.cardHodler = shop.rouletteParent = shop.hrzlLayout.transform;
+            shop.spacingsRoulette = new Transform[] { Node(shop.cardHodler, "SpacingL"), Node(shop.cardHodler, "SpacingR") };
+            shop.prefab_item = ShopCard().gameObject;
+            shop.cardsDropPercent = new List<int>();
+            shop.elemsToResize = new[] { Node(t, "Frame") };
+            shop.lockAll = Go(t, "LockAll", false);
+            shop.locker2 = Node(t, "Locker2");
+            shop.cg_locker = Add<CanvasGroup>(t, "Locker");
+            shop.doorLeft = Node(t, "DoorLeft");
+            shop.doorRight = Node(t, "DoorRight");
+            shop.timePosLock2 = shop.timeRotLock2 = shop.timeScaleLock = shop.timeOpenDoors = 0.25f;
+            shop.sfx_openDoors = shop.sfx_animRoulette = new RefAudioClip { username = "click" };
+            shop.txt_shopReset_timer = Txt(t, "ResetTimer");
+            shop.txt_shopVideo_timer = Txt(t, "VideoTimer");
+            shop.go_BtnFreeCrystals = Go(t, "Pay");
+            shop.go_btnFree = Go(shop.go_BtnFreeCrystals.transform, "Free");
+            shop.go_btnCrystals = Go(shop.go_BtnFreeCrystals.transform, "Crystals");
+            shop.btnPayFree = Btn(shop.go_BtnFreeCrystals.transform, "BtnFree", shop.PayWithFree).gameObject;
+            shop.txt_nbFree = Txt(shop.btnPayFree.transform, "Text");
+            shop.btnPayCrystals = Btn(shop.go_BtnFreeCrystals.transform, "BtnCrystals", shop.PayWithCrystals);
+            shop.txt_crystalsPrice = Txt(shop.btnPayCrystals.transform, "Price");
+            shop.btnPayVideo = Btn(t, "BtnVideo", shop.PayWithVideo);
+            shop.btnPayVideo.OnClickDisabled.AddListener(shop.VideoNotAvailable);
+            shop.icn_BtnVideo = Go(shop.btnPayVideo.transform, "Icon");
+            shop.btn_reset = Btn(t, "BtnReset", shop.Go_Reset);
+            shop.txt_resetPrice = Txt(shop.btn_reset.transform, "Price");
+            shop.shopBtns = new[] { shop.btnPayVideo, shop.btnPayCrystals, shop.btn_reset };
+            shop.pref_itemsType = new PlayerPreferenceArrayInt { key = "pref_itemsType" };
+            shop.pref_itemsID = new PlayerPreferenceArrayInt { key = "pref_itemsID" };
+            shop.pref_itemsRarity = new PlayerPreferenceArrayInt { key = "pref_itemsRarity" };
+            shop.pref_itemsAmount = new PlayerPreferenceArrayInt { key = "pref_itemsAmount" };
+            var timer = shop.gameObject.AddComponent<CheckTimer>();
+            timer.callback.AddListener(() => shop.Update_ShopTimer());
+            timer.callback.AddListener(shop.Update_VideoTimer);
+            timer.callback.AddListener(shop.UpdateBtns);
+            return shop;
+        }
+        /// <summary>The wheel: its button (free every 12 hours, else for a video), its panel, and 8 segments (coins or a gift: a free shop token).</summary>
+        public Roulette Wheel(Transform p, PopupReward popup)
+        {
+            var r = Add<Roulette>(p, "Wheel", false);
+            var t = r.transform;
+            r.LastRouletteRun = new PlayerPreferenceDateTime { key = "pref_lastRouletteRun", defaultValue = new SerDateTime() };
+            r.money = Field<ScriptFieldPlayerPreferenceTransaction>("Data", "I", "pref_coins");
+            r.UILocker = ui;
+            r.v0m = 900;
+            r.v0M = 1500;
+            r.frottementsC = -0.002f;
+            r.sfx_click = r.sfx_sound = new RefAudioClip { username = "click" };
+            r.buttonShowRouletteReady = Btn(t, "BtnReady", r.ClickedProxyVideoMenu).gameObject;
+            r.buttonShowRouletteWithTimer = Btn(t, "BtnTimer", r.ClickedProxyVideoMenu).gameObject;
+            r.TimerButton = Txt(r.buttonShowRouletteWithTimer.transform, "Timer");
+            r.buttonShowOtherButton = Go(t, "Other");
+            r.OnVideo = new GameObject[0];
+            var pan = Panel(t, "Panel");
+            r.roulette_toujours_active = pan.gameObject;
+            r.ShowMe.AddListener(() => pan.gameObject.SetActive(true));
+            r.OnGift.AddListener(() => popup.DisplayAndGive(RouletteShop.ItemType.Token, 0, 1));
+            Btn(pan.transform, "Spin", r.Run);
+            r.roue = Node(pan.transform, "Wheel");
+            r.prefabRoulette = Txt(r.roue, "Segment");
+            r.prefabRoulette.gameObject.SetActive(false);
+            r.prefabGift = Img(r.roue, "Gift");
+            r.prefabGift.gameObject.SetActive(false);
+            r.recompenses = new Roulette.Gift[8];
+            int[] coins = { 0, 100, 200, -1, 500, 100, 1000, -1 };
+            for (int i = 0; i < 8; i++)
+                r.recompenses[i] = new Roulette.Gift { recompense = Math.Max(0, coins[i]), mayBeGift = coins[i] < 0 };
+            r.gameObject.SetActive(true);
+            return r;
+        }
+
+        public PreLevel PreLevelPanel(Transform p)
         {
             var pl = Add<PreLevel>(p, "PreLevel", false);
             var t = pl.transform;
-            pl.pan_classic = Add<Pan>(t, "PanClassic", false);
-            pl.pan_sos = Add<Pan>(t, "PanSos", false);
-            pl.pan_classic.ui = pl.pan_sos.ui = ui;
+            pl.pan_classic = Panel(t, "PanClassic");
+            pl.pan_sos = Panel(t, "PanSos");
             pl.classicContent = Go(pl.pan_classic.transform, "Classic");
             pl.txt_planetName = Txt(pl.classicContent.transform, "PlanetName");
             pl.img_planetIllu = Img(pl.classicContent.transform, "Illu");
@@ -400,7 +602,7 @@ public static partial class Scenes
             return pl;
         }
 
-        public LevelButton LevelButton(Transform map, int planet, int level)
+        public LevelButton Level(Transform map, int planet, int level)
         {
             var b = Node(map, "Level" + planet + "-" + level, false);
             var lb = b.gameObject.AddComponent<LevelButton>();

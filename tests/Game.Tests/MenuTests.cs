@@ -82,4 +82,91 @@ public class MenuTests : EngineTest
         Assert.Equal(2, Data.I.pref_configActif[0]);
         Assert.Empty(EngineLoop.exceptions);
     }
+
+    [Fact]
+    public void J27_RouletteShopPaysSpinsGrantsAndRefills()
+    {
+        Open();
+        // today's 8 lots, saved: all the starter avatar, which the player owns already
+        var lots = new PlayerPreferenceArrayInt[] { new PlayerPreferenceArrayInt { key = "pref_itemsType" }, new PlayerPreferenceArrayInt { key = "pref_itemsAmount" } };
+        for (int i = 0; i < 8; i++) { lots[0][i] = (int)RouletteShop.ItemType.Avatar; lots[1][i] = 1; }
+        Data.I.pref_lastShopReset.val = DateTime.Now;
+        Data.I.pref_crystals.val = 2;
+        var mm = MainMenu.I;
+        mm.Go_Shop();
+        EngineLoop.Run(70);
+        var shop = mm.pan_buyCards.GetComponent<RouletteShop>();
+        Assert.All(shop.cardsShop, c => Assert.Equal(RouletteShop.ItemType.Avatar, c.itemConfig.itemType));
+
+        Click(shop.btnPayCrystals);
+        Assert.Equal(2, Data.I.pref_crystals.val);
+        Assert.True(mm.helpButton.pan_helpPopup.activeSelf);
+
+        Data.I.pref_crystals.val = 7;
+        Click(shop.btnPayCrystals);
+        Assert.Equal(2, Data.I.pref_crystals.val);
+        Assert.True(shop.ShopInAnim());
+        Assert.True(EngineLoop.RunUntil(() => !shop.ShopInAnim()));
+        EngineLoop.Run(60);
+        var popup = mm.giftsParam;
+        Assert.Equal(RouletteShop.ItemType.Avatar, popup.GetComponentInChildren<ShopItem>().itemConfig.itemType);
+        popup.ClosePopup();
+        Assert.Equal(500, Data.I.pref_coins.val);
+
+        Data.I.pref_nbFreeShop.val = 1;
+        EngineLoop.Run(70);
+        Click(shop.btnPayFree.GetComponent<AdvancedButton>());
+        Assert.Equal(0, Data.I.pref_nbFreeShop.val);
+        Assert.True(EngineLoop.RunUntil(() => !shop.ShopInAnim()));
+
+        Click(shop.btnPayVideo);
+        Assert.True(shop.ShopInAnim());
+        Assert.False(Data.I.pref_videoShopAvailable.val);
+        Assert.True(EngineLoop.RunUntil(() => !shop.ShopInAnim()));
+        Assert.Equal(3, Data.I.pref_quests_CountRouletteShop.val);
+
+        // after the reset time, new lots
+        Data.I.pref_lastShopReset.val = DateTime.Now.AddMinutes(-Data.minutesBetweenShopResets - 1);
+        EngineLoop.Run(70);
+        Assert.Contains(shop.cardsShop, c => c.itemConfig.itemType == RouletteShop.ItemType.Ship);
+        Assert.True(Data.I.pref_lastShopReset.val > DateTime.Now.AddMinutes(-2));
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    static void LastSpin(int hours)
+    {
+        new PlayerPreferenceDateTime { key = "pref_lastRouletteRun", defaultValue = new SerDateTime() }.val = DateTime.Now.AddHours(hours);
+    }
+
+    [Fact]
+    public void J28_WheelSpinsOncePerPeriodGivesItsSegmentAndShowsTimeLeft()
+    {
+        LastSpin(-13);
+        Open();
+        var wheel = UnityEngine.Object.FindObjectOfType<Roulette>();
+        Assert.True(wheel.buttonShowRouletteReady.activeSelf);
+        Click(wheel.buttonShowRouletteReady.GetComponent<AdvancedButton>());
+        Assert.True(wheel.roulette_toujours_active.activeSelf);
+        wheel.Run();
+        EngineLoop.Run(60 * 8);
+        var lit = wheel.recompenses.Single(g => g.light);
+        Assert.Equal(lit.mayBeGift ? 0 : lit.recompense, Data.I.pref_coins.val);
+        Assert.Equal(lit.mayBeGift ? 1 : 0, Data.I.pref_nbFreeShop.val);
+        Assert.False(wheel.roulette_toujours_active.activeSelf);
+        Assert.True(wheel.buttonShowOtherButton.activeSelf);
+
+        // 8 hours later: the time left to the free spin, or a video
+        LastSpin(-8);
+        Open();
+        wheel = UnityEngine.Object.FindObjectOfType<Roulette>();
+        Assert.True(wheel.buttonShowRouletteWithTimer.activeSelf);
+        Assert.Matches("0(3:59|4:00)", wheel.TimerButton.text);
+        AndroidPlugin.Adskit.videoResult = AndroidPlugin.Adskit.VideoResult.Skipped;
+        try { wheel.ClickedProxyVideoMenu(); } finally { AndroidPlugin.Adskit.videoResult = AndroidPlugin.Adskit.VideoResult.Finished; }
+        Assert.False(wheel.roulette_toujours_active.activeSelf);
+        EngineLoop.Run(2);
+        wheel.ClickedProxyVideoMenu();
+        Assert.True(wheel.roulette_toujours_active.activeSelf);
+        Assert.Empty(EngineLoop.exceptions);
+    }
 }
