@@ -300,6 +300,7 @@ public static partial class Scenes
             sa.config = new RouletteShop.ItemConfig();
             sa.advBtn = Clicks(av.AddComponent<AdvancedButton>(), sa.Go_SelectAvatar);
             sa.btnImg = av.AddComponent<Image>();
+            sa.btnImg.sprite = Spr("avatarbtn");
             sa.img = Img(av.transform, "Avatar");
             sa.icn_lock = Go(av.transform, "Lock");
             sa.currentActif = Go(av.transform, "Current");
@@ -411,6 +412,7 @@ public static partial class Scenes
             items.Add(new T
             {
                 name = name,
+                remiseAZero = !(typeof(T) == typeof(DailyQuests.ItemAddon)),
                 descr = new TranslatedString { key = "quests_" + name },
                 values = new InfiniteList { v0 = v0, incr = incr, times = 1 },
                 recompenses = new InfiniteList { v0 = r0, incr = r0, times = 1 },

@@ -17,7 +17,7 @@ public class MenuTests : EngineTest
     static void Click(AdvancedButton b)
     {
         b.OnPointerClick(new PointerEventData());
-        EngineLoop.Run(20);
+        EngineLoop.Run(30);
     }
 
     [Fact]
@@ -167,6 +167,119 @@ public class MenuTests : EngineTest
         EngineLoop.Run(2);
         wheel.ClickedProxyVideoMenu();
         Assert.True(wheel.roulette_toujours_active.activeSelf);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void J29_DailyGiftClaimedTodayNextOneTomorrowMissedDayResetsTheRow()
+    {
+        Open();
+        var mm = MainMenu.I;
+        mm.Go_DailyGift();
+        var dg = mm.pan_dailyGifts.GetComponent<DailyGifts>();
+        var gift = dg.CurrentItem;
+        Assert.Equal(0, gift.pickIndice);
+        Assert.Equal(9, dg.GetComponentsInChildren<GiftItem>().Length);
+        Click(gift.btn);
+        EngineLoop.Run(60);
+        var cfg = gift.itemConfig;
+        Assert.Equal(cfg.itemAmount, cfg.itemType == RouletteShop.ItemType.Coins ? Data.I.pref_coins.val : Data.I.pref_crystals.val);
+        Assert.Null(dg.CurrentItem);
+        Assert.False(gift.btn.interactable);
+
+        Action nextDay = () => { dg.startDate = dg.startDate.AddDays(-1); dg.gameObject.SetActive(false); dg.gameObject.SetActive(true); };
+        nextDay();
+        Assert.Equal(1, dg.CurrentItem.pickIndice);
+        Assert.Equal(GiftItem.GiftType.Done, gift.giftState);
+        nextDay();
+        nextDay();
+        Assert.Equal(0, dg.CurrentItem.pickIndice);
+        Assert.Equal(-1, Data.I.pref_last_pick.val);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void J30_QuestProgressFromPrefsClaimedOnce_DailyQuestsResetAfter12HoursOrPaid()
+    {
+        Open();
+        Data.I.pref_quests_total_killed.val = 15;
+        MainMenu.I.Go_Quests();
+        EngineLoop.Run(5);
+        var items = MainMenu.I.pan_quests.GetComponentsInChildren<QuestsItem>();
+        var kill = items.First(q => q.item.name == "kill");
+        Assert.Equal("10 / 10", kill.txtNumber.text);
+        Click(kill.btn);
+        EngineLoop.Run(60);
+        Assert.Equal(100, Data.I.pref_coins.val);
+        Assert.False(kill.btnContainer.activeSelf);
+        Assert.Equal("5 / 10", kill.txtNumber.text);
+        kill.btn.OnPointerClick(new PointerEventData());
+        EngineLoop.Run(60);
+        Assert.Equal(100, Data.I.pref_coins.val);
+
+        // a daily quest counts from its reset
+        var d = items.First(q => q.item.quests.daily);
+        d.item.pref.value += d.item.values[d.item.rang];
+        EngineLoop.Run(2);
+        Click(d.btn);
+        Assert.Equal(1, Data.I.pref_quests_count_daily_quests.val);
+        Assert.True(d.item.done);
+        var daily = MainMenu.I.pan_quests.GetComponentInChildren<DailyQuests>();
+        var picked = Enumerable.Range(0, 5).Select(i => Data.I.pref_quests_daily_picked[i]).ToArray();
+        Assert.Equal(5, picked.Distinct().Count());
+        var reset = Data.I.pref_quests_daily_reset_date.val;
+        Assert.True(reset > DateTime.Now.AddMinutes(-1));
+        EngineLoop.Run(5);
+        Data.I.pref_quests_daily_reset_date.val = DateTime.Now.AddHours(-11);
+        EngineLoop.Run(5);
+        Assert.True(Data.I.pref_quests_daily_reset_date.val < DateTime.Now.AddHours(-10));
+        Data.I.pref_quests_daily_reset_date.val = DateTime.Now.AddHours(-13);
+        EngineLoop.Run(5);
+        Assert.True(Data.I.pref_quests_daily_reset_date.val > DateTime.Now.AddMinutes(-1));
+
+        var spawn = daily.GetComponent<DailyQuestsGraphicalSpawn>();
+        Data.I.pref_crystals.val = 4;
+        Data.I.pref_quests_daily_reset_date.val = DateTime.Now.AddHours(-1);
+        Click(spawn.buttonReset);
+        Assert.True(Data.I.pref_quests_daily_reset_date.val < DateTime.Now.AddMinutes(-50));
+        Data.I.pref_crystals.val = 9;
+        Click(spawn.buttonReset);
+        Assert.Equal(4, Data.I.pref_crystals.val);
+        Assert.True(Data.I.pref_quests_daily_reset_date.val > DateTime.Now.AddMinutes(-1));
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void J31_TopBarAvatarXpGaugeAndCoinsForCrystals()
+    {
+        Open();
+        var top = TopUI.I;
+        Data.I.pref_playerExp.val = Data.XpPerPlayerLevel * 4 + Data.XpPerPlayerLevel / 2;
+        Assert.Equal(0.5f, top.xpGauge.value, 3);
+        Assert.True(MainMenu.I.btn_configs[1].interactable);
+
+        Data.AddAvatar(5);
+        Click(top.btn_avatar);
+        var avatars = top.gridSelector.GetComponentsInChildren<SelectAvatar>();
+        Assert.Equal(Data.nbAvatars, avatars.Length);
+        Click(avatars.First(a => a.config.itemID == 6).advBtn);
+        Assert.Equal(0, Data.I.pref_currentAvatar.val);
+        Click(avatars.First(a => a.config.itemID == 5).advBtn);
+        Assert.Equal(5, Data.I.pref_currentAvatar.val);
+        Assert.False(top.popup_avatarSelector.activeSelf);
+
+        Data.I.pref_crystals.val = 2;
+        Click(top.btn_coins);
+        top.ChangeCoinsAmount(true);
+        Assert.Equal("2", top.txt_nbCrystals.text);
+        Click(top.btn_buyCoinsWithCrystals);
+        EngineLoop.Run(60);
+        Assert.Equal(0, Data.I.pref_crystals.val);
+        Assert.Equal(2400, Data.I.pref_coins.val);
+        MainMenu.I.helpButton.pan_helpPopup.SetActive(false);
+        Click(top.btn_buyCoinsWithCrystals);
+        Assert.Equal(2400, Data.I.pref_coins.val);
+        Assert.True(MainMenu.I.helpButton.pan_helpPopup.activeSelf);
         Assert.Empty(EngineLoop.exceptions);
     }
 }
