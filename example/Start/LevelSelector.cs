@@ -20,6 +20,7 @@ public static partial class Scenes
         var top = k.TopBar(root, help, popup);
 
         // main menu
+        k.PreviewConfig();
         var mm = k.Add<MainMenu>(root, "MainMenu");
         mm.canvas = root.GetComponent<Canvas>();
         mm.ui = ui;
@@ -62,7 +63,14 @@ public static partial class Scenes
             MenuKit.Manager<GameLib>("GameLib", g =>
             {
                 for (int i = 0; i < Data.nbShips; i++)
-                    g.l_weapons.Add(new GameLib.ShipWeapon { name = "Ship " + (i + 1), ship = MenuKit.Spr("ship" + i) });
+                    g.l_weapons.Add(new GameLib.ShipWeapon { name = "Ship " + (i + 1), ship = MenuKit.Spr("ship" + i), tiers = MenuKit.ShipTiers() });
+                g.res_sprites_playerBullet = new[] { new ResRef { res = "menus/bullet" } };
+                var bs = ScriptableObject.CreateInstance<BulletSprite>();
+                bs.s = MenuKit.Spr("bullet");
+                bs.size = 0.05f;
+                bs.color = new[] { Color.white, Color.yellow, Color.red };
+                bs.decorations = new List<BulletSprite.DecoData>();
+                EngineLoop.AddResource("menus/bullet", bs);
                 for (int i = 0; i < Data.nbShips; i++) g.shipsOnShop.Add(i);
                 for (int i = 0; i < Data.nbActifs; i++) g.actifsOnShop.Add(i);
                 for (int i = 0; i < Data.nbAvatars; i++) g.avatarsOnShop.Add(i);
@@ -129,6 +137,28 @@ public static partial class Scenes
             go.SetActive(false);
             set(go.AddComponent<T>());
             go.SetActive(true);
+        }
+
+        /// <summary>A ship weapon of 3 tiers: each tier a straight shot of 1, 2, 3 bullets on every beat.</summary>
+        public static List<Player.BulletShotData> ShipTiers()
+        {
+            var tiers = new List<Player.BulletShotData>();
+            for (int t = 0; t < 3; t++)
+            {
+                var bw = ScriptableObject.CreateInstance<BulletWeaponScriptable>();
+                bw.kind = BulletWeaponScriptable.Kind.Player;
+                bw.damage = 1;
+                bw.n = t + 1;
+                bw.angular = 0.2f;
+                bw.spawns = new[] { Vector2.zero };
+                var seq = ScriptableObject.CreateInstance<BulletWeaponSeqScriptable>();
+                seq.items = new BulletWeaponScriptableROOT[] { bw };
+                seq.Length = new[] { 1 };
+                var ms = ScriptableObject.CreateInstance<BulletWeaponMultiSeq>();
+                ms.sequences = new[] { seq };
+                tiers.Add(new Player.BulletShotData { seqs = ms });
+            }
+            return tiers;
         }
 
         public static Sprite Spr(string name) { return Resources.Load<Sprite>("menus/" + name); }
@@ -257,7 +287,37 @@ public static partial class Scenes
             c.icn_used_actifs = Go(t, "UsedActif");
             c.icn_used_ship = Go(t, "UsedShip");
             c.advBtn = Clicks(t.gameObject.AddComponent<AdvancedButton>());
+            c.weaponIcon = Icon<WeaponIcon>(t, "Preview");
+            c.weaponStaticIcon = Icon<WeaponStaticIcon>(t, "StaticPreview");
             return cardPrefab = c;
+        }
+
+        T Icon<T>(Transform card, string name) where T : WeaponIconBase
+        {
+            var icon = Add<T>(card, name, false);
+            icon.card = (RectTransform)card;
+            icon.player = Node(icon.transform, "Player");
+            icon.hitboxFX = ScriptableObject.CreateInstance<EmitShootFX>();
+            icon._shootFX = ScriptableObject.CreateInstance<EmitShootFX>();
+            return icon;
+        }
+
+        /// <summary>What the card previews draw with: the player bullet pool of the menu, and the particles.</summary>
+        public void PreviewConfig()
+        {
+            Go(root, "PapierAMusiqueFactory");
+            var cfg = Add<ConfigLevelSelector>(root, "ConfigLevelSelector");
+            var bullets = Add<Bullets>(cfg.transform, "PlayerBullets", false);
+            bullets.kind = GameLib.KindConfig.PlayerBullet;
+            bullets.shader = Shader.Find("Custom/Bullets");
+            var bm = bullets.gameObject.AddComponent<BulletMoverDirection>();
+            bm.bullets = bullets;
+            bullets.gameObject.SetActive(true);
+            cfg.playersBulletMover = new[] { bm };
+            cfg.playersBulletSpawnConfig = new[] { new ConfigIngame.BulletSpawnerConfig { bm = bm } };
+            cfg.particule = Add<Particule>(cfg.transform, "Particles", false);
+            cfg.particule.shaderUI = Shader.Find("Custom/Particles");
+            cfg.particule.gameObject.SetActive(true);
         }
 
         ShopItem shopItemPrefab;

@@ -57,6 +57,11 @@ public class MenuTests : EngineTest
         Assert.Equal("4/10", card.txt_gauge.text);
         Assert.Equal(0.4f, card.sld_gauge.value, 3);
         Assert.Equal("1", card.txt_level.text);
+        // its preview fires the ship's weapon on the beat, and the bullets fly up
+        EngineLoop.Run(60);
+        var shots = card.weaponIcon.GetComponentInChildren<Bullets>();
+        Assert.True(shots.count >= 2);
+        Assert.True(shots.bullets[0].center.y > 0.3f);
 
         // 10 more cards through the reward popup, then evolve
         mm.giftsParam.DisplayAndGive(RouletteShop.ItemType.Ship, 0, 10);
