@@ -628,6 +628,36 @@ public static partial class Scenes
             return r;
         }
 
+        /// <summary>
+        /// The help shop shown before a level (in the InGame scene: Menu.pan_helpItems / Menu.helpItems): active weapon
+        /// (coins or a free one), shield, protect ball, double rewards (video or a free one); items[1] is the shield.
+        /// </summary>
+        public HelpItems HelpShop(Transform p, GameObject shield)
+        {
+            var h = Add<HelpItems>(p, "HelpItems", false);
+            int n = Data.nbConso + 1;
+            h.advBtns = new AdvancedButton[n];
+            h.go_pastille = new GameObject[n];
+            h.txt_nbActivates = new Text[n];
+            h.txt_free = new Text[n];
+            h.go_video = new GameObject[n];
+            h.items = new GameObject[n];
+            h.items[1] = shield;
+            UnityAction[] buy = { h.AddActiveWeapon, h.AddShield, h.AddProtectBall, h.AddDoubleRewards };
+            for (int i = 0; i < n; i++)
+            {
+                int id = i;
+                h.advBtns[i] = Btn(h.transform, "Item" + i, buy[i]);
+                h.advBtns[i].OnClickDisabled.AddListener(() => { if (id == 0) h.Click_NotEnoughCrystals(id); else h.Click_NoVideo(id); });
+                h.go_pastille[i] = Go(h.advBtns[i].transform, "Pastille", false);
+                h.txt_nbActivates[i] = Txt(h.go_pastille[i].transform, "Count");
+                h.txt_free[i] = Txt(h.advBtns[i].transform, "Free");
+                h.go_video[i] = Go(h.advBtns[i].transform, "Video");
+            }
+            h.gameObject.SetActive(true);
+            return h;
+        }
+
         public PreLevel PreLevelPanel(Transform p)
         {
             var pl = Add<PreLevel>(p, "PreLevel", false);

@@ -287,4 +287,41 @@ public class MenuTests : EngineTest
         Assert.True(MainMenu.I.helpButton.pan_helpPopup.activeSelf);
         Assert.Empty(EngineLoop.exceptions);
     }
+
+    [Fact]
+    public void J32_HelpShopSellsForCoinsVideoOrFreeItemsForTheLevel()
+    {
+        // the help shop of the level start, with the in-game weapons it arms (the InGame scene holds both)
+        Scenes.LevelSelectorManagers();
+        var k = new Scenes.MenuKit(Scenes.Canvas("InGame"));
+        var weapons = k.Add<GlobalWeapons>(k.root, "GlobalWeapons");
+        var help = k.HelpShop(k.root, k.Go(k.root, "Shield", false));
+        k.Done();
+        help.Reset();
+        Data.I.pref_coins.val = 999;
+        Data.I.pref_consommables[1] = 1;
+        help.UpdateStates();
+        Assert.Equal("1000", help.txt_free[0].text);
+        Assert.False(help.advBtns[0].interactable);
+        Assert.Equal("res_free2 [1]", help.txt_free[1].text);
+
+        Click(help.advBtns[1]);
+        Assert.True(help.items[1].activeSelf);
+        Assert.Equal(0, Data.I.pref_consommables[1]);
+        Assert.False(help.advBtns[1].interactable);
+        Assert.Equal(1, Data.I.pref_quests_help_item[1]);
+
+        Data.I.pref_lastMode.val = IngameMode.Infinite;
+        help.UpdateStates();
+        Assert.True(help.advBtns[3].gameObject.activeSelf);
+        Click(help.advBtns[3]);
+        Assert.True(weapons.DoubleRewardsEnabled);
+        Assert.Equal(AndroidPlugin.Adskit.VideoResult.Finished, AndroidPlugin.Adskit.videosShown.Last());
+
+        help.Reset();
+        Assert.False(weapons.DoubleRewardsEnabled);
+        Assert.False(help.items[1].activeSelf);
+        Assert.Equal(999, Data.I.pref_coins.val);
+        Assert.Empty(EngineLoop.exceptions);
+    }
 }
