@@ -34,18 +34,24 @@ public static partial class Scenes
         mm.pan_quests = k.QuestScreen(root);
         mm.pan_buyCards = k.Shop(root).gameObject;
         mm.pan_trueShop = k.Node(root, "TrueShop", false).gameObject;
+        var nav = k.Navigation(mm.pan_dailyGifts, mm.pan_quests, mm.pan_config, mm.pan_buyCards, mm.pan_trueShop);
+        mm.checkAds.adsSprites = new[] { nav.adsSprite };
         k.Wheel(root, popup);
 
         // level map
         var ls = root.gameObject.AddComponent<LevelSelector>();
         ls.ui = ui;
         ls.pan_TopUI = top.gameObject;
-        ls.mainMenuSliders = new SliderWithMask[0];
+        ls.mainMenuSliders = new[] { nav.sliderMenus.GetComponent<SliderWithMask>() };
         ls.preLevel = k.PreLevelPanel(root);
         var map = k.Node(root, "Map");
         ls.levels = new LevelButton[Data.nbLevels];
         for (int i = 0; i < ls.levels.Length; i++)
+        {
+            if (i % Data.levelsPerWorld == 0)
+                k.Planet(map, i / Data.levelsPerWorld);
             ls.levels[i] = k.Level(map, i / Data.levelsPerWorld, i % Data.levelsPerWorld);
+        }
         k.Add<SOSManager>(root, "SOS");
         k.Done();
     }
@@ -104,6 +110,7 @@ public static partial class Scenes
                 p.pub = true;
                 p.eventHandler = "CollectionEventManager";
                 p.listVideoAds.Add(new PluginProps.AdVideoConfig { mediationID = "video" });
+                p.listAds.Add(new PluginProps.AdConfig { name = "banner", identifierAndroid = "banner", keywords = new string[0], type = PluginProps.AdUserType.BANNER, position = PluginProps.AdUserPos.BOTTOM });
             });
         if (!TextManager.translate)
             MenuKit.Manager<TextManager>("TextManager", t => t.files = new List<TextManager.ConfigTranslationFile>());
@@ -127,6 +134,7 @@ public static partial class Scenes
             root = canvas;
             root.gameObject.SetActive(false);
             ui = root.gameObject.AddComponent<UI>();
+            root.gameObject.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1080, 1920);
         }
 
         public void Done() { root.gameObject.SetActive(true); }
@@ -224,6 +232,18 @@ public static partial class Scenes
             return pan;
         }
 
+        /// <summary>A slider with n positions (SliderWithMask) that calls back when its position changes.</summary>
+        public SliderWithMask Switch(Transform p, int n, UnityAction changed)
+        {
+            var swm = Add<SliderWithMask>(p, "Switch", false);
+            swm.slider = swm.gameObject.AddComponent<Slider>();
+            swm.slider.onValueChanged.AddListener(v => swm.UpdatePos());
+            swm.nbPos = n;
+            swm.callback.AddListener(changed);
+            swm.gameObject.SetActive(true);
+            return swm;
+        }
+
         public Slider Gauge(Transform p, string name) { return Add<Slider>(p, name); }
 
         public HelpButton Help(Transform p)
@@ -259,6 +279,7 @@ public static partial class Scenes
             pr.evolveCard.popup = pr;
             pr.evolveCard.btn_evolve = Btn(pr.evolveCard.transform, "BtnEvolve", pr.evolveCard.Evolve);
             pr.prefab_shopItem = ShopCard();
+            Btn(t, "Close", pr.ClosePopup);
             return pr;
         }
 
@@ -395,6 +416,32 @@ public static partial class Scenes
             return top;
         }
 
+        /// <summary>
+        /// The main menu's screens side by side (gifts, quests, config, card shop, in-app shop), scrolled by the menu
+        /// slider: it opens on the config screen; the banner below.
+        /// </summary>
+        public ScrollMenus Navigation(params GameObject[] screens)
+        {
+            var sm = Add<ScrollMenus>(root, "ScrollMenus", false);
+            sm.scrollRect = Node(sm.transform, "Screens");
+            sm.aspRat = sm.scrollRect.gameObject.AddComponent<AspectRatioFitter>();
+            for (int i = 0; i < screens.Length; i++)
+                screens[i].transform.SetParent(Node(sm.scrollRect, "Screen" + i), false);
+            sm.pan_screens = screens;
+            sm.anims = new Pan.Anim[0];
+            sm.adsSprite = Add<AdsSprite>(root, "Banner");
+            sm.adsSprite.canvas = root.GetComponent<Canvas>();
+            sm.adsSprite.indexPubPluginScript = 0;
+            sm.sliderMenus = Add<Slider>(sm.transform, "Slider");
+            sm.sliderMenus.onValueChanged.AddListener(v => sm.ReposScroll());
+            var swm = sm.sliderMenus.gameObject.AddComponent<SliderWithMask>();
+            swm.slider = sm.sliderMenus;
+            swm.nbPos = screens.Length;
+            swm.startPos = 2;
+            sm.gameObject.SetActive(true);
+            return sm;
+        }
+
         /// <summary>The config screen: the 5 card holders (3 main weapons, active, passive) and the selector that equips a card.</summary>
         public void Config(MainMenu mm)
         {
@@ -414,6 +461,8 @@ public static partial class Scenes
                 mm.weapons.Add(holder);
             }
             mm.pan_shipSelector = Go(pan.transform, "ShipSelector", false);
+            mm.switchShip = Add<SwitchShip>(mm.pan_shipSelector.transform, "SwitchShip");
+            mm.switchShip.swm = Switch(mm.switchShip.transform, 5, mm.switchShip.OnSwitch);
             mm.targetCardPos = Node(mm.pan_shipSelector.transform, "Target");
             mm.gridSelector = Add<GridLayoutGroup>(mm.pan_shipSelector.transform, "Grid").transform;
             mm.prefab_gridCard = Card();
@@ -545,6 +594,15 @@ public static partial class Scenes
             ds.buttonReset = Btn(daily.transform, "BtnReset");
             ds.txt_resetPrice = Txt(ds.buttonReset.transform, "Price");
             daily.gameObject.SetActive(true);
+
+            var sq = Add<SwitchQuests>(pan.transform, "SwitchQuests", false);
+            sq.swm = Switch(sq.transform, 2, sq.Switch);
+            sq.dailyQuests_content = (RectTransform)daily.transform;
+            sq.quests_content = (RectTransform)quests.transform;
+            sq.scrollRect = Add<ScrollRect>(pan.transform, "Scroll");
+            sq.scrollBar = Add<Scrollbar>(sq.scrollRect.transform, "Bar");
+            sq.dailyElems = new[] { ds.buttonReset.gameObject };
+            sq.gameObject.SetActive(true);
             return pan;
         }
         /// <summary>The card shop: 8 lots, the roulette behind its doors, pay buttons (free token, crystals, video), reset.</summary>
@@ -689,9 +747,43 @@ public static partial class Scenes
             pl.sosContent = Go(pl.pan_sos.transform, "Sos");
             pl.img_SOSillu = Img(pl.sosContent.transform, "Illu");
             pl.preLevelSos = Add<PreLevelSos>(pl.sosContent.transform, "Ranks");
+            foreach (var rank in new[] { "_rankC", "_rankB", "_rankA" })
+                Set(pl.preLevelSos, rank, SosRank(pl.preLevelSos.transform, rank));
             Btn(pl.sosContent.transform, "Play", pl.GoToInGame);
             pl.gameObject.SetActive(true);
             return pl;
+        }
+
+        /// <summary>The name label of a planet of the map, shown while the planet is on screen.</summary>
+        public PlanetName Planet(Transform map, int id)
+        {
+            var pn = Add<PlanetName>(map, "Planet" + id, false);
+            pn.id = id;
+            pn.canvas = root;
+            pn.minPosY = 0.1f;
+            pn.maxPosY = 0.9f;
+            pn.pan_planetName = Go(pn.transform, "Name");
+            pn.content = Node(pn.pan_planetName.transform, "Content");
+            pn.txt_planetName = Txt(pn.pan_planetName.transform, "Text");
+            pn.gameObject.SetActive(true);
+            return pn;
+        }
+
+        /// <summary>A rank of the SOS pre-level: its medal, its chest, the astronauts it asks for.</summary>
+        PreLevelRank_SOS SosRank(Transform p, string name)
+        {
+            var r = Add<PreLevelRank_SOS>(p, name);
+            var chest = Add<RewardChest>(r.transform, "Chest");
+            var setType = typeof(RewardChest).GetNestedType("SpriteSet", System.Reflection.BindingFlags.NonPublic);
+            var sets = Array.CreateInstance(setType, 3);
+            for (int i = 0; i < 3; i++) sets.SetValue(Activator.CreateInstance(setType), i);
+            Set(chest, "_sets", sets);
+            foreach (var img in new[] { "_bottomLock", "_topLock", "_door", "_bgDoor" })
+                Set(chest, img, Img(chest.transform, img));
+            Set(r, "_chest", chest);
+            Set(r, "_medal", Img(r.transform, "Medal"));
+            Set(r, "_target", Txt(r.transform, "Target"));
+            return r;
         }
 
         public LevelButton Level(Transform map, int planet, int level)

@@ -43,6 +43,18 @@ public class MenuTests : EngineTest
         Assert.Equal(IngameMode.Normal, Data.I.pref_lastMode.val);
         Assert.Equal(LoadingScreen.LoadingTo.InGame, LoadingScreen.currentScene);
         Assert.Equal("Loading", SceneManager.GetActiveScene().name);
+
+        // level 0 done: level 1 opens, and an SOS mission waits on level 0
+        Data.I.pref_missionsDone[0, 0, 0] = true;
+        Open();
+        ls = LevelSelector.I;
+        Assert.False(ls.levels[1].locked);
+        Assert.True(ls.levels[2].locked);
+        Click(ls.levels[0].GetComponent<AdvancedButton>());
+        Assert.True(ls.preLevel.pan_sos.gameObject.activeSelf);
+        ls.preLevel.GoToInGame();
+        Assert.Equal(IngameMode.Sos, Data.I.pref_lastMode.val);
+        Assert.True(Data.I.pref_sos_started.val);
         Assert.Empty(EngineLoop.exceptions);
     }
 
@@ -180,7 +192,9 @@ public class MenuTests : EngineTest
     {
         Open();
         var mm = MainMenu.I;
-        mm.Go_DailyGift();
+        Assert.True(mm.pan_config.activeSelf);
+        LevelSelector.I.mainMenuSliders[0].slider.value = 0;
+        Assert.False(mm.pan_config.activeSelf);
         var dg = mm.pan_dailyGifts.GetComponent<DailyGifts>();
         var gift = dg.CurrentItem;
         Assert.Equal(0, gift.pickIndice);
@@ -210,31 +224,22 @@ public class MenuTests : EngineTest
         Data.I.pref_quests_total_killed.val = 15;
         MainMenu.I.Go_Quests();
         EngineLoop.Run(5);
-        var items = MainMenu.I.pan_quests.GetComponentsInChildren<QuestsItem>();
-        var kill = items.First(q => q.item.name == "kill");
-        Assert.Equal("10 / 10", kill.txtNumber.text);
-        Click(kill.btn);
-        EngineLoop.Run(60);
-        Assert.Equal(100, Data.I.pref_coins.val);
-        Assert.False(kill.btnContainer.activeSelf);
-        Assert.Equal("5 / 10", kill.txtNumber.text);
-        kill.btn.OnPointerClick(new PointerEventData());
-        EngineLoop.Run(60);
-        Assert.Equal(100, Data.I.pref_coins.val);
+        var pan = MainMenu.I.pan_quests;
 
-        // a daily quest counts from its reset
-        var d = items.First(q => q.item.quests.daily);
+        // the daily quests first: each counts from its reset
+        var daily = pan.GetComponentInChildren<DailyQuests>();
+        var picked = Enumerable.Range(0, 5).Select(i => Data.I.pref_quests_daily_picked[i]).ToArray();
+        Assert.Equal(5, picked.Distinct().Count());
+        var d = pan.GetComponentsInChildren<QuestsItem>()[0];
+        Assert.True(d.item.quests.daily);
         d.item.pref.value += d.item.values[d.item.rang];
         EngineLoop.Run(2);
         Click(d.btn);
         Assert.Equal(1, Data.I.pref_quests_count_daily_quests.val);
         Assert.True(d.item.done);
-        var daily = MainMenu.I.pan_quests.GetComponentInChildren<DailyQuests>();
-        var picked = Enumerable.Range(0, 5).Select(i => Data.I.pref_quests_daily_picked[i]).ToArray();
-        Assert.Equal(5, picked.Distinct().Count());
-        var reset = Data.I.pref_quests_daily_reset_date.val;
-        Assert.True(reset > DateTime.Now.AddMinutes(-1));
-        EngineLoop.Run(5);
+        EngineLoop.Run(60);
+        MainMenu.I.giftsParam.ClosePopup();
+
         Data.I.pref_quests_daily_reset_date.val = DateTime.Now.AddHours(-11);
         EngineLoop.Run(5);
         Assert.True(Data.I.pref_quests_daily_reset_date.val < DateTime.Now.AddHours(-10));
@@ -251,6 +256,21 @@ public class MenuTests : EngineTest
         Click(spawn.buttonReset);
         Assert.Equal(4, Data.I.pref_crystals.val);
         Assert.True(Data.I.pref_quests_daily_reset_date.val > DateTime.Now.AddMinutes(-1));
+
+        // the quests: progress from the prefs, each level claimed once
+        pan.GetComponentInChildren<SwitchQuests>().swm.slider.value = 1;
+        EngineLoop.Run(5);
+        var kill = pan.GetComponentsInChildren<QuestsItem>().First(q => q.item.name == "kill");
+        Assert.Equal("10 / 10", kill.txtNumber.text);
+        int coins = Data.I.pref_coins.val;
+        Click(kill.btn);
+        EngineLoop.Run(60);
+        Assert.Equal(coins + 100, Data.I.pref_coins.val);
+        Assert.False(kill.btnContainer.activeSelf);
+        Assert.Equal("5 / 10", kill.txtNumber.text);
+        kill.btn.OnPointerClick(new PointerEventData());
+        EngineLoop.Run(60);
+        Assert.Equal(coins + 100, Data.I.pref_coins.val);
         Assert.Empty(EngineLoop.exceptions);
     }
 
