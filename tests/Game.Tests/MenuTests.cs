@@ -97,6 +97,11 @@ public class MenuTests : EngineTest
         Assert.Equal(0, Data.I.pref_configActif[0]);
         Click(grid[2].advBtn);
         Assert.Equal(2, Data.I.pref_configActif[0]);
+        // a main weapon already in another slot swaps with the slot's one
+        mm.Close_ShipSelector();
+        Click(mm.weapons[0].GetComponentInChildren<SelectCard>().advBtn);
+        Click(mm.gridSelector.GetComponentsInChildren<SelectCard>()[2].advBtn);
+        Assert.Equal(new[] { 2, 1, 0 }, new[] { Data.I.pref_configMain1[0], Data.I.pref_configMain2[0], Data.I.pref_configMain3[0] });
         Assert.Empty(EngineLoop.exceptions);
     }
 
@@ -221,7 +226,6 @@ public class MenuTests : EngineTest
     public void J30_QuestProgressFromPrefsClaimedOnce_DailyQuestsResetAfter12HoursOrPaid()
     {
         Open();
-        Data.I.pref_quests_total_killed.val = 15;
         MainMenu.I.Go_Quests();
         EngineLoop.Run(5);
         var pan = MainMenu.I.pan_quests;
@@ -258,6 +262,7 @@ public class MenuTests : EngineTest
         Assert.True(Data.I.pref_quests_daily_reset_date.val > DateTime.Now.AddMinutes(-1));
 
         // the quests: progress from the prefs, each level claimed once
+        Data.I.pref_quests_total_killed.val = 15;
         pan.GetComponentInChildren<SwitchQuests>().swm.slider.value = 1;
         EngineLoop.Run(5);
         var kill = pan.GetComponentsInChildren<QuestsItem>().First(q => q.item.name == "kill");
@@ -342,6 +347,33 @@ public class MenuTests : EngineTest
         Assert.False(weapons.DoubleRewardsEnabled);
         Assert.False(help.items[1].activeSelf);
         Assert.Equal(999, Data.I.pref_coins.val);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void Rules_CardsPerRarityAndTier_DifficultiesOpenInTurn_DuplicatesWorthCoins()
+    {
+        Open();
+        var card = MainMenu.I.weapons[0].GetComponentInChildren<SelectCard>();
+        Data.AddWeapon(Data.WeaponType.Ship, 10, 1);
+        Data.AddWeapon(Data.WeaponType.Ship, 6, 1);
+        var shown = new Func<int, int, string>((id, tier) => { Data.I.pref_tiersShip[id] = tier; card.UpdateState(Data.WeaponType.Ship, id); return card.txt_gauge.text; });
+        Assert.Equal(new[] { "1/2", "1/6", "MAX", "1/5", "1/15" }, new[] { shown(10, 0), shown(10, 1), shown(10, 2), shown(6, 0), shown(6, 1) });
+        Assert.False(card.icn_canEvolve.activeSelf);
+
+        var sd = LevelSelector.I.preLevel.selectDifficulties;
+        Data.I.pref_lastDifficulty.val = 2;
+        sd.Refresh();
+        Assert.Equal(0, Data.I.pref_lastDifficulty.val);
+        Data.I.pref_missionsDone[0, 0, 0] = true;
+        sd.Select(2);
+        Assert.Equal(0, Data.I.pref_lastDifficulty.val);
+        sd.Select(1);
+        Assert.Equal(1, Data.I.pref_lastDifficulty.val);
+
+        var popup = MainMenu.I.giftsParam;
+        Func<RouletteShop.ItemType, int, int> coins = (type, id) => popup.GetAmoutToConvert(new RouletteShop.ItemConfig { itemType = type, itemID = id, itemAmount = 1 });
+        Assert.Equal(new[] { 20000, 10000, 5000, 500, 0 }, new[] { coins(RouletteShop.ItemType.Ship, 10), coins(RouletteShop.ItemType.Ship, 6), coins(RouletteShop.ItemType.Ship, 0), coins(RouletteShop.ItemType.Avatar, 0), coins(RouletteShop.ItemType.Coins, 0) });
         Assert.Empty(EngineLoop.exceptions);
     }
 }
