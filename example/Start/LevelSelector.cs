@@ -144,6 +144,7 @@ public static partial class Scenes
             var go = new GameObject(name);
             go.SetActive(false);
             set(go.AddComponent<T>());
+            UnityEngine.Object.DontDestroyOnLoad(go);
             go.SetActive(true);
         }
 
