@@ -310,6 +310,10 @@ public class MenuTests : EngineTest
         Click(top.btn_buyCoinsWithCrystals);
         Assert.Equal(2400, Data.I.pref_coins.val);
         Assert.True(MainMenu.I.helpButton.pan_helpPopup.activeSelf);
+        MainMenu.I.giftsParam.ClosePopup();
+        Click(top.btn_buyCoinsWithVideo.GetComponent<AdvancedButton>());
+        EngineLoop.Run(60);
+        Assert.Equal(12400, Data.I.pref_coins.val);
         Assert.Empty(EngineLoop.exceptions);
     }
 
