@@ -58,52 +58,18 @@ public static partial class Scenes
 
     /// <summary>
     /// The persistent managers the menus need, made only when not alive yet (the Loading scene makes them when the game
-    /// starts from there): Data, GameLib (ships), SpritesLib (card art, with the GaugeAnim), PluginScript (ads on, one
-    /// rewarded video, CollectionEventManager), TextManager, SoundEventManager, SoundLibrary, Cloud, ResLoader.
+    /// starts from there): Data, GameLib and SpritesLib (with the menu catalogue below), PluginScript (ads on: a banner,
+    /// a rewarded video; CollectionEventManager), TextManager, SoundEventManager (the "click" sound), SoundLibrary,
+    /// Cloud, ResLoader.
     /// </summary>
     public static void LevelSelectorManagers()
     {
         if (!UnityEngine.Object.FindObjectOfType<Data>())
             MenuKit.Manager<Data>("Data", d => { });
         if (!UnityEngine.Object.FindObjectOfType<GameLib>())
-            MenuKit.Manager<GameLib>("GameLib", g =>
-            {
-                for (int i = 0; i < Data.nbShips; i++)
-                    g.l_weapons.Add(new GameLib.ShipWeapon { name = "Ship " + (i + 1), ship = MenuKit.Spr("ship" + i), tiers = MenuKit.ShipTiers() });
-                g.res_sprites_playerBullet = new[] { new ResRef { res = "menus/bullet" } };
-                var bs = ScriptableObject.CreateInstance<BulletSprite>();
-                bs.s = MenuKit.Spr("bullet");
-                bs.size = 0.05f;
-                bs.color = new[] { Color.white, Color.yellow, Color.red };
-                bs.decorations = new List<BulletSprite.DecoData>();
-                EngineLoop.AddResource("menus/bullet", bs);
-                for (int i = 0; i < Data.nbShips; i++) g.shipsOnShop.Add(i);
-                for (int i = 0; i < Data.nbActifs; i++) g.actifsOnShop.Add(i);
-                for (int i = 0; i < Data.nbAvatars; i++) g.avatarsOnShop.Add(i);
-            });
+            MenuKit.Manager<GameLib>("GameLib", MenuCatalogue);
         if (!UnityEngine.Object.FindObjectOfType<SpritesLib>())
-            MenuKit.Manager<SpritesLib>("SpritesLib", s =>
-            {
-                s.card_background = MenuKit.Sprs("cardbg", 11);
-                s.card_bord = MenuKit.Sprs("cardbord", 11);
-                s.l_avatars = new SpritesLib.Avatars[Data.nbAvatars];
-                for (int i = 0; i < s.l_avatars.Length; i++)
-                    s.l_avatars[i] = new SpritesLib.Avatars { rarity = i % 3, avatar = MenuKit.Spr("avatar" + i) };
-                s.activWeapons = new SpritesLib.Transfo[Data.nbActifs];
-                for (int i = 0; i < s.activWeapons.Length; i++)
-                    s.activWeapons[i] = new SpritesLib.Transfo { name = "Active " + (i + 1), rarity = i % 3, transfo = MenuKit.Sprs("actif" + i + "_", 3) };
-                s.passivWeapons = MenuKit.Sprs("passif", Data.nbPassifs);
-                s.coins = MenuKit.Sprs("coins", 3);
-                s.crystals = MenuKit.Sprs("crystals", 4);
-                s.consommables = MenuKit.Sprs("conso", 4);
-                s.token = MenuKit.Spr("token");
-                s.exp = MenuKit.Spr("exp");
-                s.locker = MenuKit.Spr("locker");
-                s.randomConso = MenuKit.Spr("randomconso");
-                s.planetsNames = new[] { "Mercury", "Venus", "Earth", "Mars", "Jupiter", "Saturn", "Uranus", "Neptune" };
-                s.rarityColor = s.rarityBGColor = s.rarityTextColor = new[] { Color.white, Color.green, Color.yellow };
-                s.gaugeAnim = s.gameObject.AddComponent<GaugeAnim>();
-            });
+            MenuKit.Manager<SpritesLib>("SpritesLib", MenuSprites);
         if (!PluginScript.Instance)
             MenuKit.Manager<PluginScript>("Plugin", p =>
             {
@@ -121,6 +87,61 @@ public static partial class Scenes
         if (!Cloud.I)
             MenuKit.Manager<Cloud>("Cloud", c => { });
         UnityEngine.Object.DontDestroyOnLoad(ResLoader.I.gameObject);
+    }
+
+    /// <summary>
+    /// What the menus read of GameLib, added to what it holds: every ship (Data.nbShips) with a 3-tier weapon the card
+    /// previews fire, a player bullet sprite, and the items the card shop may offer.
+    /// </summary>
+    public static void MenuCatalogue(GameLib g)
+    {
+        for (int i = g.l_weapons.Count; i < Data.nbShips; i++)
+            g.l_weapons.Add(new GameLib.ShipWeapon { name = "Ship " + (i + 1), ship = MenuKit.Spr("ship" + i), tiers = MenuKit.ShipTiers() });
+        if (g.res_sprites_playerBullet.Length == 0)
+        {
+            g.res_sprites_playerBullet = new[] { new ResRef { res = "menus/bullet" } };
+            var bs = ScriptableObject.CreateInstance<BulletSprite>();
+            bs.s = MenuKit.Spr("bullet");
+            bs.size = 0.05f;
+            bs.color = new[] { Color.white, Color.yellow, Color.red };
+            bs.decorations = new List<BulletSprite.DecoData>();
+            EngineLoop.AddResource("menus/bullet", bs);
+        }
+        if (g.shipsOnShop.Count == 0)
+            for (int i = 0; i < Data.nbShips; i++) g.shipsOnShop.Add(i);
+        if (g.actifsOnShop.Count == 0)
+            for (int i = 0; i < Data.nbActifs; i++) g.actifsOnShop.Add(i);
+        if (g.avatarsOnShop.Count == 0)
+            for (int i = 0; i < Data.nbAvatars; i++) g.avatarsOnShop.Add(i);
+    }
+
+    /// <summary>
+    /// What the menus read of SpritesLib: the card art, avatars, active and passive weapons, rewards, the 8 planets'
+    /// names, the rarity colours (if none), and the GaugeAnim of the card gauges.
+    /// </summary>
+    public static void MenuSprites(SpritesLib s)
+    {
+        s.card_background = MenuKit.Sprs("cardbg", 11);
+        s.card_bord = MenuKit.Sprs("cardbord", 11);
+        s.l_avatars = new SpritesLib.Avatars[Data.nbAvatars];
+        for (int i = 0; i < s.l_avatars.Length; i++)
+            s.l_avatars[i] = new SpritesLib.Avatars { rarity = i % 3, avatar = MenuKit.Spr("avatar" + i) };
+        s.activWeapons = new SpritesLib.Transfo[Data.nbActifs];
+        for (int i = 0; i < s.activWeapons.Length; i++)
+            s.activWeapons[i] = new SpritesLib.Transfo { name = "Active " + (i + 1), rarity = i % 3, transfo = MenuKit.Sprs("actif" + i + "_", 3) };
+        s.passivWeapons = MenuKit.Sprs("passif", Data.nbPassifs);
+        s.coins = MenuKit.Sprs("coins", 3);
+        s.crystals = MenuKit.Sprs("crystals", 4);
+        s.consommables = MenuKit.Sprs("conso", 4);
+        s.token = MenuKit.Spr("token");
+        s.exp = MenuKit.Spr("exp");
+        s.locker = MenuKit.Spr("locker");
+        s.randomConso = MenuKit.Spr("randomconso");
+        s.planetsNames = new[] { "Mercury", "Venus", "Earth", "Mars", "Jupiter", "Saturn", "Uranus", "Neptune" };
+        if (s.rarityColor == null || s.rarityColor.Length < 3)
+            s.rarityColor = s.rarityBGColor = s.rarityTextColor = new[] { Color.white, Color.green, Color.yellow };
+        if (!s.gaugeAnim)
+            s.gaugeAnim = s.gameObject.AddComponent<GaugeAnim>();
     }
 
     /// <summary>Builds the menu objects under an inactive canvas; Done() wakes them all, as a loaded scene does.</summary>

@@ -184,10 +184,10 @@ public class MenuTests : EngineTest
         Assert.True(wheel.buttonShowRouletteWithTimer.activeSelf);
         Assert.Matches("0(3:59|4:00)", wheel.TimerButton.text);
         AndroidPlugin.Adskit.videoResult = AndroidPlugin.Adskit.VideoResult.Skipped;
-        try { wheel.ClickedProxyVideoMenu(); } finally { AndroidPlugin.Adskit.videoResult = AndroidPlugin.Adskit.VideoResult.Finished; }
+        try { wheel.ClickedProxyVideoMenu(); EngineLoop.Run(2); } finally { AndroidPlugin.Adskit.videoResult = AndroidPlugin.Adskit.VideoResult.Finished; }
         Assert.False(wheel.roulette_toujours_active.activeSelf);
-        EngineLoop.Run(2);
         wheel.ClickedProxyVideoMenu();
+        EngineLoop.Run(2);
         Assert.True(wheel.roulette_toujours_active.activeSelf);
         Assert.Empty(EngineLoop.exceptions);
     }
