@@ -64,29 +64,7 @@ public static partial class Scenes
     /// </summary>
     public static void LevelSelectorManagers()
     {
-        if (!UnityEngine.Object.FindObjectOfType<Data>())
-            MenuKit.Manager<Data>("Data", d => { });
-        if (!UnityEngine.Object.FindObjectOfType<GameLib>())
-            MenuKit.Manager<GameLib>("GameLib", MenuCatalogue);
-        if (!UnityEngine.Object.FindObjectOfType<SpritesLib>())
-            MenuKit.Manager<SpritesLib>("SpritesLib", MenuSprites);
-        if (!PluginScript.Instance)
-            MenuKit.Manager<PluginScript>("Plugin", p =>
-            {
-                p.pub = true;
-                p.eventHandler = "CollectionEventManager";
-                p.listVideoAds.Add(new PluginProps.AdVideoConfig { mediationID = "video" });
-                p.listAds.Add(new PluginProps.AdConfig { name = "banner", identifierAndroid = "banner", keywords = new string[0], type = PluginProps.AdUserType.BANNER, position = PluginProps.AdUserPos.BOTTOM });
-            });
-        if (!TextManager.translate)
-            MenuKit.Manager<TextManager>("TextManager", t => t.files = new List<TextManager.ConfigTranslationFile>());
-        if (!SoundEventManager.I)
-            MenuKit.Manager<SoundEventManager>("SoundEventManager", s => s.clips = new List<AudioClipConfig> { new AudioClipConfig { username = "click", clipRes = new ResRef { res = "sounds/click" }, preferenceVolumeScaler = new ScriptFieldPlayerPreferenceFloat() } });
-        if (!SoundLibrary.instance)
-            MenuKit.Manager<SoundLibrary>("SoundLibrary", s => { });
-        if (!Cloud.I)
-            MenuKit.Manager<Cloud>("Cloud", c => { });
-        UnityEngine.Object.DontDestroyOnLoad(ResLoader.I.gameObject);
+        if (!Data.I) Managers();
     }
 
     /// <summary>

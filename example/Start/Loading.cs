@@ -35,8 +35,12 @@ public static partial class Scenes
         plugin.listAds.Add(new PluginProps.AdConfig { name = "banner", identifierAndroid = "banner", identifierOnTabletAndroid = "banner", identifierOnSmallTabletAndroid = "banner", keywords = new string[0], type = PluginProps.AdUserType.BANNER, position = PluginProps.AdUserPos.BOTTOM });
         plugin.listVideoAds.Add(new PluginProps.AdVideoConfig { adcolonyAppID = "", adcolonyZoneID = "", facebookID = "", mediationID = "video" });
         m.AddComponent<Data>();
-        GameLibCatalogue(m.AddComponent<GameLib>());
-        SpritesCatalogue(m.AddComponent<SpritesLib>());
+        var gameLib = m.AddComponent<GameLib>();
+        GameLibCatalogue(gameLib);
+        MenuCatalogue(gameLib);
+        var spritesLib = m.AddComponent<SpritesLib>();
+        SpritesCatalogue(spritesLib);
+        MenuSprites(spritesLib);
         m.AddComponent<ResLoader>();
         m.AddComponent<DailyLevelManager>().count_days = 3;
         var gpgs = m.AddComponent<GPGSManager>();
