@@ -17,7 +17,7 @@ public class SequenceScriptableObject<T> : SequenceScriptableObjectEI where T : 
             return length.Length != items.Length || Array.Exists(length, i => i == 0);
         }
     }
-    public override int itemsLength
+    public int itemsLength
     {
         get
         {
