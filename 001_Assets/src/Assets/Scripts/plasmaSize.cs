@@ -149,7 +149,7 @@ public class plasmaSize : PlayerComponent, ICustomWeapon
             return;
         }
 
-        if (!ConfigIngame.I && !GameLib.I)
+        if (!ConfigIngame.I || !GameLib.I)
             return;
 
         if (!overrideEnable)

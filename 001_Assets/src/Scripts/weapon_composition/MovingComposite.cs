@@ -105,7 +105,7 @@ public class MovingComposite : MonoBehaviour, ICustomWeapon
     public void DestroyThis()
     {
         customWeapon.DestroyThis();
-        DestroyImmediate(this);
+        DestroyImmediate(gameObject);
     }
 
     public Color GetColor(int bonusLevel)

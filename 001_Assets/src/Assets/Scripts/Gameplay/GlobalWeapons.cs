@@ -211,7 +211,7 @@ public class GlobalWeapons : MonoBehaviour {
 		}
 	}
 
-	public void ActiveStopOverrideWeapon(Action after = null, bool doWingsAnim = true) {
+	public void ActiveStopOverrideWeapon(Action after = null, bool doWingsAnim = false) {
 		if (!_overrideWeapon)
 			return;
 

@@ -48,7 +48,7 @@ public class EMPItem : WeaponItem
 
     public override void OnQuit()
     {
-        base.OnPlayerDeath();
+        base.OnQuit();
 
         if (_c != null)
             GlobalWeapons.I.StopCoroutine(_c);

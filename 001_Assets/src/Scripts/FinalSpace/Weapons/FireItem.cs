@@ -40,7 +40,7 @@ public class FireItem : WeaponItem
         
         for (int i = 0; i < _currents.Count; i++)
         {
-            Object.Destroy(_currents[i]);
+            Object.Destroy(_currents[i].gameObject);
         }
         _currents.Clear();
     }
