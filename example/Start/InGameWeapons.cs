@@ -11,6 +11,8 @@ public static partial class Scenes
     static void WeaponsGear(RectTransform canvas, ConfigIngame config, Menu menu, BonusRegister register, BulletMoverDirection ennemyBullets)
     {
         var gw = canvas.GetComponentInChildren<GlobalWeapons>(true);
+        // the camera sees the canvas (one unit a pixel): the sword, the ball shield and the fire devils place themselves through it
+        UnityEngine.Object.FindObjectOfType<Camera>().orthographicSize = Screen.height / 2f;
         var missiles = Missiles(config, menu);
         ActiveWeapons(gw, ennemyBullets, missiles);
         Set(gw, "_wings", new[] { Wing(gw.transform), Wing(gw.transform), Wing(gw.transform) });
@@ -240,7 +242,7 @@ public static partial class Scenes
         Set(s, "_ignoreInertiaAngle", 30f); Set(s, "_epsilon", 1f); Set(s, "_maxDt", 0.1f);
         Set(s, "_baseDamage", 600f); Set(s, "_maxDamage", 3000f); Set(s, "_speedCoefDamage", 1f);
         Set(s, "_ratioSizeY", 0.15f); Set(s, "_ratioImage_x_on_y", 0.2f); Set(s, "_ratioX", 1f); Set(s, "_ratioY", 1f);
-        Set(s, "_maxColliderSizeX", 0.1f); Set(s, "_speedTreshold", 1000f);
+        Set(s, "_maxColliderSizeX", 0.1f); Set(s, "_speedTreshold", 1000f); Set(s, "_offsetRatio", 0.15f);
         var laser = new GameObject("PlasmaLaser", typeof(RectTransform)).AsPrefab();
         PlasmaLaser((RectTransform)laser.transform, false);
         var shots = new[] { "sword", "laser" };

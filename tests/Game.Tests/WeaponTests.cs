@@ -52,6 +52,7 @@ public class WeaponTests : EngineTest
         wave.ennemy = e;
         wave.phases = new EnnemyWaveWithCurve.Phase[0];
         wave.bonuses = new BonusItem[0];
+        wave.BonusMode = BonusMode.All;
         var esp = menu.ennemySP;
         int id = esp.ennemysMover.AddBullet(0, at, 0, wave, false, at, 0, 0, 0, 0, 0);
         esp.ennemys.AddBullet(id, e); esp.keeper.AddBullet(id, e); esp.BonusesSpawner.AddBullet(id, wave);
@@ -268,5 +269,147 @@ public class WeaponTests : EngineTest
         Drop(BonusItem.BonusType.Life);
         Assert.False(ship.dead);
         Assert.Equal(lifes, PlayerLifes.GetLifes());
+    }
+
+    // The player shots that came since the last call.
+    static System.Collections.Generic.List<Bullets.BulletData> NewShots(Bullets pool, System.Collections.Generic.HashSet<int> seen)
+    {
+        var list = new System.Collections.Generic.List<Bullets.BulletData>();
+        for (int i = 0; i < pool.count; i++)
+            if (seen.Add(pool.bullets[i].uniqId)) list.Add(pool.bullets[i]);
+        return list;
+    }
+
+    // The player shots of one beat (the ships' weapon fires once a beat, each on its own count).
+    static System.Collections.Generic.List<Bullets.BulletData> Beat(Bullets pool, System.Collections.Generic.HashSet<int> seen)
+    {
+        var clock = Player.Current.papierAMusique;
+        int ticks = 0;
+        Action<float> count = t => ticks++;
+        clock.tickCallbacks += count;
+        NewShots(pool, seen);
+        var shots = new System.Collections.Generic.List<Bullets.BulletData>();
+        Assert.True(EngineLoop.RunUntil(() => { shots.AddRange(NewShots(pool, seen)); return ticks >= (int)PapierAMusique.TimeUnit.Noire; }, 120));
+        clock.tickCallbacks -= count;
+        return shots;
+    }
+
+    // J16: the equipped passive weapon acts beside the ship; the ships' custom weapons hit the enemies in their shape.
+    [Fact]
+    public void PassiveWeaponsActBesideTheShipAndCustomWeaponsHitInTheirShape()
+    {
+        Play(d => { d.pref_configPassif[0] = 0; d.pref_configMain1[0] = 3; d.pref_tiersShip[3] = 0; d.pref_configMain2[0] = 4; d.pref_tiersShip[4] = 0; });
+        var passifs = menu.passifs;
+        Assert.Equal(new[] { true, false, false }, Array.ConvertAll(passifs, p => p.activeSelf));
+
+        // the gun beside the ship (which holds a sword) fires its shot on each beat of its sequence
+        var pool = ConfigIngame.I.playersBulletMover[0].bullets;
+        var seen = new System.Collections.Generic.HashSet<int>();
+        NewShots(pool, seen);
+        int ticks = 0, shots = 0;
+        Player.Current.papierAMusique.tickCallbacks += t => ticks++;
+        for (int f = 0; f < 180; f++)
+        {
+            EngineLoop.Step();
+            foreach (var b in NewShots(pool, seen))
+            {
+                shots++;
+                Assert.Equal(Ship.x + 0.05f, b.center.x, 2);
+            }
+        }
+        Assert.InRange(shots, ticks / 12, ticks / 12 + 1);
+        Assert.True(shots >= 4);
+
+        // the drones turn around the ship at their distance, follow it, and fire
+        menu.currentPassif = 1;
+        Assert.Equal(new[] { false, true, false }, Array.ConvertAll(passifs, p => p.activeSelf));
+        foreach (var move in new[] { Vector3.zero, new Vector3(100, 50, 0) })
+        {
+            Player.Current.transform.localPosition += move;
+            EngineLoop.Run(3);
+            foreach (Transform drone in passifs[1].transform)
+                Assert.Equal(100f, (drone.position - Player.Current.transform.position).magnitude, 2);
+        }
+        NewShots(pool, seen);
+        Assert.True(EngineLoop.RunUntil(() => NewShots(pool, seen).Exists(b => (b.center - Ship).magnitude > 0.03f), 60), "a drone fires");
+        Center();
+
+        // the sword over the ship cuts the enemy above it, not the ones beside or under it
+        menu.currentPassif = 2;
+        float full = 1000000 * ConfigIngame.level_bonus;
+        Assert.IsType<Sword>(Player.Current.currentCustomWeapon);
+        Vector2 above = Ship + new Vector2(0, 0.08f), beside = Ship + new Vector2(0.3f, 0.08f), under = Ship - new Vector2(0, 0.1f);
+        Enemy(above); Enemy(beside); Enemy(under);
+        EngineLoop.Run(60);
+        Assert.True(Hp(above) < full);
+        Assert.Equal(full, Hp(beside));
+        Assert.Equal(full, Hp(under));
+        ennemies.bullets.CleanBullets();
+
+        // the plasma laser of the next ship burns the first enemy up its beam, which shields the one behind it
+        Player.Current.NextPlayer();
+        EngineLoop.Run(5);
+        Center();
+        Assert.IsType<plasmaSize>(Player.Current.currentCustomWeapon);
+        Vector2 first = Ship + new Vector2(0, 0.3f), behind = Ship + new Vector2(0, 0.5f);
+        beside = Ship + new Vector2(0.2f, 0.3f);
+        Enemy(first); Enemy(behind); Enemy(beside); Enemy(under);
+        EngineLoop.Run(60);
+        Assert.True(Hp(first) < full);
+        Assert.Equal(new[] { full, full, full }, new[] { Hp(behind), Hp(beside), Hp(under) });
+
+        // the passive shield stops its number of enemy bullets, then the next one reaches the ship
+        var shield = passifs[2].GetComponent<PassiveShield>();
+        for (int k = 1; k <= 4; k++)
+        {
+            EnemyShot(Ship + new Vector2(0, 0.2f), new Vector2(0, -0.5f));
+            EngineLoop.Run(60);
+            Assert.Equal(0, ennemyShots.bullets.count);
+            Assert.Equal(k == 4, Player.Current.dead);
+            Assert.Equal(Mathf.Max(0, 3 - k), shield.nBreakAllowed);
+            Assert.Equal(k < 3, shield.display.enabled);
+        }
+    }
+
+    // J17: the damage given to the enemies, kills included, fills the rage bar; full, it turns every ship's gun on,
+    // in the rage colour, for the rage time.
+    [Fact]
+    public void DamageFillsTheRageBarThenEveryShipFiresInTheRageColourForTheRageTime()
+    {
+        Play(d => { });
+        var rage = RageMode.instance;
+        var slider = rage.bar.GetComponentInChildren<UnityEngine.UI.Slider>(true);
+        Assert.True(slider.gameObject.activeSelf);
+        Assert.Equal(0f, slider.value);
+        int strong = Enemy(Ship + new Vector2(0.3f, 0.3f));
+        ennemies.HasBeenHit(strong, 12000);
+        Assert.Equal(0.6f, slider.value, 3);
+        // a kill counts the life it took, not the overkill
+        int weak = Enemy(Ship + new Vector2(-0.3f, 0.3f), 1);
+        float weakLife = life.life[weak];
+        ennemies.HasBeenHit(weak, 100000);
+        Assert.Equal((12000 + (int)weakLife) / 20000f, slider.value, 3);
+        Assert.False(rage.inAnimation);
+
+        var pool = ConfigIngame.I.playersBulletMover[0].bullets;
+        var seen = new System.Collections.Generic.HashSet<int>();
+        ennemies.HasBeenHit(strong, 20000);
+        Assert.True(rage.inAnimation);
+        Assert.Equal(1f, slider.value);
+        Assert.True(EngineLoop.RunUntil(() => rage.rageOn, 60), "the rage starts");
+        var clock = PapierAMusique.I(rage.mode);
+        float start = clock.time;
+        Assert.Equal(rage.bulletColor, Player.Current.hitBox);
+        var volley = Beat(pool, seen);
+        Assert.Equal(Player.players.Count, volley.Count); // the three ships' guns, from the one in play
+        foreach (var b in volley)
+            Assert.Equal((Color32)rage.bulletColor, b.color);
+
+        Assert.True(EngineLoop.RunUntil(() => !rage.rageOn, 400), "the rage ends");
+        Assert.InRange(clock.time - start, rage.rageTime, rage.rageTime + 0.05f);
+        Assert.Equal(0f, slider.value);
+        volley = Beat(pool, seen);
+        Assert.Single(volley);
+        Assert.NotEqual((Color32)rage.bulletColor, volley[0].color);
     }
 }
