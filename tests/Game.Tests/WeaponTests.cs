@@ -142,7 +142,7 @@ public class WeaponTests : EngineTest
         // EMP: the enemy bullets in its range go, the others stay
         Assert.True(Tap(Equip(1)));
         EnemyShot(Ship + new Vector2(0.1f, 0.1f), Vector2.zero);
-        int far = EnemyShot(new Vector2(0.95f, 0.95f), Vector2.zero);
+        EnemyShot(new Vector2(0.95f, 0.95f), Vector2.zero);
         EngineLoop.Run(60);
         Assert.Equal(1, ennemyShots.bullets.count);
         Assert.Equal(new Vector2(0.95f, 0.95f), ennemyShots.bullets.bullets[0].center);
@@ -176,8 +176,8 @@ public class WeaponTests : EngineTest
         Assert.True(EngineLoop.RunUntil(() => !gw.overrideWeapon, 240), "the spikes end");
 
         Enemy(above);
+        var laser = gw.GetComponentInChildren<HandleLaserWeapon>(true);
         Assert.True(Tap(Equip(3)));
-        var laser = gw.GetComponentInChildren<HandleLaserWeapon>(true) ?? Player.Current.GetComponentInChildren<HandleLaserWeapon>(true);
         Assert.True(EngineLoop.RunUntil(() => laser.gameObject.activeInHierarchy, 30), "the laser comes");
         Assert.Same(Player.Current.transform, laser.transform.parent);
         float hp = Hp(above);
@@ -411,5 +411,25 @@ public class WeaponTests : EngineTest
         volley = Beat(pool, seen);
         Assert.Single(volley);
         Assert.NotEqual((Color32)rage.bulletColor, volley[0].color);
+    }
+
+    // An enemy's explosion weapon that spares its enemy spares that enemy's parts too, and hits the others around.
+    [Fact]
+    public void AnExplosionSparesTheImmuneEnemyAndItsParts()
+    {
+        Play(d => { });
+        var esp = menu.ennemySP;
+        Vector2 at = Ship + new Vector2(0.3f, 0.4f);
+        int dad = Enemy(at), other = Enemy(at + new Vector2(0.05f, 0));
+        var param = ScriptableObject.CreateInstance<EnnemyParam>();
+        param.life = 1000000;
+        esp.ennemysPart.AddBullet(esp.ennemysMoverPart.AddBullet(0, dad, 0.02f, 0, 0, false), param);
+        EngineLoop.Step();
+        float full = 1000000 * ConfigIngame.level_bonus;
+        GlobalWeapons.I.EnnemyExplosion(at, true, false, 0.5f, 1000, ennemies.bullets.bullets[dad]);
+        EngineLoop.Run(40);
+        Assert.Equal(full, life.life[dad]);
+        Assert.Equal(full, esp.ennemysPart.life[0]);
+        Assert.True(life.life[other] < full);
     }
 }

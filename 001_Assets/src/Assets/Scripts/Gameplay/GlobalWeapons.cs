@@ -252,7 +252,7 @@ public class GlobalWeapons : MonoBehaviour {
 				for (int ib = 0; ib < all_ennemies.Length; ++ib) {
 					for (int i = all_ennemies[ib].bullets.count - 1; i >= 0; --i)
 					{
-						bool canKill = ennemyImmun == null || (all_ennemies[ib] is BulletMoverParts && ((all_ennemies[ib] as BulletMoverParts).GetPartDad(i) != ennemyImmun)) || !(all_ennemies[ib].bullets.bullets[i] == ennemyImmun);
+						bool canKill = ennemyImmun == null || (all_ennemies[ib] is BulletMoverParts && ((all_ennemies[ib] as BulletMoverParts).GetPartDad(i) != ennemyImmun)) || (!(all_ennemies[ib] is BulletMoverParts) && !(all_ennemies[ib].bullets.bullets[i] == ennemyImmun));
 
 						if (canKill) {
 							float r = (all_ennemies[ib].bullets.bullets[i].center - position).magnitude * Mathf.Sqrt(2);
