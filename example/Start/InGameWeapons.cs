@@ -198,8 +198,8 @@ public static partial class Scenes
         shield.nBreakAllowed = 3;
         shield.DisabledTickTime = 6;
         shield.display = Add<Image>("Display", shieldNode);
-        foreach (Transform t in passifs)
-            t.gameObject.SetActive(false);
+        for (int i = 0; i < passifs.childCount; i++)
+            passifs.GetChild(i).gameObject.SetActive(false);
     }
 
     // The rage mode and its bar: filled by the damage given to the enemies, then every ship fires in the rage colour.

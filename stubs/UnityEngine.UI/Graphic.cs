@@ -23,7 +23,6 @@ namespace UnityEngine.UI
         public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
         public virtual Material defaultMaterial { get { return defaultGraphicMaterial; } }
         public virtual Material material { get { return m_Material != null ? m_Material : defaultMaterial; } set { m_Material = value; SetMaterialDirty(); } }
-        public virtual Material materialForRendering { get { return material; } }
         public virtual Texture mainTexture { get { return s_WhiteTexture; } }
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
@@ -32,7 +31,6 @@ namespace UnityEngine.UI
         public virtual void SetAllDirty() { SetVerticesDirty(); SetMaterialDirty(); }
         public virtual void SetVerticesDirty() { EngineLoop.dirtyGraphics.Add(this); }
         public virtual void SetMaterialDirty() { }
-        public virtual void SetLayoutDirty() { }
 
         protected override void OnEnable() { SetAllDirty(); }
         protected override void OnDisable() { }
@@ -57,14 +55,12 @@ namespace UnityEngine.UI
         {
             var vh = new VertexHelper();
             OnPopulateMesh(vh);
-            foreach (var e in GetComponents<IMeshModifier>()) e.ModifyMesh(vh);
             if (workerMesh == null) workerMesh = new Mesh();
             vh.FillMesh(workerMesh);
             canvasRenderer.SetMesh(workerMesh);
         }
 
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) { canvasRenderer.SetColor(targetColor); }
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { canvasRenderer.SetAlpha(alpha); }
     }
 
     public abstract class MaskableGraphic : Graphic
@@ -75,19 +71,13 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         [SerializeField] Sprite m_Sprite;
-        [NonSerialized] Sprite m_OverrideSprite;
         [SerializeField] Type m_Type;
         [SerializeField] float m_FillAmount = 1f;
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; SetAllDirty(); } }
-        public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; } set { m_OverrideSprite = value; SetAllDirty(); } }
         public Type type { get { return m_Type; } set { m_Type = value; SetVerticesDirty(); } }
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); SetVerticesDirty(); } }
-        public FillMethod fillMethod { get; set; }
-        public bool preserveAspect { get; set; }
-        public override Texture mainTexture { get { var s = overrideSprite; return s != null ? s.texture : s_WhiteTexture; } }
-        public void SetNativeSize() { if (sprite != null) rectTransform.sizeDelta = sprite.rect.size; }
+        public override Texture mainTexture { get { return m_Sprite != null ? m_Sprite.texture : s_WhiteTexture; } }
     }
 
     public class RawImage : MaskableGraphic
@@ -109,30 +99,18 @@ namespace UnityEngine.UI
         public FontStyle fontStyle { get; set; }
         public TextAnchor alignment { get; set; }
         public bool resizeTextForBestFit { get; set; }
-        public float lineSpacing { get; set; } = 1f;
-        public bool supportRichText { get; set; } = true;
         public virtual float preferredWidth { get { return m_Text.Length * fontSize * 0.5f; } }
-        public virtual float preferredHeight { get { return (m_Text.Split('\n').Length) * fontSize * lineSpacing; } }
+        public virtual float preferredHeight { get { return m_Text.Split('\n').Length * fontSize; } }
         public override Texture mainTexture { get { return font != null && font.material != null ? font.material.mainTexture : s_WhiteTexture; } }
         protected override void OnPopulateMesh(VertexHelper vh) { vh.Clear(); }
     }
 
-    public interface IMeshModifier { void ModifyMesh(VertexHelper verts); }
-
-    [RequireComponent(typeof(RectTransform))]
-    public abstract class BaseMeshEffect : UIBehaviour, IMeshModifier
-    {
-        public abstract void ModifyMesh(VertexHelper vh);
-    }
-
-    public class Shadow : BaseMeshEffect
+    public class Shadow : UIBehaviour
     {
         [SerializeField] Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
         [SerializeField] Vector2 m_EffectDistance = new Vector2(1f, -1f);
         public Color effectColor { get { return m_EffectColor; } set { m_EffectColor = value; } }
         public Vector2 effectDistance { get { return m_EffectDistance; } set { m_EffectDistance = value; } }
-        public bool useGraphicAlpha { get; set; } = true;
-        public override void ModifyMesh(VertexHelper vh) { }
     }
     public class Outline : Shadow { }
 
@@ -140,10 +118,8 @@ namespace UnityEngine.UI
     {
         public Vector3 position;
         public Vector3 normal;
-        public Vector4 tangent;
         public Color32 color;
-        public Vector4 uv0, uv1, uv2, uv3;
-        public static UIVertex simpleVert = new UIVertex { color = new Color32(255, 255, 255, 255), normal = new Vector3(0, 0, -1), tangent = new Vector4(1, 0, 0, -1) };
+        public Vector4 uv0;
     }
 
     public class VertexHelper : IDisposable
@@ -158,34 +134,13 @@ namespace UnityEngine.UI
                 AddVert(v[i], i < c.Length ? c[i] : new Color32(255, 255, 255, 255), i < uv.Length ? uv[i] : Vector2.zero);
             indices.AddRange(m.triangles);
         }
-        public int currentVertCount { get { return verts.Count; } }
-        public int currentIndexCount { get { return indices.Count; } }
         public void Clear() { verts.Clear(); indices.Clear(); }
         public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
         {
-            var v = UIVertex.simpleVert; v.position = position; v.color = color; v.uv0 = uv0; verts.Add(v);
-        }
-        public void AddVert(Vector3 position, Color32 color, Vector2 uv0, Vector2 uv1, Vector3 normal, Vector4 tangent)
-        {
-            verts.Add(new UIVertex { position = position, color = color, uv0 = uv0, uv1 = uv1, normal = normal, tangent = tangent });
+            verts.Add(new UIVertex { position = position, color = color, uv0 = uv0, normal = new Vector3(0, 0, -1) });
         }
         public void AddVert(UIVertex v) { verts.Add(v); }
         public void AddTriangle(int idx0, int idx1, int idx2) { indices.Add(idx0); indices.Add(idx1); indices.Add(idx2); }
-        public void AddUIVertexQuad(UIVertex[] quad)
-        {
-            int s = verts.Count;
-            verts.AddRange(quad);
-            AddTriangle(s, s + 1, s + 2); AddTriangle(s + 2, s + 3, s);
-        }
-        public void AddUIVertexTriangleStream(List<UIVertex> stream)
-        {
-            int s = verts.Count;
-            verts.AddRange(stream);
-            for (int i = 0; i < stream.Count; i++) indices.Add(s + i);
-        }
-        public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = verts[i]; }
-        public void SetUIVertex(UIVertex vertex, int i) { verts[i] = vertex; }
-        public void GetUIVertexStream(List<UIVertex> stream) { stream.Clear(); foreach (var i in indices) stream.Add(verts[i]); }
         public void FillMesh(Mesh mesh)
         {
             mesh.Clear();

@@ -285,10 +285,8 @@ namespace UnityEngine
                 if (w is WaitForEndOfFrame) ready = endOfFrame;
                 else if (endOfFrame) ready = false;
                 else if (w is WaitForSeconds ws) ready = Time.time >= co.until;
-                else if (w is WaitForSecondsRealtime) ready = Time.unscaledTime >= co.until;
                 else if (w is Coroutine inner) ready = inner.done;
                 else if (w is AsyncOperation ao) ready = ao.isDone;
-                else if (w is CustomYieldInstruction cy) ready = !cy.keepWaiting;
                 else ready = true;
                 if (ready) Advance(co);
             }
@@ -316,7 +314,6 @@ namespace UnityEngine
                 co.wait = cur;
                 co.waitedFrame = Time.frameCount;
                 if (cur is WaitForSeconds ws) co.until = Time.time + ws.m_Seconds;
-                else if (cur is WaitForSecondsRealtime wr) co.until = Time.unscaledTime + wr.waitTime;
                 return;
             }
         }
@@ -330,10 +327,6 @@ namespace UnityEngine
         internal static void CancelInvoke(MonoBehaviour owner, string method)
         {
             invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Any(i => i.owner == (object)owner && (method == null || i.method == method));
         }
     }
 }

@@ -11,7 +11,6 @@ namespace UnityEngine
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
     public enum TextAlignment { Left, Center, Right }
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     public class Texture : Object
     {
@@ -49,25 +48,14 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Texture2D associatedAlphaSplitTexture { get { return null; } }
         public Rect rect { get; private set; }
-        public Rect textureRect { get { return rect; } }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Vector4 border { get; private set; }
-        public Bounds bounds { get { return new Bounds(new Vector3((rect.width / 2 - pivot.x) / pixelsPerUnit, (rect.height / 2 - pivot.y) / pixelsPerUnit), new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit)); } }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
             return new Sprite { texture = texture, rect = rect, pivot = Vector2.Scale(pivot, rect.size), pixelsPerUnit = pixelsPerUnit };
         }
-    }
-
-    public struct Bounds
-    {
-        public Vector3 center, size;
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-        public Vector3 extents { get { return size * 0.5f; } }
-        public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
     }
 
     public class Shader : Object
@@ -84,17 +72,13 @@ namespace UnityEngine
         public Material(Material source) { shader = source.shader; props = new Dictionary<string, object>(source.props); keywords = new HashSet<string>(source.keywords); }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public int renderQueue { get; set; } = 3000;
         public void SetColor(string name, Color value) { props[name] = value; }
         public Color GetColor(string name) { return props.TryGetValue(name, out var v) ? (Color)v : Color.white; }
         public void SetFloat(string name, float value) { props[name] = value; }
         public float GetFloat(string name) { return props.TryGetValue(name, out var v) ? (float)v : 0f; }
-        public void SetVector(string name, Vector4 value) { props[name] = value; }
         public void SetTexture(string name, Texture value) { props[name] = value; }
         public Texture GetTexture(string name) { return props.TryGetValue(name, out var v) ? (Texture)v : null; }
         public void EnableKeyword(string keyword) { keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
     }
 
     public sealed class Mesh : Object
@@ -115,15 +99,12 @@ namespace UnityEngine
         public void SetColors(List<Color32> inColors) { colors32 = inColors.ToArray(); }
         public void SetTriangles(List<int> inTriangles, int submesh) { triangles = inTriangles.ToArray(); }
         public void SetTriangles(int[] inTriangles, int submesh) { triangles = (int[])inTriangles.Clone(); }
-        public void RecalculateBounds() { }
-        public void RecalculateNormals() { }
     }
 
     public class MeshFilter : Component
     {
         [SerializeField] Mesh m_Mesh;
         public Mesh mesh { get { return m_Mesh ?? (m_Mesh = new Mesh()); } set { m_Mesh = value; } }
-        public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
     }
 
     public class Renderer : Component
@@ -137,7 +118,7 @@ namespace UnityEngine
     }
     public class MeshRenderer : Renderer { }
     public class SpriteRenderer : Renderer { public Sprite sprite { get; set; } public Color color { get; set; } = Color.white; }
-    public class TrailRenderer : Renderer { public float time { get; set; } = 5f; public bool emitting { get; set; } = true; public void Clear() { } }
+    public class TrailRenderer : Renderer { public float time { get; set; } = 5f; public void Clear() { } }
 
     public class ParticleSystem : Component
     {
@@ -158,7 +139,6 @@ namespace UnityEngine
     {
         public static Camera main { get { return FindObjectOfType<Camera>(); } }
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
         public float aspect { get { return (float)Screen.width / Screen.height; } }
         Vector3 Center { get { return transform.position; } }
         public Vector3 ViewportToWorldPoint(Vector3 p)
@@ -172,22 +152,15 @@ namespace UnityEngine
             return new Vector3((p.x - Center.x) / w + 0.5f, (p.y - Center.y) / h + 0.5f, p.z - Center.z);
         }
         public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
-        public Vector3 ViewportToScreenPoint(Vector3 p) { return new Vector3(p.x * Screen.width, p.y * Screen.height, p.z); }
         public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(ScreenToViewportPoint(p)); }
-        public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
     }
 
     public sealed class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public bool overrideSorting { get; set; }
-        public float scaleFactor { get; set; } = 1f;
-        public float planeDistance { get; set; } = 100f;
-        public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
-        public Canvas rootCanvas { get { Canvas c = this; for (var t = transform.parent; t != null; t = t.parent) { var p = t.GetComponent<Canvas>(); if (p != null) c = p; } return c; } }
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -205,7 +178,6 @@ namespace UnityEngine
         public void SetColor(Color c) { color = c; }
         public Color GetColor() { return color; }
         public void SetAlpha(float a) { color.a = a; }
-        public float GetAlpha() { return color.a; }
         public void SetMesh(Mesh m) { mesh = m; }
         public Mesh GetMesh() { return mesh; }
     }
@@ -213,7 +185,6 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length { get; set; } = 1f;
-        public int samples { get { return (int)(length * frequency); } }
         public int frequency { get; set; } = 44100;
     }
     public sealed class AudioListener : Behaviour { public static float volume { get; set; } = 1f; public static bool pause { get; set; } }
@@ -227,8 +198,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public bool isPlaying
         {
             get
@@ -246,16 +215,13 @@ namespace UnityEngine
         public void Play() { playing = true; paused = false; startedAt = Time.time; }
         public void Stop() { playing = false; paused = false; }
         public void Pause() { if (playing) { pausedAt = time; paused = true; } }
-        public void UnPause() { if (paused) { paused = false; time = pausedAt; } }
-        public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
     }
 
     public struct CharacterInfo
     {
         public int index, size;
         public FontStyle style;
-        public int advance, glyphWidth, glyphHeight, minX, maxX, minY, maxY, bearing;
+        public int advance, glyphWidth, glyphHeight, minX, maxX, minY, maxY;
         public Vector2 uvBottomLeft, uvBottomRight, uvTopLeft, uvTopRight;
     }
 
@@ -314,13 +280,13 @@ namespace UnityEngine.Sprites
         public static Vector4 GetOuterUV(Sprite sprite)
         {
             if (sprite == null || sprite.texture == null) return new Vector4(0, 0, 1, 1);
-            var r = sprite.textureRect; float w = sprite.texture.width, h = sprite.texture.height;
+            var r = sprite.rect; float w = sprite.texture.width, h = sprite.texture.height;
             return new Vector4(r.xMin / w, r.yMin / h, r.xMax / w, r.yMax / h);
         }
         public static Vector4 GetInnerUV(Sprite sprite)
         {
             if (sprite == null || sprite.texture == null) return new Vector4(0, 0, 1, 1);
-            var r = sprite.textureRect; var b = sprite.border; float w = sprite.texture.width, h = sprite.texture.height;
+            var r = sprite.rect; var b = sprite.border; float w = sprite.texture.width, h = sprite.texture.height;
             return new Vector4((r.xMin + b.x) / w, (r.yMin + b.y) / h, (r.xMax - b.z) / w, (r.yMax - b.w) / h);
         }
         public static Vector4 GetPadding(Sprite sprite) { return Vector4.zero; }

@@ -61,7 +61,6 @@ namespace UnityEngine
         }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
         public static void Save()
         {
             File.WriteAllLines(FilePath, Values.Select(kv => Escape(kv.Key) + "\t" + Escape(kv.Value)));
@@ -134,10 +133,7 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get { return EngineLoop.sceneNames.IndexOf(name); } }
-        public bool isLoaded { get { return true; } }
     }
-    public enum LoadSceneMode { Single, Additive }
 
     public static class SceneManager
     {

@@ -328,8 +328,8 @@ public class WeaponTests : EngineTest
         {
             Player.Current.transform.localPosition += move;
             EngineLoop.Run(3);
-            foreach (Transform drone in passifs[1].transform)
-                Assert.Equal(100f, (drone.position - Player.Current.transform.position).magnitude, 2);
+            for (int i = 0; i < passifs[1].transform.childCount; i++)
+                Assert.Equal(100f, (passifs[1].transform.GetChild(i).position - Player.Current.transform.position).magnitude, 2);
         }
         NewShots(pool, seen);
         Assert.True(EngineLoop.RunUntil(() => NewShots(pool, seen).Exists(b => (b.center - Ship).magnitude > 0.03f), 60), "a drone fires");
