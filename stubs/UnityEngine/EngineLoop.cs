@@ -46,7 +46,7 @@ namespace UnityEngine
             for (int pass = 0; pass < 10 && objects.Count > 0; pass++)
                 foreach (var g in objects.ToArray()) if (!g) objects.Remove(g); else if (g.transform.parent == null) DestroyNow(g);
             objects.Clear(); live.Clear(); awake.Clear(); started.Clear(); coroutines.Clear(); invokes.Clear(); delays.Clear();
-            pendingDestroy.Clear(); dirtyGraphics.Clear(); resources.Clear(); exceptions.Clear(); scenes.Clear(); sceneNames.Clear();
+            pendingDestroy.Clear(); disabledForDestroy.Clear(); dirtyGraphics.Clear(); resources.Clear(); exceptions.Clear(); scenes.Clear(); sceneNames.Clear();
             pendingScene = null; pendingAsync = null; activeScene = "";
             Time.Reset();
             if (persistentDataPath != null) Application.persistentDataPath = persistentDataPath;
@@ -172,6 +172,8 @@ namespace UnityEngine
             if (o.destroyed) return;
             if (o is GameObject g)
             {
+                // as Unity: the whole hierarchy is deactivated (OnDisable everywhere) before anything in it is destroyed
+                if (g.activeInHierarchy) DisableTree(g);
                 foreach (var t in g.transform.children.ToArray()) if (t) DestroyNow(t.gameObject);
                 bool active = g.activeInHierarchy;
                 foreach (var c in g.components.ToArray()) DestroyComponent(c, active);
@@ -188,10 +190,19 @@ namespace UnityEngine
             else o.destroyed = true;
         }
 
+        static readonly HashSet<Component> disabledForDestroy = new HashSet<Component>();
+        static void DisableTree(GameObject g)
+        {
+            foreach (var c in g.components.ToArray())
+                if (c && c is Behaviour b && b.enabled && awake.Contains(c) && disabledForDestroy.Add(c)) Call(c, "OnDisable", null);
+            foreach (var t in g.transform.children.ToArray()) if (t && t.gameObject.activeSelf) DisableTree(t.gameObject);
+        }
+
         static void DestroyComponent(Component c, bool active)
         {
             if (c.destroyed) return;
-            if (active && c is Behaviour b && b.enabled && awake.Contains(c)) Call(c, "OnDisable", null);
+            if (active && c is Behaviour b && b.enabled && awake.Contains(c) && !disabledForDestroy.Remove(c)) Call(c, "OnDisable", null);
+            disabledForDestroy.Remove(c);
             if (awake.Contains(c)) Call(c, "OnDestroy", null);
             if (c is MonoBehaviour mb) { StopAllCoroutines(mb); invokes.RemoveAll(i => i.owner == (object)mb); }
             c.destroyed = true;
