@@ -1,4 +1,7 @@
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -19,12 +22,22 @@ public class LevelEndTests : EngineTest
     static Menu Open(IngameMode mode, int world = 0, int level = 0)
     {
         Scenes.Register();
-        Scenes.Managers();
+        if (!Data.I) Scenes.Managers();
         Data.I.pref_lastMode.val = mode;
         Data.I.pref_lastWorld.val = world;
         Data.I.pref_lastLevel.val = level;
         EngineLoop.LoadFirstScene("InGame");
         Assert.True(EngineLoop.RunUntil(() => Menu.I.pan_startPlaying.activeSelf, 120), "the level loaded, waiting for the finger");
+        return Menu.I;
+    }
+
+    // What the loading screen does once it is up: the scene the game asked for.
+    static Menu Loaded()
+    {
+        EngineLoop.Step();
+        Assert.Equal("Loading", SceneManager.GetActiveScene().name);
+        SceneManager.LoadSceneAsync(LoadingScreen.loadingTo.ToString());
+        Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "InGame" && Menu.I && Menu.I.pan_startPlaying.activeSelf, 120), "the level loaded");
         return Menu.I;
     }
 
@@ -115,5 +128,91 @@ public class LevelEndTests : EngineTest
         Click(menu, "pan_gameOver/Retry");
         EngineLoop.Step();
         Assert.Equal(LoadingScreen.LoadingTo.InGame, LoadingScreen.loadingTo);
+    }
+
+    static void Set(object o, string field, object value) { o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value); }
+
+    static SOSRewardFieldRange Range(float min, float max)
+    {
+        var r = new SOSRewardFieldRange();
+        Set(r, "_range", new Vector2(min, max));
+        return r;
+    }
+
+    // The level selector's SOS manager (that scene is built elsewhere): it rolls the next mission and its rewards on a
+    // level already finished, here level 1; the pre-level panel then starts it.
+    static Menu OpenSos()
+    {
+        Scenes.Register();
+        Scenes.Managers();
+        Data.I.pref_missionsDone[0, 1, 0] = true;
+        Data.I.pref_tiers(Data.WeaponType.Ship)[1] = 0;
+        var reward = new SOSReward();
+        foreach (var (f, r) in new[] { ("_coinsRange", Range(1000, 2000)), ("_tokensRange", Range(1, 3)), ("_bonusRange", Range(1, 3)), ("_cardCount", Range(1, 2)), ("_crystalsRange", Range(10, 20)) })
+            Set(reward, f, r);
+        Set(reward, "_specificAvatarIndices", new[] { 3 });
+        Set(reward, "_mainWeaponRate", 1f);
+        var sos = new GameObject("SOS").AddComponent<SOSManager>();
+        Set(sos, "_reward", reward);
+        EngineLoop.Step();
+        Assert.True(sos.IsSOS(0, 1));
+        Data.I.pref_lastLevel.val = 1;  // as PreLevel.Init on the level's button
+        var preLevel = new GameObject("PreLevel");
+        preLevel.SetActive(false);
+        preLevel.AddComponent<PreLevel>().GoToInGame();
+        Assert.False(sos.IsSOS(0, 1));
+        var menu = Loaded();
+        Assert.True(menu.ennemySP.isSos);
+        Assert.Equal(15, Score.I.sosMaxScore);
+        return menu;
+    }
+
+    // The finger brings the ship over the lowest astronaut still high enough to be caught.
+    static bool Hover(Bullets astronauts)
+    {
+        int low = -1;
+        for (int i = 0; i < astronauts.count; i++)
+            if (astronauts.bullets[i].center.y > 0.15f && (low < 0 || astronauts.bullets[i].center.y < astronauts.bullets[low].center.y)) low = i;
+        if (low >= 0) Player.Current.transform.localPosition = astronauts.toLocalPosition(astronauts.bullets[low].center);
+        Touch(Player.newShip && !Player.invulnerable ? TouchPhase.Began : TouchPhase.Stationary);  // back on the screen for a new ship
+        return true;
+    }
+
+    [Fact]
+    public void SosAstronautsAreRescuedByHoveringLostOffScreenAndTheRankChestGivesTheRolledRewards()
+    {
+        var menu = OpenSos();
+        int coins = Data.I.pref_sos_reward_coins.val, card = Data.I.pref_sos_reward_card_index[1], tokens = Data.I.pref_sos_reward_tokens.val;
+        Assert.InRange(coins, 1000, 2000);
+        Hold(menu);
+        var astronauts = menu.ennemySP.bulletRescue.bullets;
+        Assert.True(EngineLoop.RunUntil(() => astronauts.count == 1, 300), "an astronaut comes in");
+        Vector2 from = astronauts.bullets[0].center;
+        EngineLoop.Step();
+        Assert.Equal(from.x, astronauts.bullets[0].center.x, 3);
+        Assert.InRange(astronauts.bullets[0].center.y, 0.5f, from.y - 0.001f);
+        // hovered until caught, one after the other: the counter rises
+        for (int n = 1; n <= SOSManager.RankB; n++)
+            Assert.True(EngineLoop.RunUntil(() => Hover(astronauts) && Score.I.sosScore == n, 120), "rescued " + n + " dead=" + Player.Current.dead + " n=" + astronauts.count + " lost=" + Score.I.txt_txtEvent.text + " ys=" + string.Join(",", System.Linq.Enumerable.Range(0, astronauts.count).Select(i => astronauts.bullets[i].center.y)));
+        Assert.Equal(SOSManager.RankB, Data.I.pref_sos_saved_astronauts.val);
+        // left alone, they go down and out of the screen: lost
+        Assert.True(EngineLoop.RunUntil(() => Score.I.txt_txtEvent.text == "sos_fail_rescue", 600), "lost");
+        Assert.True(EngineLoop.RunUntil(() => Hover(astronauts) && GoodJobManager.instance.isActive, 3000), "the SOS good job " + GameOverManager.instance.isOnScreen + " " + Score.I.sosScore + " " + menu.ennemySP.progress + " " + ConfigIngame.levelEnded + " " + astronauts.count + " " + Player.Current.dead + " " + PlayerLifes.GetLifes());
+        int score = Score.I.sosScore;
+        Assert.InRange(score, SOSManager.RankB, SOSManager.RankA - 1);
+
+        // rank B (10 to 14 rescued): the card of rank B, no crystals; the chest opens on a touch
+        var pan = menu.transform.parent.Find("pan_goodJobSos");
+        Assert.True(pan.gameObject.activeSelf);
+        Assert.Equal(score + "/15", pan.Find("Score").GetComponent<Text>().text);
+        Assert.True(EngineLoop.RunUntil(() => pan.Find("pan_chest").gameObject.activeSelf, 600), "the chest");
+        int before = Data.I.pref_coins.val, crystals = Data.I.pref_crystals.val;
+        EngineLoop.Run(40);
+        pan.Find("pan_chest/Chest/Touch").GetComponent<AdvancedButton>().onClick.Invoke();
+        Assert.True(EngineLoop.RunUntil(() => pan.Find("pan_buttons").gameObject.activeSelf, 600), "the chest opened");
+        Assert.Equal(before + coins, Data.I.pref_coins.val);
+        Assert.Equal(crystals, Data.I.pref_crystals.val);
+        Assert.Equal(tokens, Data.I.pref_nbFreeShop.val);
+        Assert.True(Data.GetItemTiers(Data.WeaponType.Ship, card) >= 0);
     }
 }
