@@ -215,4 +215,29 @@ public class LevelEndTests : EngineTest
         Assert.Equal(tokens, Data.I.pref_nbFreeShop.val);
         Assert.True(Data.GetItemTiers(Data.WeaponType.Ship, card) >= 0);
     }
+
+    [Fact]
+    public void SosGameOverWhenTooFewAreLeftOffersTheVideoRetryWhichStartsTheMissionAgain()
+    {
+        var menu = OpenSos();
+        Hold(menu);
+        // none rescued: once fewer are left than rank C asks for, the mission fails
+        Assert.True(EngineLoop.RunUntil(() => { Touch(Player.newShip && !Player.invulnerable ? TouchPhase.Began : TouchPhase.Stationary); return GameOverManager.instance.isOnScreen; }, 6000), "game over");
+        var over = menu.transform.parent.Find("GameOverSos");
+        Assert.True(over.Find("pan_gameOverSos").gameObject.activeSelf);
+        Assert.Equal("sos_lose_rescue", over.Find("Intro").GetComponent<Text>().text);
+        Assert.Equal(0, Score.I.sosScore);
+        Assert.Equal(SOSManager.RankC - 1, 15 - (int)typeof(GameOverSos).GetField("_rescueCountGone", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(over.GetComponent<GameOverSos>()));
+
+        // the video watched to its end: the mission again, from its start
+        over.Find("Video").GetComponent<AdvancedButton>().onClick.Invoke();
+        menu = Loaded();
+        Assert.Single(AndroidPlugin.Adskit.videosShown);
+        Assert.Equal(1, GameOverSos.nbRetrySOS);
+        Assert.True(menu.ennemySP.isSos);
+        Assert.Equal((0, 15), (Score.I.sosScore, Score.I.sosMaxScore));
+        Assert.False(GameOverManager.instance.isOnScreen);
+        Hold(menu);
+        Assert.True(EngineLoop.RunUntil(() => menu.ennemySP.bulletRescue.bullets.count > 0, 300), "the astronauts come in again");
+    }
 }
