@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -122,12 +121,13 @@ public class LevelEndTests : EngineTest
         Assert.True(EngineLoop.RunUntil(() => GameOverManager.instance.isOnScreen, 600), "game over");
         Assert.True(menu.transform.parent.Find("pan_gameOver").gameObject.activeSelf);
         Assert.False(menu.pan_game.activeSelf);
-        Assert.Null(PlayerStats.stats);  // the level's statistics went into the quests
-        Assert.Equal(3, Data.I.pref_quests_death.val);
-        Assert.False(Data.I.pref_missionsDone[0, 0, 0]);
+        EngineLoop.Run(300);  // the waves go on behind it
         Click(menu, "pan_gameOver/Retry");
         EngineLoop.Step();
         Assert.Equal(LoadingScreen.LoadingTo.InGame, LoadingScreen.loadingTo);
+        Assert.Null(PlayerStats.stats);  // the level's statistics went into the quests
+        Assert.Equal(3, Data.I.pref_quests_death.val);
+        Assert.False(Data.I.pref_missionsDone[0, 0, 0]);
     }
 
     static void Set(object o, string field, object value) { o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value); }
@@ -193,11 +193,11 @@ public class LevelEndTests : EngineTest
         Assert.InRange(astronauts.bullets[0].center.y, 0.5f, from.y - 0.001f);
         // hovered until caught, one after the other: the counter rises
         for (int n = 1; n <= SOSManager.RankB; n++)
-            Assert.True(EngineLoop.RunUntil(() => Hover(astronauts) && Score.I.sosScore == n, 120), "rescued " + n + " dead=" + Player.Current.dead + " n=" + astronauts.count + " lost=" + Score.I.txt_txtEvent.text + " ys=" + string.Join(",", System.Linq.Enumerable.Range(0, astronauts.count).Select(i => astronauts.bullets[i].center.y)));
+            Assert.True(EngineLoop.RunUntil(() => Hover(astronauts) && Score.I.sosScore == n, 120), "rescued " + n);
         Assert.Equal(SOSManager.RankB, Data.I.pref_sos_saved_astronauts.val);
         // left alone, they go down and out of the screen: lost
-        Assert.True(EngineLoop.RunUntil(() => Score.I.txt_txtEvent.text == "sos_fail_rescue", 600), "lost");
-        Assert.True(EngineLoop.RunUntil(() => Hover(astronauts) && GoodJobManager.instance.isActive, 3000), "the SOS good job " + GameOverManager.instance.isOnScreen + " " + Score.I.sosScore + " " + menu.ennemySP.progress + " " + ConfigIngame.levelEnded + " " + astronauts.count + " " + Player.Current.dead + " " + PlayerLifes.GetLifes());
+        Assert.True(EngineLoop.RunUntil(() => Score.I.txt_txtEvent.text == "Astronaut lost!", 600), "lost");
+        Assert.True(EngineLoop.RunUntil(() => Hover(astronauts) && GoodJobManager.instance.isActive, 3000), "the SOS good job");
         int score = Score.I.sosScore;
         Assert.InRange(score, SOSManager.RankB, SOSManager.RankA - 1);
 
@@ -225,7 +225,7 @@ public class LevelEndTests : EngineTest
         Assert.True(EngineLoop.RunUntil(() => { Touch(Player.newShip && !Player.invulnerable ? TouchPhase.Began : TouchPhase.Stationary); return GameOverManager.instance.isOnScreen; }, 6000), "game over");
         var over = menu.transform.parent.Find("GameOverSos");
         Assert.True(over.Find("pan_gameOverSos").gameObject.activeSelf);
-        Assert.Equal("sos_lose_rescue", over.Find("Intro").GetComponent<Text>().text);
+        Assert.Equal("Too many astronauts lost!", over.Find("Intro").GetComponent<Text>().text);
         Assert.Equal(0, Score.I.sosScore);
         Assert.Equal(SOSManager.RankC - 1, 15 - (int)typeof(GameOverSos).GetField("_rescueCountGone", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(over.GetComponent<GameOverSos>()));
 
@@ -239,5 +239,66 @@ public class LevelEndTests : EngineTest
         Assert.False(GameOverManager.instance.isOnScreen);
         Hold(menu);
         Assert.True(EngineLoop.RunUntil(() => menu.ennemySP.bulletRescue.bullets.count > 0, 300), "the astronauts come in again");
+    }
+
+    // The game played with the finger on the screen, back on it for each new ship.
+    static bool Play(System.Func<bool> until, int frames)
+    {
+        return EngineLoop.RunUntil(() => { Touch(Player.newShip && !Player.invulnerable ? TouchPhase.Began : TouchPhase.Stationary); return until(); }, frames);
+    }
+
+    // A stage has begun: the stage counter, the saved stage, the bar and the difficulty of DifficultyForInfinity.
+    static void StageBegun(int stage)
+    {
+        Assert.True(Play(() => InfiniteParams.InfiniteProxy.stage == stage, 2000), "stage " + stage);
+        Assert.Equal(stage - 1, Data.I.pref_lastStage.val);
+        Assert.Equal(stage.ToString(), InfiniteProgressionBar.instance.txt_stage.text);
+        int level = (int)typeof(DifficultyForInfinity).GetMethod("EvaluateLevelDifficulty", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { (float)stage });
+        Assert.Equal(ConfigIngame.GetScaleDamage(level), ConfigIngame.level_bonus);
+        Assert.InRange(Data.I.pref_lastDifficulty.val, 0, 2);
+    }
+
+    [Fact]
+    public void InfiniteStagesFollowWithTheirDifficultyAPaidCheckpointRestartsThereAndStageRewardsAreCounted()
+    {
+        Scenes.Managers();
+        Data.I.pref_lastStage.val = 4;  // a run that reached stage 5
+        var menu = Open(IngameMode.Infinite, 0, -1);
+        InfiniteProgressionBar.instance.baseDuration = 3;
+        Hold(menu);
+        StageBegun(5);
+
+        // half-way through the stage, the bonus wave: the enemies then on the screen are shot down, and the stage
+        // rewards they drop are pulled to the ship, picked up and counted
+        var ennemies = menu.ennemySP.ennemysMover;
+        Assert.True(Play(() => InfiniteProgressionBar.instance.fill.fillAmount > 0.55f, 1000), "half-way");
+        for (int i = ennemies.bullets.count - 1; i >= 0; i--) ennemies.HasBeenHit(i, 1e9f);
+        Assert.True(ConfigIngame.I.bonusMover.bullets.count > 0, "rewards dropped");
+        Assert.True(Play(() => ConfigIngame.I.bonusMover.bullets.count == 0, 600), "the rewards picked up");
+        Assert.True(Data.I.pref_coins.val + Data.I.pref_crystals.val > 0);
+
+        // after the fifth stage the checkpoint line comes down; once the ship is past it, it is the run's checkpoint
+        Assert.True(Play(() => BulletMoverCheckpoint.instance.bullets.count == 1, 1000), "the checkpoint");
+        Assert.True(Play(() => Data.I.pref_lastCheckpointStage.val == 5, 600), "the checkpoint crossed");
+        StageBegun(6);
+
+        // every ship lost
+        Assert.True(Play(() => { if (!Player.invulnerable && !Player.Current.dead && !Player.Current.pHitbox.invulnerable) Player.Current.Destroyed(); return GameOverManager.instance.isOnScreen; }, 3000), "game over");
+        var over = menu.transform.parent.Find("GameOverInfinite/pan_gameOverInfinite");
+        Assert.True(over.gameObject.activeSelf);
+        Assert.Equal("Stage 6", over.Find("Stage").GetComponent<Text>().text);
+        Assert.True(over.Find("Rewards").childCount > 0);
+        Assert.False(over.Find("NoReward").gameObject.activeSelf);
+
+        // the checkpoint paid: the run again from the stage after it
+        int coins = Data.I.pref_coins.val += 5000;
+        over.Find("RetryFromCheckpoint").GetComponent<AdvancedButton>().onClick.Invoke();
+        Assert.True(menu.pan_confirmPayCheckpoint.activeSelf);
+        Assert.Equal("5000", menu.txt_checkpointPrice.text);
+        menu.pan_confirmPayCheckpoint.transform.Find("Pay").GetComponent<AdvancedButton>().onClick.Invoke();
+        Assert.Equal(coins - 5000, Data.I.pref_coins.val);
+        menu = Loaded();
+        Hold(menu);
+        StageBegun(6);
     }
 }

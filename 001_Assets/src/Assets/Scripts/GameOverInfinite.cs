@@ -57,6 +57,8 @@ public class GameOverInfinite : MonoBehaviour
         }
 
         Give(type, qty, id, level);
+        if (type == RouletteShop.ItemType.Coins || type == RouletteShop.ItemType.Crystals || type == RouletteShop.ItemType.Token)
+            id = 0;  // they come with no id: their icon is the first one
 
         RouletteShop.ItemConfig item = _items.Find(x => x.itemType == type && x.itemID == id);
         if (item == null)

@@ -27,6 +27,10 @@ public class GameOverManager : MonoBehaviour
 
     void OnDestroy()
     {
+        // the game over is left (retry or quit): the level's statistics go into the quests; not before, as the
+        // waves go on behind the game over screen and count their enemies in them
+        if (_ended && PlayerStats.stats != null && Data.I.pref_lastMode.val != IngameMode.Daily)
+            PlayerStats.FinishGame(false);
         if (_instance == this)
             _instance = null;
     }
@@ -86,7 +90,7 @@ public class GameOverManager : MonoBehaviour
     }
 
     /// <summary>
-    /// What every game over does once: the level's statistics go into the quests, and the game over is tracked.
+    /// What every game over does once: the game over is tracked and the music stops.
     /// </summary>
     public void OnEndGame()
     {
@@ -98,9 +102,6 @@ public class GameOverManager : MonoBehaviour
             CommonAnalytics.TrackGameOver(LevelSelector.LevelInfo, Data.I.pref_lastStage.val + 1);
         else
             CommonAnalytics.TrackGameOver(LevelSelector.LevelInfo, (int)Score.score);
-
-        if (PlayerStats.stats != null && Data.I.pref_lastMode.val != IngameMode.Daily)
-            PlayerStats.FinishGame(false);
 
         SoundLibrary.instance.PauseInGameMusic();
     }
