@@ -301,4 +301,78 @@ public class LevelEndTests : EngineTest
         Hold(menu);
         StageBegun(6);
     }
+
+    // The level selector's daily level button of a day (that scene is built elsewhere), with the pre-level panel it starts.
+    static DailyLevel DailyButton(int day)
+    {
+        var list = new GameObject("DailyLevels");
+        DailyLevel d = null;
+        for (int i = 0; i <= day; i++)
+        {
+            d = new GameObject("Day" + i).AddComponent<DailyLevel>();
+            d.transform.SetParent(list.transform);
+            d.startBtn = d.gameObject.AddComponent<AdvancedButton>();
+            d.init();
+        }
+        if (!PreLevel.I)
+        {
+            var preLevel = new GameObject("PreLevel").AddComponent<PreLevel>();
+            Set(preLevel, "path_planetIllu", new string[0]);
+            Set(preLevel, "path_infinitIllu", new string[0]);
+            preLevel.img_SOSillu = preLevel.gameObject.AddComponent<Image>();
+        }
+        return d;
+    }
+
+    // The app opened again: the daily manager of the new session.
+    static int[] Reopen()
+    {
+        Object.DestroyImmediate(Object.FindObjectOfType<DailyLevelManager>());
+        new GameObject("Plugin").AddComponent<DailyLevelManager>().count_days = 3;
+        var m = DailyLevelManager.I;
+        return new[] { Data.I.pref_daily_level_selected[0], Data.I.pref_daily_level_selected[1], Data.I.pref_daily_level_selected[2] };
+    }
+
+    [Fact]
+    public void TheDailyLevelIsTheSameAllDayChangesTheNextDayAndGivesItsRewardOnce()
+    {
+        Scenes.Register();
+        Scenes.Managers();
+        for (int l = 0; l < Data.levelsPerWorld; l++) Data.I.pref_missionsDone[0, l, 0] = true;  // the first planet done
+        int[] today = Reopen();
+        Assert.All(today, l => Assert.InRange(l, 0, 99));
+        Assert.Equal(today, Reopen());
+
+        DailyButton(0).startBtn.onClick.Invoke();
+        Assert.Equal(IngameMode.Daily, Data.I.pref_lastMode.val);
+        Assert.Equal(today[0], Data.I.pref_lastLevel.val);
+        var menu = Loaded();
+        Hold(menu);
+        Assert.True(EngineLoop.RunUntil(() => ConfigIngame.levelEnded, 3000), "the level ends");
+        int coins = GoodJobManager.instance.ComputeBaseCoins(), xp = GoodJobManager.instance.ComputeBaseXp();
+        Assert.True(EngineLoop.RunUntil(() => GoodJobManager.instance.isActive, 600), "the good job screen");
+        Assert.True(menu.transform.parent.Find("pan_goodJobDaily").gameObject.activeSelf);
+        Assert.Equal((coins, xp), (Data.I.pref_coins.val, Data.I.pref_playerExp.val));
+        Assert.True(Data.I.pref_daily_level_Done[0]);
+
+        // done: its button starts nothing; played again all the same, it gives nothing
+        menu.transform.parent.Find("pan_goodJobDaily/Next").GetComponent<AdvancedButton>().onClick.Invoke();
+        EngineLoop.Step();
+        Assert.Equal("Loading", SceneManager.GetActiveScene().name);
+        Data.I.pref_lastMode.val = IngameMode.Normal;
+        DailyButton(0).startBtn.onClick.Invoke();
+        Assert.Equal(IngameMode.Normal, Data.I.pref_lastMode.val);
+        menu = Open(IngameMode.Daily, 0, today[0]);
+        Hold(menu);
+        Assert.True(EngineLoop.RunUntil(() => GoodJobManager.instance.isActive, 3600), "the good job screen");
+        Assert.Equal((coins, xp), (Data.I.pref_coins.val, Data.I.pref_playerExp.val));
+
+        // the next day (the date the manager set has come): new levels, none done
+        Assert.True(Data.I.pref_daily_level_date.val > System.DateTime.Now);
+        Data.I.pref_daily_level_date.val = System.DateTime.Now;
+        int[] tomorrow = Reopen();
+        Assert.NotEqual(today, tomorrow);
+        Assert.False(Data.I.pref_daily_level_Done[0]);
+        Assert.True(Data.I.pref_daily_level_date.val > System.DateTime.Now);
+    }
 }

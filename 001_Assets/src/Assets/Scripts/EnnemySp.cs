@@ -164,7 +164,7 @@ public class EnnemySp : MonoBehaviour
                 ResLoader.I.WithRes<TextAsset>("generated_levels", delegate (TextAsset levels)
                 {
                     var serialized = EnnemyWaveMultiSeqFlat.unserList(new NetStream(levels.bytes, 0, levels.bytes.Length));
-                    ILevel level = serialized[Data.I.pref_lastLevel.val];
+                    ILevel level = serialized[Data.I.pref_lastLevel.val % serialized.Count];
 
                     this.LoadLevel(level, type);
                 });
