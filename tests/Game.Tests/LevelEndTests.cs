@@ -146,7 +146,6 @@ public class LevelEndTests : EngineTest
         Scenes.Register();
         Scenes.Managers();
         Data.I.pref_missionsDone[0, 1, 0] = true;
-        Data.I.pref_tiers(Data.WeaponType.Ship)[1] = 0;
         var reward = new SOSReward();
         foreach (var (f, r) in new[] { ("_coinsRange", Range(1000, 2000)), ("_tokensRange", Range(1, 3)), ("_bonusRange", Range(1, 3)), ("_cardCount", Range(1, 2)), ("_crystalsRange", Range(10, 20)) })
             Set(reward, f, r);
@@ -206,14 +205,14 @@ public class LevelEndTests : EngineTest
         Assert.True(pan.gameObject.activeSelf);
         Assert.Equal(score + "/15", pan.Find("Score").GetComponent<Text>().text);
         Assert.True(EngineLoop.RunUntil(() => pan.Find("pan_chest").gameObject.activeSelf, 600), "the chest");
-        int before = Data.I.pref_coins.val, crystals = Data.I.pref_crystals.val;
+        int before = Data.I.pref_coins.val, crystals = Data.I.pref_crystals.val, cards = Data.I.pref_nb(Data.WeaponType.Ship)[card];
         EngineLoop.Run(40);
         pan.Find("pan_chest/Chest/Touch").GetComponent<AdvancedButton>().onClick.Invoke();
         Assert.True(EngineLoop.RunUntil(() => pan.Find("pan_buttons").gameObject.activeSelf, 600), "the chest opened");
         Assert.Equal(before + coins, Data.I.pref_coins.val);
         Assert.Equal(crystals, Data.I.pref_crystals.val);
         Assert.Equal(tokens, Data.I.pref_nbFreeShop.val);
-        Assert.True(Data.GetItemTiers(Data.WeaponType.Ship, card) >= 0);
+        Assert.Equal(cards + 1, Data.I.pref_nb(Data.WeaponType.Ship)[card]);
     }
 
     [Fact]
@@ -268,12 +267,11 @@ public class LevelEndTests : EngineTest
         Hold(menu);
         StageBegun(5);
 
-        // half-way through the stage, the bonus wave: the enemies then on the screen are shot down, and the stage
-        // rewards they drop are pulled to the ship, picked up and counted
+        // from half-way through the stage the waves carry its rewards: the enemies are shot down until rewards drop,
+        // which are pulled to the ship, picked up and counted
         var ennemies = menu.ennemySP.ennemysMover;
         Assert.True(Play(() => InfiniteProgressionBar.instance.fill.fillAmount > 0.55f, 1000), "half-way");
-        for (int i = ennemies.bullets.count - 1; i >= 0; i--) ennemies.HasBeenHit(i, 1e9f);
-        Assert.True(ConfigIngame.I.bonusMover.bullets.count > 0, "rewards dropped");
+        Assert.True(Play(() => { for (int i = ennemies.bullets.count - 1; i >= 0; i--) ennemies.HasBeenHit(i, 1e9f); return ConfigIngame.I.bonusMover.bullets.count > 0; }, 1000), "rewards dropped");
         Assert.True(Play(() => ConfigIngame.I.bonusMover.bullets.count == 0, 600), "the rewards picked up");
         Assert.True(Data.I.pref_coins.val + Data.I.pref_crystals.val > 0);
 
@@ -374,5 +372,29 @@ public class LevelEndTests : EngineTest
         Assert.NotEqual(today, tomorrow);
         Assert.False(Data.I.pref_daily_level_Done[0]);
         Assert.True(Data.I.pref_daily_level_date.val > System.DateTime.Now);
+    }
+
+    // The chest of each rank: C the rolled coins and items, B adds the rank B card, A the rank A card and the crystals.
+    [Theory]
+    [InlineData(9, false, false)]
+    [InlineData(10, true, false)]
+    [InlineData(14, true, false)]
+    [InlineData(15, true, true)]
+    public void SosChestRewardsFollowTheRanks(int rescued, bool card, bool crystals)
+    {
+        OpenSos();
+        Score.I.sosScore = rescued;
+        var sos = GoodJobManager.instance.goodJobSos;
+        sos.Init();
+        var types = new System.Collections.Generic.List<RouletteShop.ItemType>();
+        foreach (var item in sos.popup_packReward.items) if (item.gameObject.activeSelf) types.Add(item.itemConfig.itemType);
+        Assert.Contains(RouletteShop.ItemType.Coins, types);
+        Assert.Equal(card, types.Contains(RouletteShop.ItemType.Ship));
+        Assert.Equal(crystals, types.Contains(RouletteShop.ItemType.Crystals));
+        int id = Data.I.pref_sos_reward_card_index[rescued == SOSManager.RankA ? 2 : 1];
+        int gems = Data.I.pref_crystals.val, cards = Data.I.pref_nb(Data.WeaponType.Ship)[id];
+        sos.EarnReward();
+        Assert.Equal(gems + (crystals ? Data.I.pref_sos_reward_crystals.val : 0), Data.I.pref_crystals.val);
+        Assert.Equal(cards + (card ? 1 : 0), Data.I.pref_nb(Data.WeaponType.Ship)[id]);
     }
 }
