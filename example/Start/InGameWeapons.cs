@@ -39,9 +39,7 @@ public static partial class Scenes
         notif.icn_notif_L = Add<Image>("Icon", notif.pan_notif_L.transform);
         notif.icn_notif_R = Add<Image>("Icon", notif.pan_notif_R.transform);
         notif.icns = new Sprite[System.Enum.GetValues(typeof(RouletteShop.ItemType)).Length];
-        var gameOverInfinite = Node("GameOverInfinite", canvas).gameObject.AddComponent<GameOverInfinite>();
-        gameOverInfinite.notifReward = notif;
-        canvas.GetComponentInChildren<GameOverManager>(true)._gameOverInfinite = gameOverInfinite;
+        canvas.GetComponentInChildren<GameOverManager>(true)._gameOverInfinite.notifReward = notif;
 
         Passives(menu, ennemyBullets);
         Rage(canvas);

@@ -1,0 +1,400 @@
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>The end of a level in the InGame scene (example/Start's builder) on the shipped levels: good job, game over, SOS, infinite, daily.</summary>
+public class LevelEndTests : EngineTest
+{
+    public LevelEndTests() { ConfigIngame.levelEnded = false; }
+
+    public override void Dispose()
+    {
+        var thrown = EngineLoop.exceptions.ToArray();
+        base.Dispose();
+        Assert.Empty(thrown);
+    }
+
+    // The managers first (as the Loading scene leaves them), the mode and level the level selector would set, then the game scene.
+    static Menu Open(IngameMode mode, int world = 0, int level = 0)
+    {
+        Scenes.Register();
+        if (!Data.I) Scenes.Managers();
+        Data.I.pref_lastMode.val = mode;
+        Data.I.pref_lastWorld.val = world;
+        Data.I.pref_lastLevel.val = level;
+        EngineLoop.LoadFirstScene("InGame");
+        Assert.True(EngineLoop.RunUntil(() => Menu.I.pan_startPlaying.activeSelf, 120), "the level loaded, waiting for the finger");
+        return Menu.I;
+    }
+
+    // What the loading screen does once it is up: the scene the game asked for.
+    static Menu Loaded()
+    {
+        EngineLoop.Step();
+        Assert.Equal("Loading", SceneManager.GetActiveScene().name);
+        SceneManager.LoadSceneAsync(LoadingScreen.loadingTo.ToString());
+        Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "InGame" && Menu.I && Menu.I.pan_startPlaying.activeSelf, 120), "the level loaded");
+        return Menu.I;
+    }
+
+    // The finger held on "hold to play" until the countdown lets the game run.
+    static void Hold(Menu menu)
+    {
+        Input.mousePosition = new Vector2(540, 500);
+        Input.touches = new[] { new Touch { phase = TouchPhase.Stationary, position = Input.mousePosition } };
+        menu.timerBeforeStart.OnPointerDown(new PointerEventData { position = Input.mousePosition });
+        Assert.True(EngineLoop.RunUntil(() => menu.timerBeforeStart.canPlay && !menu.pan_startPlaying.activeSelf, 200), "the countdown ends");
+    }
+
+    static void Click(Menu menu, string path) { menu.transform.parent.Find(path).GetComponent<AdvancedButton>().onClick.Invoke(); }
+
+    [Fact]
+    public void FinishingLevelZeroGivesTheComputedCoinsAndXpRecordsItsMedalAndUnlocksLevelOne()
+    {
+        var menu = Open(IngameMode.Normal);
+        Assert.Equal(0, Data.I.ComputeLastLevelUnlocked());
+        Hold(menu);
+        Assert.True(EngineLoop.RunUntil(() => ConfigIngame.levelEnded, 3000), "the level ends");
+        int coins = GoodJobManager.instance.ComputeBaseCoins(), xp = GoodJobManager.instance.ComputeBaseXp();
+        bool noDeath = PlayerStats.stats.death == 0, allKilled = GoodJobManager.instance.GetPercentEnnemiesKilled() >= 0.9f;
+        Assert.True(EngineLoop.RunUntil(() => GoodJobManager.instance.isActive, 600), "the good job screen");
+        Assert.True(menu.transform.parent.Find("pan_goodJob").gameObject.activeSelf);
+        // mission rewards of the catalogue: 50 coins for finishing, 20 XP for no ship lost, 2 crystals for 90% killed
+        Assert.Equal(coins + 50, Data.I.pref_coins.val);
+        Assert.Equal(xp + 250 + (noDeath ? 20 : 0), Data.I.pref_playerExp.val);
+        Assert.Equal(allKilled ? 2 : 0, Data.I.pref_crystals.val);
+        Assert.True(Data.I.pref_missionsDone[0, 0, 0]);
+        Assert.Equal(1, Data.I.ComputeLastLevelUnlocked());
+        Assert.True(menu.transform.parent.Find("pan_goodJob/Medal0").gameObject.activeSelf);
+        Assert.Equal(1, Data.I.pref_quests_total_level_done.val);
+
+        Click(menu, "pan_goodJob/Next");
+        EngineLoop.Step();
+        Assert.Equal(LoadingScreen.LoadingTo.LevelSelector, LoadingScreen.loadingTo);
+    }
+
+    [Fact]
+    public void AfterTheLastLevelTheEndScreenShowsThenTheLevelSelector()
+    {
+        var menu = Open(IngameMode.Normal, Data.nbLevels / Data.levelsPerWorld - 1, Data.levelsPerWorld - 1);
+        Hold(menu);
+        Assert.True(EngineLoop.RunUntil(() => GoodJobManager.instance.isActive, 4000), "the good job screen");
+        Assert.True(Data.I.pref_missionsDone[0, Data.nbLevels - 1, 0]);
+        var end = menu.transform.parent.Find("EndScreen/pan_end").gameObject;
+        Assert.False(end.activeSelf);
+        Click(menu, "pan_goodJob/Next");
+        Assert.True(end.activeSelf);
+        Assert.False(GoodJobManager.instance.isActive);
+        Click(menu, "EndScreen/Continue");
+        EngineLoop.Step();
+        Assert.Equal(LoadingScreen.LoadingTo.LevelSelector, LoadingScreen.loadingTo);
+    }
+
+    static void Touch(TouchPhase phase) { Input.touches = new[] { new Touch { phase = phase, position = Input.mousePosition } }; }
+
+    // The ship hit as a collision hits it, each time the next one has come in and the finger is back on the screen.
+    static void LoseShips(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            Assert.True(EngineLoop.RunUntil(() => !Player.invulnerable && !Player.Current.dead, 600), "a ship in play");
+            Touch(TouchPhase.Began);
+            EngineLoop.Step();
+            Touch(TouchPhase.Stationary);
+            Assert.True(EngineLoop.RunUntil(() => !Player.Current.pHitbox.invulnerable, 600), "the ship can be hit");
+            Player.Current.Destroyed();
+        }
+    }
+
+    [Fact]
+    public void LosingEveryShipShowsGameOverWhoseRetryReloadsTheLevel()
+    {
+        var menu = Open(IngameMode.Normal);
+        Hold(menu);
+        LoseShips(2);
+        EngineLoop.Run(120);
+        Assert.False(GameOverManager.instance.isOnScreen);
+        LoseShips(1);
+        Assert.True(EngineLoop.RunUntil(() => GameOverManager.instance.isOnScreen, 600), "game over");
+        Assert.True(menu.transform.parent.Find("pan_gameOver").gameObject.activeSelf);
+        Assert.False(menu.pan_game.activeSelf);
+        EngineLoop.Run(300);  // the waves go on behind it
+        Click(menu, "pan_gameOver/Retry");
+        EngineLoop.Step();
+        Assert.Equal(LoadingScreen.LoadingTo.InGame, LoadingScreen.loadingTo);
+        Assert.Null(PlayerStats.stats);  // the level's statistics went into the quests
+        Assert.Equal(3, Data.I.pref_quests_death.val);
+        Assert.False(Data.I.pref_missionsDone[0, 0, 0]);
+    }
+
+    static void Set(object o, string field, object value) { o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value); }
+
+    static SOSRewardFieldRange Range(float min, float max)
+    {
+        var r = new SOSRewardFieldRange();
+        Set(r, "_range", new Vector2(min, max));
+        return r;
+    }
+
+    // The level selector's SOS manager (that scene is built elsewhere): it rolls the next mission and its rewards on a
+    // level already finished, here level 1; the pre-level panel then starts it.
+    static Menu OpenSos()
+    {
+        Scenes.Register();
+        Scenes.Managers();
+        Data.I.pref_missionsDone[0, 1, 0] = true;
+        var reward = new SOSReward();
+        foreach (var (f, r) in new[] { ("_coinsRange", Range(1000, 2000)), ("_tokensRange", Range(1, 3)), ("_bonusRange", Range(1, 3)), ("_cardCount", Range(1, 2)), ("_crystalsRange", Range(10, 20)) })
+            Set(reward, f, r);
+        Set(reward, "_specificAvatarIndices", new[] { 3 });
+        Set(reward, "_mainWeaponRate", 1f);
+        var sos = new GameObject("SOS").AddComponent<SOSManager>();
+        Set(sos, "_reward", reward);
+        EngineLoop.Step();
+        Assert.True(sos.IsSOS(0, 1));
+        Data.I.pref_lastLevel.val = 1;  // as PreLevel.Init on the level's button
+        var preLevel = new GameObject("PreLevel");
+        preLevel.SetActive(false);
+        preLevel.AddComponent<PreLevel>().GoToInGame();
+        Assert.False(sos.IsSOS(0, 1));
+        var menu = Loaded();
+        Assert.True(menu.ennemySP.isSos);
+        Assert.Equal(15, Score.I.sosMaxScore);
+        return menu;
+    }
+
+    // The finger brings the ship over the lowest astronaut still high enough to be caught.
+    static bool Hover(Bullets astronauts)
+    {
+        int low = -1;
+        for (int i = 0; i < astronauts.count; i++)
+            if (astronauts.bullets[i].center.y > 0.15f && (low < 0 || astronauts.bullets[i].center.y < astronauts.bullets[low].center.y)) low = i;
+        if (low >= 0) Player.Current.transform.localPosition = astronauts.toLocalPosition(astronauts.bullets[low].center);
+        Touch(Player.newShip && !Player.invulnerable ? TouchPhase.Began : TouchPhase.Stationary);  // back on the screen for a new ship
+        return true;
+    }
+
+    [Fact]
+    public void SosAstronautsAreRescuedByHoveringLostOffScreenAndTheRankChestGivesTheRolledRewards()
+    {
+        var menu = OpenSos();
+        int coins = Data.I.pref_sos_reward_coins.val, card = Data.I.pref_sos_reward_card_index[1], tokens = Data.I.pref_sos_reward_tokens.val;
+        Assert.InRange(coins, 1000, 2000);
+        Hold(menu);
+        var astronauts = menu.ennemySP.bulletRescue.bullets;
+        Assert.True(EngineLoop.RunUntil(() => astronauts.count == 1, 300), "an astronaut comes in");
+        Vector2 from = astronauts.bullets[0].center;
+        EngineLoop.Step();
+        Assert.Equal(from.x, astronauts.bullets[0].center.x, 3);
+        Assert.InRange(astronauts.bullets[0].center.y, 0.5f, from.y - 0.001f);
+        // hovered until caught, one after the other: the counter rises
+        for (int n = 1; n <= SOSManager.RankB; n++)
+            Assert.True(EngineLoop.RunUntil(() => Hover(astronauts) && Score.I.sosScore == n, 120), "rescued " + n);
+        Assert.Equal(SOSManager.RankB, Data.I.pref_sos_saved_astronauts.val);
+        // left alone, they go down and out of the screen: lost
+        Assert.True(EngineLoop.RunUntil(() => Score.I.txt_txtEvent.text == "Astronaut lost!", 600), "lost");
+        Assert.True(EngineLoop.RunUntil(() => Hover(astronauts) && GoodJobManager.instance.isActive, 3000), "the SOS good job");
+        int score = Score.I.sosScore;
+        Assert.InRange(score, SOSManager.RankB, SOSManager.RankA - 1);
+
+        // rank B (10 to 14 rescued): the card of rank B, no crystals; the chest opens on a touch
+        var pan = menu.transform.parent.Find("pan_goodJobSos");
+        Assert.True(pan.gameObject.activeSelf);
+        Assert.Equal(score + "/15", pan.Find("Score").GetComponent<Text>().text);
+        Assert.True(EngineLoop.RunUntil(() => pan.Find("pan_chest").gameObject.activeSelf, 600), "the chest");
+        int before = Data.I.pref_coins.val, crystals = Data.I.pref_crystals.val, cards = Data.I.pref_nb(Data.WeaponType.Ship)[card];
+        EngineLoop.Run(40);
+        pan.Find("pan_chest/Chest/Touch").GetComponent<AdvancedButton>().onClick.Invoke();
+        Assert.True(EngineLoop.RunUntil(() => pan.Find("pan_buttons").gameObject.activeSelf, 600), "the chest opened");
+        Assert.Equal(before + coins, Data.I.pref_coins.val);
+        Assert.Equal(crystals, Data.I.pref_crystals.val);
+        Assert.Equal(tokens, Data.I.pref_nbFreeShop.val);
+        Assert.Equal(cards + 1, Data.I.pref_nb(Data.WeaponType.Ship)[card]);
+    }
+
+    [Fact]
+    public void SosGameOverWhenTooFewAreLeftOffersTheVideoRetryWhichStartsTheMissionAgain()
+    {
+        var menu = OpenSos();
+        Hold(menu);
+        // none rescued: once fewer are left than rank C asks for, the mission fails
+        Assert.True(EngineLoop.RunUntil(() => { Touch(Player.newShip && !Player.invulnerable ? TouchPhase.Began : TouchPhase.Stationary); return GameOverManager.instance.isOnScreen; }, 6000), "game over");
+        var over = menu.transform.parent.Find("GameOverSos");
+        Assert.True(over.Find("pan_gameOverSos").gameObject.activeSelf);
+        Assert.Equal("Too many astronauts lost!", over.Find("Intro").GetComponent<Text>().text);
+        Assert.Equal(0, Score.I.sosScore);
+        Assert.Equal(SOSManager.RankC - 1, 15 - (int)typeof(GameOverSos).GetField("_rescueCountGone", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(over.GetComponent<GameOverSos>()));
+
+        // the video watched to its end: the mission again, from its start
+        over.Find("Video").GetComponent<AdvancedButton>().onClick.Invoke();
+        menu = Loaded();
+        Assert.Single(AndroidPlugin.Adskit.videosShown);
+        Assert.Equal(1, GameOverSos.nbRetrySOS);
+        Assert.True(menu.ennemySP.isSos);
+        Assert.Equal((0, 15), (Score.I.sosScore, Score.I.sosMaxScore));
+        Assert.False(GameOverManager.instance.isOnScreen);
+        Hold(menu);
+        Assert.True(EngineLoop.RunUntil(() => menu.ennemySP.bulletRescue.bullets.count > 0, 300), "the astronauts come in again");
+    }
+
+    // The game played with the finger on the screen, back on it for each new ship.
+    static bool Play(System.Func<bool> until, int frames)
+    {
+        return EngineLoop.RunUntil(() => { Touch(Player.newShip && !Player.invulnerable ? TouchPhase.Began : TouchPhase.Stationary); return until(); }, frames);
+    }
+
+    // A stage has begun: the stage counter, the saved stage, the bar and the difficulty of DifficultyForInfinity.
+    static void StageBegun(int stage)
+    {
+        Assert.True(Play(() => InfiniteParams.InfiniteProxy.stage == stage, 2000), "stage " + stage);
+        Assert.Equal(stage - 1, Data.I.pref_lastStage.val);
+        Assert.Equal(stage.ToString(), InfiniteProgressionBar.instance.txt_stage.text);
+        int level = (int)typeof(DifficultyForInfinity).GetMethod("EvaluateLevelDifficulty", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { (float)stage });
+        Assert.Equal(ConfigIngame.GetScaleDamage(level), ConfigIngame.level_bonus);
+        Assert.InRange(Data.I.pref_lastDifficulty.val, 0, 2);
+    }
+
+    [Fact]
+    public void InfiniteStagesFollowWithTheirDifficultyAPaidCheckpointRestartsThereAndStageRewardsAreCounted()
+    {
+        Scenes.Managers();
+        Data.I.pref_lastStage.val = 4;  // a run that reached stage 5
+        var menu = Open(IngameMode.Infinite, 0, -1);
+        InfiniteProgressionBar.instance.baseDuration = 3;
+        Hold(menu);
+        StageBegun(5);
+
+        // from half-way through the stage the waves carry its rewards: the enemies are shot down until rewards drop,
+        // which are pulled to the ship, picked up and counted
+        var ennemies = menu.ennemySP.ennemysMover;
+        Assert.True(Play(() => InfiniteProgressionBar.instance.fill.fillAmount > 0.55f, 1000), "half-way");
+        Assert.True(Play(() => { for (int i = ennemies.bullets.count - 1; i >= 0; i--) ennemies.HasBeenHit(i, 1e9f); return ConfigIngame.I.bonusMover.bullets.count > 0; }, 1000), "rewards dropped");
+        Assert.True(Play(() => ConfigIngame.I.bonusMover.bullets.count == 0, 600), "the rewards picked up");
+        Assert.True(Data.I.pref_coins.val + Data.I.pref_crystals.val > 0);
+
+        // after the fifth stage the checkpoint line comes down; once the ship is past it, it is the run's checkpoint
+        Assert.True(Play(() => BulletMoverCheckpoint.instance.bullets.count == 1, 1000), "the checkpoint");
+        Assert.True(Play(() => Data.I.pref_lastCheckpointStage.val == 5, 600), "the checkpoint crossed");
+        StageBegun(6);
+
+        // every ship lost
+        Assert.True(Play(() => { if (!Player.invulnerable && !Player.Current.dead && !Player.Current.pHitbox.invulnerable) Player.Current.Destroyed(); return GameOverManager.instance.isOnScreen; }, 3000), "game over");
+        var over = menu.transform.parent.Find("GameOverInfinite/pan_gameOverInfinite");
+        Assert.True(over.gameObject.activeSelf);
+        Assert.Equal("Stage 6", over.Find("Stage").GetComponent<Text>().text);
+        Assert.True(over.Find("Rewards").childCount > 0);
+        Assert.False(over.Find("NoReward").gameObject.activeSelf);
+
+        // the checkpoint paid: the run again from the stage after it
+        int coins = Data.I.pref_coins.val += 5000;
+        over.Find("RetryFromCheckpoint").GetComponent<AdvancedButton>().onClick.Invoke();
+        Assert.True(menu.pan_confirmPayCheckpoint.activeSelf);
+        Assert.Equal("5000", menu.txt_checkpointPrice.text);
+        menu.pan_confirmPayCheckpoint.transform.Find("Pay").GetComponent<AdvancedButton>().onClick.Invoke();
+        Assert.Equal(coins - 5000, Data.I.pref_coins.val);
+        menu = Loaded();
+        Hold(menu);
+        StageBegun(6);
+    }
+
+    // The level selector's daily level button of a day (that scene is built elsewhere), with the pre-level panel it starts.
+    static DailyLevel DailyButton(int day)
+    {
+        var list = new GameObject("DailyLevels");
+        DailyLevel d = null;
+        for (int i = 0; i <= day; i++)
+        {
+            d = new GameObject("Day" + i).AddComponent<DailyLevel>();
+            d.transform.SetParent(list.transform);
+            d.startBtn = d.gameObject.AddComponent<AdvancedButton>();
+            d.init();
+        }
+        if (!PreLevel.I)
+        {
+            var preLevel = new GameObject("PreLevel").AddComponent<PreLevel>();
+            Set(preLevel, "path_planetIllu", new string[0]);
+            Set(preLevel, "path_infinitIllu", new string[0]);
+            preLevel.img_SOSillu = preLevel.gameObject.AddComponent<Image>();
+        }
+        return d;
+    }
+
+    // The app opened again: the daily manager of the new session.
+    static int[] Reopen()
+    {
+        Object.DestroyImmediate(Object.FindObjectOfType<DailyLevelManager>());
+        new GameObject("Plugin").AddComponent<DailyLevelManager>().count_days = 3;
+        var m = DailyLevelManager.I;
+        return new[] { Data.I.pref_daily_level_selected[0], Data.I.pref_daily_level_selected[1], Data.I.pref_daily_level_selected[2] };
+    }
+
+    [Fact]
+    public void TheDailyLevelIsTheSameAllDayChangesTheNextDayAndGivesItsRewardOnce()
+    {
+        Scenes.Register();
+        Scenes.Managers();
+        for (int l = 0; l < Data.levelsPerWorld; l++) Data.I.pref_missionsDone[0, l, 0] = true;  // the first planet done
+        int[] today = Reopen();
+        Assert.All(today, l => Assert.InRange(l, 0, 99));
+        Assert.Equal(today, Reopen());
+
+        DailyButton(0).startBtn.onClick.Invoke();
+        Assert.Equal(IngameMode.Daily, Data.I.pref_lastMode.val);
+        Assert.Equal(today[0], Data.I.pref_lastLevel.val);
+        var menu = Loaded();
+        Hold(menu);
+        Assert.True(EngineLoop.RunUntil(() => ConfigIngame.levelEnded, 3000), "the level ends");
+        int coins = GoodJobManager.instance.ComputeBaseCoins(), xp = GoodJobManager.instance.ComputeBaseXp();
+        Assert.True(EngineLoop.RunUntil(() => GoodJobManager.instance.isActive, 600), "the good job screen");
+        Assert.True(menu.transform.parent.Find("pan_goodJobDaily").gameObject.activeSelf);
+        Assert.Equal((coins, xp), (Data.I.pref_coins.val, Data.I.pref_playerExp.val));
+        Assert.True(Data.I.pref_daily_level_Done[0]);
+
+        // done: its button starts nothing; played again all the same, it gives nothing
+        menu.transform.parent.Find("pan_goodJobDaily/Next").GetComponent<AdvancedButton>().onClick.Invoke();
+        EngineLoop.Step();
+        Assert.Equal("Loading", SceneManager.GetActiveScene().name);
+        Data.I.pref_lastMode.val = IngameMode.Normal;
+        DailyButton(0).startBtn.onClick.Invoke();
+        Assert.Equal(IngameMode.Normal, Data.I.pref_lastMode.val);
+        menu = Open(IngameMode.Daily, 0, today[0]);
+        Hold(menu);
+        Assert.True(EngineLoop.RunUntil(() => GoodJobManager.instance.isActive, 3600), "the good job screen");
+        Assert.Equal((coins, xp), (Data.I.pref_coins.val, Data.I.pref_playerExp.val));
+
+        // the next day (the date the manager set has come): new levels, none done
+        Assert.True(Data.I.pref_daily_level_date.val > System.DateTime.Now);
+        Data.I.pref_daily_level_date.val = System.DateTime.Now;
+        int[] tomorrow = Reopen();
+        Assert.NotEqual(today, tomorrow);
+        Assert.False(Data.I.pref_daily_level_Done[0]);
+        Assert.True(Data.I.pref_daily_level_date.val > System.DateTime.Now);
+    }
+
+    // The chest of each rank: C the rolled coins and items, B adds the rank B card, A the rank A card and the crystals.
+    [Theory]
+    [InlineData(9, false, false)]
+    [InlineData(10, true, false)]
+    [InlineData(14, true, false)]
+    [InlineData(15, true, true)]
+    public void SosChestRewardsFollowTheRanks(int rescued, bool card, bool crystals)
+    {
+        OpenSos();
+        Score.I.sosScore = rescued;
+        var sos = GoodJobManager.instance.goodJobSos;
+        sos.Init();
+        var types = new System.Collections.Generic.List<RouletteShop.ItemType>();
+        foreach (var item in sos.popup_packReward.items) if (item.gameObject.activeSelf) types.Add(item.itemConfig.itemType);
+        Assert.Contains(RouletteShop.ItemType.Coins, types);
+        Assert.Equal(card, types.Contains(RouletteShop.ItemType.Ship));
+        Assert.Equal(crystals, types.Contains(RouletteShop.ItemType.Crystals));
+        int id = Data.I.pref_sos_reward_card_index[rescued == SOSManager.RankA ? 2 : 1];
+        int gems = Data.I.pref_crystals.val, cards = Data.I.pref_nb(Data.WeaponType.Ship)[id];
+        sos.EarnReward();
+        Assert.Equal(gems + (crystals ? Data.I.pref_sos_reward_crystals.val : 0), Data.I.pref_crystals.val);
+        Assert.Equal(cards + (card ? 1 : 0), Data.I.pref_nb(Data.WeaponType.Ship)[id]);
+    }
+}
