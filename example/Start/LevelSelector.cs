@@ -136,6 +136,9 @@ public static partial class Scenes
             root.gameObject.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1080, 1920);
         }
 
+        /// <summary>Menu pieces on a scene's canvas that already has its UI (the InGame scene's top bar and help shop).</summary>
+        public MenuKit(RectTransform canvas, UI ui) { root = canvas; this.ui = ui; }
+
         public void Done() { root.gameObject.SetActive(true); }
 
         public static void Manager<T>(string name, Action<T> set) where T : Component

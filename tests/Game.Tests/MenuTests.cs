@@ -320,26 +320,43 @@ public class MenuTests : EngineTest
     [Fact]
     public void J32_HelpShopSellsForCoinsVideoOrFreeItemsForTheLevel()
     {
-        // the help shop of the level start, with the in-game weapons it arms (the InGame scene holds both)
-        Scenes.LevelSelectorManagers();
-        var k = new Scenes.MenuKit(Scenes.Canvas("InGame"));
-        var weapons = k.Add<GlobalWeapons>(k.root, "GlobalWeapons");
-        var help = k.HelpShop(k.root, k.Go(k.root, "Shield", false));
-        k.Done();
-        help.Reset();
+        // the help shop of the level start, in the game scene, before the finger starts the level
+        Scenes.Register();
+        EngineLoop.LoadFirstScene("InGame");
+        Assert.True(EngineLoop.RunUntil(() => Menu.I.pan_startPlaying.activeSelf, 60));
+        var help = Menu.I.helpItems;
+        var weapons = GlobalWeapons.I;
         Data.I.pref_coins.val = 999;
         Data.I.pref_consommables[1] = 1;
         help.UpdateStates();
         Assert.Equal("1000", help.txt_free[0].text);
-        Assert.False(help.advBtns[0].interactable);
         Assert.Equal("res_free2 [1]", help.txt_free[1].text);
 
+        // not enough coins for the active weapon: the top bar's popup says so
+        help.AddActiveWeapon();
+        Assert.True(Menu.I.topUI.helpButton.pan_helpPopup.activeSelf);
+        Assert.Contains("res_not_enough", Menu.I.topUI.helpButton.txt_helpPopup.text);
+        Assert.Equal(999, Data.I.pref_coins.val);
+
+        // the free shield is put on for the level
         Click(help.advBtns[1]);
         Assert.True(help.items[1].activeSelf);
         Assert.Equal(0, Data.I.pref_consommables[1]);
         Assert.False(help.advBtns[1].interactable);
         Assert.Equal(1, Data.I.pref_quests_help_item[1]);
 
+        // with the coins, the active weapon is bought and armed
+        Data.I.pref_coins.val = 1000;
+        int ammo = weapons.current.ammo;
+        Click(help.advBtns[0]);
+        Assert.Equal(0, Data.I.pref_coins.val);
+        Assert.Equal(ammo + 1, weapons.current.ammo);
+
+        // the protect ball for a video
+        Click(help.advBtns[2]);
+        Assert.Equal("1", help.txt_nbActivates[2].text);
+
+        // double rewards for a video, in infinite mode
         Data.I.pref_lastMode.val = IngameMode.Infinite;
         help.UpdateStates();
         Assert.True(help.advBtns[3].gameObject.activeSelf);
@@ -347,10 +364,10 @@ public class MenuTests : EngineTest
         Assert.True(weapons.DoubleRewardsEnabled);
         Assert.Equal(AndroidPlugin.Adskit.VideoResult.Finished, AndroidPlugin.Adskit.videosShown.Last());
 
+        // the next level starts without them
         help.Reset();
         Assert.False(weapons.DoubleRewardsEnabled);
         Assert.False(help.items[1].activeSelf);
-        Assert.Equal(999, Data.I.pref_coins.val);
         Assert.Empty(EngineLoop.exceptions);
     }
 
