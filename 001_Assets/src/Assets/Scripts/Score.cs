@@ -129,8 +129,8 @@ public class Score : MonoBehaviour
 
 		if (show)
 		{
-			_palierEvent++;
 			ShowTextEvent(TextType.Score, _palierEvent);
+			_palierEvent++;
 		}
 	}
 

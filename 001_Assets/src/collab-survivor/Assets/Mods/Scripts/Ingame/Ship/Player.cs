@@ -99,13 +99,13 @@ public partial class Player : MonoBehaviour, FXShooter
             ConfigIngame.I.particules_hitbox.transform.SetParent(Player.Current__.transform);
             ConfigIngame.I.particules_hitbox.transform.localScale = Vector3.one;
             r1 = ConfigIngame.I.particules_hitbox.GetComponent<RectTransform>();
-            ConfigIngame.I.particules_shoot.Reset();
+            ConfigIngame.I.particules_hitbox.Reset();
             r1.offsetMin = r1.offsetMax = Vector3.zero;
 
             ConfigIngame.I.particules_impactLaser.transform.SetParent(Player.Current__.transform);
             ConfigIngame.I.particules_impactLaser.transform.localScale = Vector3.one;
             r1 = ConfigIngame.I.particules_impactLaser.GetComponent<RectTransform>();
-            ConfigIngame.I.particules_shoot.Reset();
+            ConfigIngame.I.particules_impactLaser.Reset();
             r1.offsetMin = r1.offsetMax = Vector3.zero;
         }
     }
