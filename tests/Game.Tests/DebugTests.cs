@@ -1,41 +1,20 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>The debug tools (J44) as the release scripts have them, in the Home and InGame scenes.</summary>
-public class DebugTests : EngineTest
+public class DebugTests : GameSceneTest
 {
-    public DebugTests() { ConfigIngame.levelEnded = false; }
-
-    public override void Dispose()
-    {
-        GodMode.Enabled = false;
-        var thrown = EngineLoop.exceptions.ToArray();
-        base.Dispose();
-        Assert.Empty(thrown);
-    }
-
-    static void Touch(TouchPhase phase, Vector2 at)
-    {
-        Input.mousePosition = at;
-        Input.touches = new[] { new Touch { phase = phase, position = at } };
-        EngineLoop.Step();
-    }
-
     [Fact]
     public void GodModeKeepsTheShipAliveWhenHit()
     {
-        Scenes.Register();
-        EngineLoop.LoadFirstScene("InGame");
-        Assert.True(EngineLoop.RunUntil(() => Menu.I.pan_startPlaying.activeSelf, 60));
-        Input.touches = new[] { new Touch { phase = TouchPhase.Stationary } };
-        Menu.I.timerBeforeStart.OnPointerDown(new PointerEventData());
-        Assert.True(EngineLoop.RunUntil(() => Menu.I.timerBeforeStart.canPlay, 200));
+        Hold(Open());
         // the ship dragged into the screen, past the shield of its first seconds
         var ship = Player.Current;
         Touch(TouchPhase.Began, new Vector2(540, 500));
+        EngineLoop.Step();
         Touch(TouchPhase.Moved, new Vector2(540, 1000));
+        EngineLoop.Step();
         GodMode.Enabled = true;
         EngineLoop.Run(150);
         var shots = (BulletMoverDirection)ConfigIngame.I.ennemyBulletSpawnConfig[0].bm;

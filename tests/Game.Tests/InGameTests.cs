@@ -6,20 +6,10 @@ using WimpNet;
 using Xunit;
 
 /// <summary>Playing a level in the InGame scene (example/Start's builder) on a level 0 written as the level editor writes it.</summary>
-public class InGameTests : EngineTest
+public class InGameTests : GameSceneTest
 {
     // the first wave: three enemies going straight down, shooting straight down; the ship stays between them
     static readonly float[] firstWave = { 0.2f, 0.35f, 0.8f };
-
-    public InGameTests() { ConfigIngame.levelEnded = false; }
-
-    // what the game logged as exceptions fails the test
-    public override void Dispose()
-    {
-        var thrown = EngineLoop.exceptions.ToArray();
-        base.Dispose();
-        Assert.Empty(thrown);
-    }
 
     static BulletWeaponMultiSeq Weapon(params (BulletWeaponScriptable shot, int times)[] items)
     {
@@ -91,27 +81,12 @@ public class InGameTests : EngineTest
         return bytes;
     }
 
+    // the scene on level 0 above
     static Menu Open()
     {
-        Scenes.Register();
-        EngineLoop.LoadFirstScene("InGame");
+        Scenes.Managers();
         EngineLoop.AddResource(GameLib.I.levels_flat_res[0].res, new TextAsset(Level0()));
-        Assert.True(EngineLoop.RunUntil(() => Menu.I.pan_startPlaying.activeSelf, 60), "level 0 loaded, waiting for the finger");
-        return Menu.I;
-    }
-
-    static void Touch(TouchPhase phase, Vector2 at)
-    {
-        Input.mousePosition = at;
-        Input.touches = new[] { new Touch { phase = phase, position = at } };
-    }
-
-    // The finger held on "hold to play" until the countdown lets the game run.
-    static void Hold(Menu menu)
-    {
-        Touch(TouchPhase.Stationary, new Vector2(540, 500));
-        menu.timerBeforeStart.OnPointerDown(new PointerEventData { position = Input.mousePosition });
-        Assert.True(EngineLoop.RunUntil(() => menu.timerBeforeStart.canPlay && !menu.pan_startPlaying.activeSelf, 200), "the countdown ends");
+        return Open(IngameMode.Normal);
     }
 
     static Bullets Pool(BulletMover m) { return m.bullets; }
@@ -317,14 +292,8 @@ public class InGameTests : EngineTest
         Assert.True(EngineLoop.RunUntil(() => menu.ennemySP.ennemysMover.bullets.count > 0, 60));
         menu.UIPause.GetComponent<AdvancedButton>().onClick.Invoke();
         menu.pauseRetryClassic.GetComponent<AdvancedButton>().onClick.Invoke();
-        EngineLoop.Step();
-        Assert.Equal("Loading", SceneManager.GetActiveScene().name);
         Assert.Equal(LoadingScreen.LoadingTo.InGame, LoadingScreen.loadingTo);
-
-        // what the loading screen does
-        SceneManager.LoadSceneAsync(LoadingScreen.loadingTo.ToString());
-        Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "InGame" && Menu.I && Menu.I.pan_startPlaying.activeSelf, 120));
-        menu = Menu.I;
+        menu = Loaded();
         Assert.Equal(0, menu.ennemySP.ennemysMover.bullets.count);
         Assert.Equal(0f, menu.ennemySP.progress);
         Assert.Equal(0, Score.score);

@@ -1,54 +1,12 @@
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>The end of a level in the InGame scene (example/Start's builder) on the shipped levels: good job, game over, SOS, infinite, daily.</summary>
-public class LevelEndTests : EngineTest
+public class LevelEndTests : GameSceneTest
 {
-    public LevelEndTests() { ConfigIngame.levelEnded = false; }
-
-    public override void Dispose()
-    {
-        var thrown = EngineLoop.exceptions.ToArray();
-        base.Dispose();
-        Assert.Empty(thrown);
-    }
-
-    // The managers first (as the Loading scene leaves them), the mode and level the level selector would set, then the game scene.
-    static Menu Open(IngameMode mode, int world = 0, int level = 0)
-    {
-        Scenes.Register();
-        if (!Data.I) Scenes.Managers();
-        Data.I.pref_lastMode.val = mode;
-        Data.I.pref_lastWorld.val = world;
-        Data.I.pref_lastLevel.val = level;
-        EngineLoop.LoadFirstScene("InGame");
-        Assert.True(EngineLoop.RunUntil(() => Menu.I.pan_startPlaying.activeSelf, 120), "the level loaded, waiting for the finger");
-        return Menu.I;
-    }
-
-    // What the loading screen does once it is up: the scene the game asked for.
-    static Menu Loaded()
-    {
-        EngineLoop.Step();
-        Assert.Equal("Loading", SceneManager.GetActiveScene().name);
-        SceneManager.LoadSceneAsync(LoadingScreen.loadingTo.ToString());
-        Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "InGame" && Menu.I && Menu.I.pan_startPlaying.activeSelf, 120), "the level loaded");
-        return Menu.I;
-    }
-
-    // The finger held on "hold to play" until the countdown lets the game run.
-    static void Hold(Menu menu)
-    {
-        Input.mousePosition = new Vector2(540, 500);
-        Input.touches = new[] { new Touch { phase = TouchPhase.Stationary, position = Input.mousePosition } };
-        menu.timerBeforeStart.OnPointerDown(new PointerEventData { position = Input.mousePosition });
-        Assert.True(EngineLoop.RunUntil(() => menu.timerBeforeStart.canPlay && !menu.pan_startPlaying.activeSelf, 200), "the countdown ends");
-    }
-
     static void Click(Menu menu, string path) { menu.transform.parent.Find(path).GetComponent<AdvancedButton>().onClick.Invoke(); }
 
     [Fact]
@@ -93,8 +51,6 @@ public class LevelEndTests : EngineTest
         Assert.Equal(LoadingScreen.LoadingTo.LevelSelector, LoadingScreen.loadingTo);
     }
 
-    static void Touch(TouchPhase phase) { Input.touches = new[] { new Touch { phase = phase, position = Input.mousePosition } }; }
-
     // The ship hit as a collision hits it, each time the next one has come in and the finger is back on the screen.
     static void LoseShips(int count)
     {
@@ -129,8 +85,6 @@ public class LevelEndTests : EngineTest
         Assert.Equal(3, Data.I.pref_quests_death.val);
         Assert.False(Data.I.pref_missionsDone[0, 0, 0]);
     }
-
-    static void Set(object o, string field, object value) { o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value); }
 
     static SOSRewardFieldRange Range(float min, float max)
     {
@@ -221,7 +175,7 @@ public class LevelEndTests : EngineTest
         var menu = OpenSos();
         Hold(menu);
         // none rescued: once fewer are left than rank C asks for, the mission fails
-        Assert.True(EngineLoop.RunUntil(() => { Touch(Player.newShip && !Player.invulnerable ? TouchPhase.Began : TouchPhase.Stationary); return GameOverManager.instance.isOnScreen; }, 6000), "game over");
+        Assert.True(Play(() => GameOverManager.instance.isOnScreen, 6000), "game over");
         var over = menu.transform.parent.Find("GameOverSos");
         Assert.True(over.Find("pan_gameOverSos").gameObject.activeSelf);
         Assert.Equal("Too many astronauts lost!", over.Find("Intro").GetComponent<Text>().text);

@@ -20,16 +20,6 @@ public class PlatformTests : EngineTest
         return c;
     }
 
-    static void Set(object o, string field, object value)
-    {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(o, value); return; }
-        }
-        throw new MissingFieldException(o.GetType().Name, field);
-    }
-
     // A screen part as its scene holds it: T on its own object and, `depth` levels down, every empty object field of
     // the game's components pointing at a child object made for it (or at the parent that has that component).
     static T Build<T>(Action<T> scene = null, int depth = 2, bool active = true) where T : Component

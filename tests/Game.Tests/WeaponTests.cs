@@ -6,18 +6,8 @@ using Xunit;
 
 /// <summary>J14-J17 in the InGame scene (example/Start's builder) on the shipped level 0, its waves stopped once the
 /// game runs: the tests place the enemies and their bullets.</summary>
-public class WeaponTests : EngineTest
+public class WeaponTests : GameSceneTest
 {
-    public WeaponTests() { ConfigIngame.levelEnded = false; }
-
-    // what the game logged as exceptions fails the test
-    public override void Dispose()
-    {
-        var thrown = EngineLoop.exceptions.ToArray();
-        base.Dispose();
-        Assert.Empty(thrown);
-    }
-
     Menu menu;
     BulletMover ennemies => menu.ennemySP.ennemysMover;
     BulletLife life => menu.ennemySP.ennemys;
@@ -26,17 +16,9 @@ public class WeaponTests : EngineTest
     // The prefs set before the scene is built (the persistent managers first), then "hold to play" held until the game runs.
     void Play(Action<Data> equip)
     {
-        Scenes.Register();
         Scenes.Managers();
         equip(Data.I);
-        EngineLoop.LoadFirstScene("InGame");
-        Assert.True(EngineLoop.RunUntil(() => Menu.I && Menu.I.pan_startPlaying.activeSelf, 60), "level 0 loaded");
-        menu = Menu.I;
-        var at = new Vector2(540, 500);
-        Input.mousePosition = at;
-        Input.touches = new[] { new Touch { phase = TouchPhase.Stationary, position = at } };
-        menu.timerBeforeStart.OnPointerDown(new PointerEventData { position = at });
-        Assert.True(EngineLoop.RunUntil(() => menu.timerBeforeStart.canPlay && !menu.pan_startPlaying.activeSelf, 200), "the game runs");
+        Hold(menu = Open());
         menu.ennemySP.enabled = false;
         Center();
         ennemies.bullets.CleanBullets();
