@@ -106,6 +106,18 @@ public class StartTests : EngineTest
         Assert.False(GameObject.Find("UiSideDroite").GetComponent<AdvancedButton>().interactable);
         Assert.True(GameObject.Find("UiSideGauche").GetComponent<AdvancedButton>().interactable);
         Assert.Empty(EngineLoop.exceptions);
+
+        // After a restart with the sound off, the icon follows the slider up.
+        SavedDataTests.NewRun(dataPath);
+        LoadingScreen.loadingTo = LoadingScreen.comeFrom = LoadingScreen.LoadingTo.Empty;
+        StartToHome();
+        home = Object.FindObjectOfType<Home>();
+        EngineLoop.RunUntil(() => !Object.FindObjectOfType<UI>().inAnim, 200);
+        Click("Settings");
+        Assert.True(EngineLoop.RunUntil(() => home.pan_settings.activeSelf, 60));
+        Assert.True(home.icn_sound[0].activeSelf);
+        GameObject.Find("Sound").GetComponent<Slider>().value = 1;
+        Assert.True(home.icn_sound[1].activeSelf && !home.icn_sound[0].activeSelf);
     }
 
     [Fact]
@@ -171,6 +183,10 @@ public class StartTests : EngineTest
         Data.I.pref_sfxVolume.val = 0; // the sound setting scales every event
         EngineLoop.Step();
         Assert.Equal(0f, selector.source.volume);
+        sounds.PlayLoop(lib.music_boss); // a loop started muted starts silent
+        EngineLoop.Step();
+        var boss = sounds.findcfg(lib.music_boss).source;
+        Assert.True(boss.isPlaying && boss.volume == 0f);
         Assert.Empty(EngineLoop.exceptions);
     }
 

@@ -34,6 +34,7 @@ public class Home : MonoBehaviour
 		bg_stars.texture = ResLoader.I.Get<Texture>(path_bg_stars);
         checkAds.CheckPub();
         SwitchIcnSound(Data.I.pref_sfxVolume.val > 0);
+        lastSliderValue = Data.I.pref_sfxVolume.val;
 		gpgsPanel.Register();
 		if (LoadingScreen.comeFrom ==LoadingScreen.LoadingTo.Empty)
 		{

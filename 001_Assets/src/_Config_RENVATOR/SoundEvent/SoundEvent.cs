@@ -284,6 +284,7 @@ public class AudioClipConfig
                 if (time-startWait >= delay) {
                     start = time - startTime;
                     source.time = startTime;
+                    source.volume = volume(0);
                     source.Play();
                     state = State.InLoop;
                 }
