@@ -16,6 +16,11 @@ public static partial class Scenes
         ui.backSound = new RefAudioClip { username = "back" };
         var home = canvas.gameObject.AddComponent<global::Home>();
         home.checkAds = canvas.gameObject.AddComponent<CheckAds>();
+        // The A/B group: drawn on the first start, then kept; tracked with each home screen.
+        var ab = canvas.gameObject.AddComponent<ABTesting>();
+        ab.ngroups = 2;
+        ab.repartitions = new[] { 1, 1 };
+        ab.version = Application.version;
         void Set(object o, string field, object v) { o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, v); }
         T Ui<T>(string name, Transform parent) where T : Component
         {
@@ -23,7 +28,7 @@ public static partial class Scenes
             go.transform.SetParent(parent, false);
             return go.AddComponent<T>();
         }
-        Text Label(string key, Transform parent) { var t = Ui<Text>(key, parent); t.gameObject.AddComponent<TextTranslation>().key = key; return t; }
+        Text Label(string key, Transform parent) { var t = WithFont(Ui<Text>(key, parent)); t.gameObject.AddComponent<TextTranslation>().key = key; return t; }
         AdvancedButton Btn(string name, Transform parent, UnityAction onClick)
         {
             var b = Ui<AdvancedButton>(name, parent);
@@ -62,6 +67,10 @@ public static partial class Scenes
         Label("res_play", Btn("Play", pHome, home.Play).transform);
         Label("res_settings", Btn("Settings", pHome, home.GoSettings).transform);
         home.DebugBtn = Btn("DebugBtn", pHome, null).gameObject;
+        // The app of the day the plugin offers: its icon shows once loaded; a tap opens its page.
+        var appOfTheDay = Ui<RawImage>("Icon", Btn("AppOfTheDay", pHome, null).transform);
+        appOfTheDay.enabled = false;
+        appOfTheDay.gameObject.AddComponent<AppOfTheDayTexture>();
 
         var settings = Panel("PanSettings", Pan.Transition.MoveToBottom, home.ShowHome).transform;
         home.pan_settings = settings.gameObject;
@@ -104,7 +113,7 @@ public static partial class Scenes
         home.gpgsPanel = Ui<GPGSPanel>("GPGS", pHome);
         Set(home.gpgsPanel, "_pan", gpgsPan);
         Set(home.gpgsPanel, "_gpgsIcon", Ui<Image>("GpgsIcon", home.gpgsPanel.transform));
-        Set(home.gpgsPanel, "_text", Ui<Text>("Connect", Btn("Connect", home.gpgsPanel.transform, home.gpgsPanel.Connect).transform));
+        Set(home.gpgsPanel, "_text", WithFont(Ui<Text>("Connect", Btn("Connect", home.gpgsPanel.transform, home.gpgsPanel.Connect).transform)));
         Set(home.gpgsPanel, "_leaderboardButton", Btn("Leaderboards", gpgsPan.transform, home.gpgsPanel.Leaderboards));
         Set(home.gpgsPanel, "_achievementButton", Btn("Achievements", gpgsPan.transform, home.gpgsPanel.Achievements));
         Btn("ShowGPGS", home.gpgsPanel.transform, home.gpgsPanel.DisplayPanel);

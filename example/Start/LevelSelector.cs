@@ -208,7 +208,7 @@ public static partial class Scenes
             return go;
         }
 
-        public Text Txt(Transform p, string name) { return Add<Text>(p, name); }
+        public Text Txt(Transform p, string name) { return WithFont(Add<Text>(p, name)); }
         public Image Img(Transform p, string name) { return Add<Image>(p, name); }
         public GameObject Go(Transform p, string name, bool active = true) { return Node(p, name, active).gameObject; }
 

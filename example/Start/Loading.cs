@@ -78,6 +78,22 @@ public static partial class Scenes
         for (int i = 0; i < 14; i++) lib.screams[i] = R(i == 1 ? "scream_insectoid" : i >= 4 && i != 12 ? "scream_boss" : "scream_base");
         lib.sosRescueCatching = R("sos_catching"); lib.sosRescueCatched = new[] { R("sos_catched") };
         lib.sosRescuePastilleOK = R("sos_pastilleOK"); lib.sosRescueFailed = R("sos_failed");
+        // Game services: the levels done and the kills the game counts give an achievement and an event each.
+        T Pref<T>(string field) where T : ScriptFieldRoot, new() { return new T { isSingleton = true, singletonTy = "Data", singletonInstance = "I", singletonField = field }; }
+        plugin.listAchievements.Add(new PluginProps.Achievement { idIOS = "first_level", idAndroid = "CgkI_first_level" });
+        plugin.listAchievements.Add(new PluginProps.Achievement { idIOS = "killer", idAndroid = "CgkI_killer" });
+        plugin.listEvents.Add(new PluginProps.ServicesEvent { name = "levels_done", idAndroid = "CgkE_levels_done" });
+        plugin.listEvents.Add(new PluginProps.ServicesEvent { name = "kills", idAndroid = "CgkE_kills" });
+        var achievements = m.AddComponent<AchievmentPlayerPref>();
+        achievements.observers.Add(new AchievmentPlayerPref.A { achievment = "first_level", maximum = 1, preference = Pref<ScriptFieldIntObservable>("pref_quests_total_level_done") });
+        achievements.observers.Add(new AchievmentPlayerPref.A { achievment = "killer", maximum = 100, preference = Pref<ScriptFieldIntObservable>("pref_quests_total_killed") });
+        var events = m.AddComponent<QuestEvents>();
+        events.propertiesSimple.Add(new QuestEvents.Props { vnt = "levels_done", pref = Pref<ScriptFieldPlayerPreference>("pref_quests_total_level_done") });
+        events.propertiesSimple.Add(new QuestEvents.Props { vnt = "kills", pref = Pref<ScriptFieldPlayerPreference>("pref_quests_total_killed") });
+        // The labels' font (labelFont, each label's FontText finds it by that font); French needs accents the main font lacks.
+        var fonts = m.AddComponent<FontPicker>();
+        fonts.defaultFont = labelFont;
+        fonts.specials = new List<FontPicker.SpecialCase> { new FontPicker.SpecialCase { lang = SystemLanguage.French, font = Resources.Load<Font>("Fonts/Main_fr") } };
         var cloud = m.AddComponent<Cloud>();
         cloud.dataBehaviour.Add(m.AddComponent<MyCloudBag>());
         m.SetActive(true);
@@ -107,12 +123,16 @@ public static partial class Scenes
         screen.illuDegrade.pointsMiddle = new Degrade.pointDeg[4];
         screen.loadingBar = Ui<Slider>("LoadingBar", canvas);
         screen.cg_bar = screen.loadingBar.gameObject.AddComponent<CanvasGroup>();
-        Ui<Text>("Loading", screen.loadingBar.transform).gameObject.AddComponent<TextTranslation>().key = "res_loading";
+        WithFont(Ui<Text>("Loading", screen.loadingBar.transform)).gameObject.AddComponent<TextTranslation>().key = "res_loading";
         typeof(LoadingScreen).GetField("pathIllustrations", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(screen, "Illustrations/");
         screen.menusBgs = new[] { "menus0", "menus1" };
         screen.planetBgs = new[] { "planet0", "planet1", "planet2", "planet3", "planet4", "planet5", "planet6", "planet7" };
         screen.infinitBgs = new[] { "infinite0", "infinite1" };
         screen.sosBgs = "sos";
+        // Each time the loading screen comes (the player leaves a scene), the notification of the next SOS is scheduled.
+        var sos = canvas.gameObject.AddComponent<NotificationSOS>();
+        sos.notifString = "Astronauts need your help: a new SOS mission is open!";
+        typeof(NotificationSOS).GetField("_enable", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sos, true);
         canvas.gameObject.SetActive(true);
     }
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>The scenes of the game, one function each: what Unity's scene files hold.</summary>
 public static partial class Scenes
@@ -10,6 +11,17 @@ public static partial class Scenes
         EngineLoop.scenes["LevelSelector"] = LevelSelector;
         EngineLoop.scenes["InGame"] = InGame;
         EngineLoop.sceneNames.AddRange(new[] { "Loading", "Home", "LevelSelector", "InGame" });
+    }
+
+    // The labels' font: the managers' FontPicker has it as its default, and a label's FontText finds the picker by it
+    // and takes the font of the player's language.
+    public static readonly Font labelFont = Resources.Load<Font>("Fonts/Main");
+
+    public static Text WithFont(Text t)
+    {
+        t.font = labelFont;
+        t.gameObject.AddComponent<FontText>();
+        return t;
     }
 
     public static RectTransform Canvas(string name)

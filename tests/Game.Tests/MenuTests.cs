@@ -330,12 +330,12 @@ public class MenuTests : EngineTest
         Data.I.pref_consommables[1] = 1;
         help.UpdateStates();
         Assert.Equal("1000", help.txt_free[0].text);
-        Assert.Equal("res_free2 [1]", help.txt_free[1].text);
+        Assert.Equal("Free [1]", help.txt_free[1].text);
 
         // not enough coins for the active weapon: the top bar's popup says so
         help.AddActiveWeapon();
         Assert.True(Menu.I.topUI.helpButton.pan_helpPopup.activeSelf);
-        Assert.Contains("res_not_enough", Menu.I.topUI.helpButton.txt_helpPopup.text);
+        Assert.Equal("Not enough coins!", Menu.I.topUI.helpButton.txt_helpPopup.text);
         Assert.Equal(999, Data.I.pref_coins.val);
 
         // the free shield is put on for the level

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -130,18 +132,22 @@ public class StartTests : EngineTest
             StartToHome();
             var settings = GameObject.Find("res_settings").GetComponent<Text>();
             Assert.Equal("Réglages", settings.text);
-            Assert.Equal("Game design, code, art and music by the studio team.\nThanks for playing!", TextManager.translate["res_credits_text"]);
             Assert.Equal("res_unknown", TextManager.translate["res_unknown"]);
             Assert.Equal("Se connecter", GameObject.Find("Connect").GetComponentInChildren<Text>().text);
+            // the managers' FontPicker gives the labels the font of their language
+            Assert.Same(Object.FindObjectOfType<FontPicker>().specials.Find(s => s.lang == SystemLanguage.French).font, settings.font);
 
-            var picker = new GameObject("Fonts").AddComponent<FontPicker>();
-            picker.defaultFont = settings.font = new Font();
-            picker.specials = new List<FontPicker.SpecialCase> { new FontPicker.SpecialCase { lang = SystemLanguage.French, font = new Font() } };
-            var fontText = settings.gameObject.AddComponent<FontText>();
-            EngineLoop.Step();
-            Assert.Same(picker.specials[0].font, settings.font);
+            // Every res_ key of the game's code and of the scene builders has its English and French text.
+            var root = System.AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "Game.csproj"))) root = Path.GetDirectoryName(root);
+            var keys = new[] { "001_Assets/src", "002_part/src", "example/Start" }
+                .SelectMany(d => Directory.GetFiles(Path.Combine(root, d), "*.cs", SearchOption.AllDirectories))
+                .SelectMany(f => Regex.Matches(File.ReadAllText(f), "\"(res_\\w+)\"").Select(m => m.Groups[1].Value)).Distinct().ToList();
+            Assert.True(keys.Count > 40);
+            foreach (var lang in new[] { SystemLanguage.English, SystemLanguage.French })
+                Assert.DoesNotContain(keys, k => !TextManager.translate.find(lang)[0].contains(k));
 
-            Application.systemLanguage = SystemLanguage.English;
+            Application.systemLanguage = SystemLanguage.German; // no German file: English
             TextManager.LanguageChanged();
             Assert.Equal("Settings", settings.text);
             Assert.Empty(EngineLoop.exceptions);
