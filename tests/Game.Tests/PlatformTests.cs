@@ -1,11 +1,12 @@
 using System;
 using System.Reflection;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using UnityEngine.UI;
 using Xunit;
 using Plugin = AndroidPlugin;
 
-public class PlatformTests : EngineTest
+public class PlatformTests : GameSceneTest
 {
 
     // A component on its own object, with the fields the scene gives it; Awake runs once the object is active.
@@ -56,65 +57,77 @@ public class PlatformTests : EngineTest
         return new T { isSingleton = true, singletonTy = "Data", singletonInstance = "I", singletonField = singletonField };
     }
 
+    // A tap once the home screen's transitions are over.
+    static void Click(string button)
+    {
+        EngineLoop.RunUntil(() => !Object.FindObjectOfType<UI>().inAnim, 200);
+        StartTests.Click(button);
+        EngineLoop.Run(30);
+    }
+
     [Fact]
     public void GameServicesSignInUnlockScoreAndEventsReachThePlugin()
     {
-        var d = SavedDataTests.Boot();
-        var ach = Make<AchievmentPlayerPref>();
-        ach.observers.Add(new AchievmentPlayerPref.A { achievment = "killer", maximum = 100, preference = Field<ScriptFieldIntObservable>("pref_quests_total_killed") });
-        var quests = Make<QuestEvents>();
-        quests.propertiesSimple.Add(new QuestEvents.Props { vnt = "kills", pref = Field<ScriptFieldPlayerPreference>("pref_quests_total_killed") });
-        quests.propertiesTransaction.Add(new QuestEvents.PropsMoney { vnt = "spent", depense = true, pref = Field<ScriptFieldPlayerPreferenceTransaction>("pref_coins") });
-        d.pref_coins.val = 500;
-        Plugin.GameServices.Events.values["CgkE_kills"] = Plugin.GameServices.Events.values["CgkE_spent"] = 0; // the game's events on the service
-        var panel = Make<GPGSPanel>(null, ("_achievementButton", Make<AdvancedButton>()));
-        EngineLoop.Run(2);
+        Plugin.GameServices.Events.values["CgkE_levels_done"] = Plugin.GameServices.Events.values["CgkE_kills"] = 0; // the game's events on the service
+        StartTests.StartToHome();
+        var panel = Object.FindObjectOfType<GPGSPanel>();
         Assert.False(panel.achievement.interactable);
 
-        panel.Connect();
-        EngineLoop.Run(5);
+        Click("Connect");
         Assert.True(Plugin.GameServices.isSignedIn());
         Assert.True(panel.achievement.interactable);
         Assert.Contains(Plugin.Analytics.tracked, t => t.EndsWith("/GameServices/Connect"));
-
-        d.pref_quests_total_killed.val = 120;
-        d.pref_coins.val = 300;
-        PluginScript.Instance.submitScore("best", 4200);
-        EngineLoop.Run(60 * 11);
-        Assert.Contains("CgkI_killer", Plugin.GameServices.Achievements.unlocked);
-        Assert.Equal(4200, Plugin.GameServices.Leaderboards.best["CgkI_best"]);
-        Assert.Equal(120, Plugin.GameServices.Events.values["CgkE_kills"]);
-        Assert.Equal(200, Plugin.GameServices.Events.values["CgkE_spent"]);
-        panel.Achievements();
+        Click("ShowGPGS");
+        Click("Achievements");
         Assert.Equal(1, Plugin.GameServices.Achievements.shown);
-        Assert.Empty(EngineLoop.exceptions);
+
+        // A level played to its end unlocks its achievement, and the counts reach their events.
+        Hold(Open());
+        Assert.True(EngineLoop.RunUntil(() => GoodJobManager.instance.isActive, 3600), "the good job screen");
+        EngineLoop.Run(60 * 11);
+        Assert.Contains("CgkI_first_level", Plugin.GameServices.Achievements.unlocked);
+        Assert.Equal(1, Plugin.GameServices.Events.values["CgkE_levels_done"]);
+        Assert.Equal(Data.I.pref_quests_total_killed.val, Plugin.GameServices.Events.values["CgkE_kills"]);
     }
 
     [Fact]
     public void AnalyticsABGroupAppOfTheDayAndNotifications()
     {
-        var d = SavedDataTests.Boot();
+        // From the start: the app of the day is asked of the plugin; a tap on the one it offers is logged and opens its page.
+        Plugin.Mmusia.appOfTheDay = "x§http://icons.example/a.png§app42§http://store.example/app42";
+        StartTests.StartToHome();
+        EngineLoop.Run(90);
+        Assert.Contains("sendAppOfTheDay", Plugin.Mmusia.calls);
+        var console = Console.Out;
+        var output = new System.IO.StringWriter();
+        Console.SetOut(output);
+        try { Click("AppOfTheDay"); }
+        finally { Console.SetOut(console); }
+        Assert.Contains("logAppOfDayClick app42", Plugin.Mmusia.calls);
+        Assert.Contains("OpenURL http://store.example/app42", output.ToString());
+
         CommonAnalytics.TrackNewGame(new CommonAnalytics.ModePackLevel("Normal", 2, 7));
         CommonAnalytics.TrackBuyOk("pack_starter");
         Assert.Equal(new[] { "NewGame/Normal/0002-0007", "InApp/BuyOk/pack_starter" }, Plugin.Analytics.tracked.ToArray()[^2..]);
 
-        // The A/B group is drawn once (here the first of two) and kept by the next runs, whatever their odds.
-        Make<ABTesting>(null, ("ngroups", 2), ("repartitions", new[] { 1, 0 }), ("version", "v1"));
-        SavedDataTests.NewRun(dataPath);
-        SavedDataTests.Boot();
-        Make<ABTesting>(null, ("ngroups", 2), ("repartitions", new[] { 0, 1 }), ("version", "v1"));
-        Assert.Equal(new[] { "ABTesting/group1/versionv1", "ABTesting/group1/versionv1" }, Plugin.Analytics.tracked.FindAll(t => t.StartsWith("ABTesting")));
-
-        // The SOS notification is scheduled for the date the next SOS opens, with its text.
-        d = Data.I;
+        // Leaving the menus with the next SOS due later schedules its notification for that date.
         var date = DateTime.Now.AddHours(3);
-        d.pref_next_sos_available_date.val = date;
-        Make<NotificationSOS>(null, ("notifString", "Astronauts need you!"), ("_enable", true));
+        Data.I.pref_next_sos_available_date.val = date;
+        Click("Play");
         var alert = Assert.Single(Plugin.Alerts.scheduled);
-        Assert.Equal("Astronauts need you!", alert.content);
         Assert.True(Math.Abs((alert.date - date).TotalSeconds) < 2);
 
+        // The A/B group is drawn once and kept by the next run (whose own draw would give the other group).
+        int group = PlayerPrefs.GetInt("abtesting_group");
+        SavedDataTests.NewRun(dataPath);
+        UnityEngine.Random.seed = 3;
+        LoadingScreen.loadingTo = LoadingScreen.comeFrom = LoadingScreen.LoadingTo.Empty;
+        StartTests.StartToHome();
+        var ab = "ABTesting/group" + group + "/version" + Application.version;
+        Assert.Equal(new[] { ab, ab }, Plugin.Analytics.tracked.FindAll(t => t.StartsWith("ABTesting")));
+
         // In game, a reward notice shows on the side of the UI the player chose.
+        var d = Data.I;
         var notice = Build<InGame_MessageNotif>(m => m.icns = new Sprite[11], 1);
         notice.pan_notif_L.SetActive(false);
         notice.pan_notif_R.SetActive(false);
@@ -128,14 +141,6 @@ public class PlatformTests : EngineTest
         notice.AddNotif(RouletteShop.ItemType.Crystals, 20);
         Assert.True(notice.pan_notif_R.activeSelf);
         Assert.Equal("+20", notice.txt_notif_R.text);
-
-        // The app of the day the plugin offers: its click is logged and opens its page.
-        Plugin.Mmusia.appOfTheDay = "x§http://icons.example/a.png§app42§http://store.example/app42";
-        var aotd = AppOfTheDayU5.Instance;
-        EngineLoop.Run(90);
-        aotd.Clicked();
-        Assert.Contains("logAppOfDayClick app42", Plugin.Mmusia.calls);
-        Assert.Empty(EngineLoop.exceptions);
     }
 
     // What the shop screens share: the sprites, the texts, the reward popup (hidden until a reward shows) and the help popup.

@@ -17,7 +17,7 @@ public class StartTests : EngineTest
     }
 
     // Starts the game as the program does and runs until Home's Start has run; gives the loading bar's values.
-    static LoadingScreen StartToHome(List<float> values = null)
+    internal static LoadingScreen StartToHome(List<float> values = null)
     {
         Scenes.Register();
         EngineLoop.LoadFirstScene("Loading");
@@ -52,7 +52,7 @@ public class StartTests : EngineTest
         Assert.Empty(EngineLoop.exceptions);
     }
 
-    static void Click(string button) { GameObject.Find(button).GetComponent<AdvancedButton>().OnPointerClick(new PointerEventData()); }
+    internal static void Click(string button) { GameObject.Find(button).GetComponent<AdvancedButton>().OnPointerClick(new PointerEventData()); }
     static void Back() { Input.keysUp.Add(KeyCode.Escape); EngineLoop.Step(); Input.keysUp.Clear(); }
 
     [Fact]
