@@ -104,7 +104,6 @@ public static partial class Scenes
             gw.BombMissileItem, gw.FragmentationItem, gw.TurtleTargetItem, gw.BombItem };
         foreach (var item in items)
         {
-            ((AdvancedButton)typeof(WeaponItem).GetField("_button", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item)).clipSound = new RefAudioClip { username = "click" };
             Set(item, "_range", 0.2f);
             Set(item, "_progress", grow);
             Set(item, "_particles", Emitter());

@@ -254,14 +254,14 @@ public class InGameTests : GameSceneTest
         var menu = Open();
         Hold(menu);
         var clock = PapierAMusique.I(PapierAMusique.Mode.Freezable);
-        menu.UIPause.GetComponent<AdvancedButton>().onClick.Invoke();
+        Tap(menu.UIPause.GetComponent<AdvancedButton>());
         Assert.True(menu.pause.activeSelf);
         Assert.False(menu.pan_game.activeSelf);
         float stopped = clock.time;
         EngineLoop.Run(30);
         Assert.Equal(stopped, clock.time);
 
-        menu.pauseResumeClassic.GetComponent<AdvancedButton>().onClick.Invoke();
+        Tap(menu.pauseResumeClassic.GetComponent<AdvancedButton>());
         Assert.False(menu.pause.activeSelf);
         Assert.True(menu.pan_startPlaying.activeSelf);
         Assert.False(menu.timerBeforeStart.canPlay);
@@ -290,8 +290,8 @@ public class InGameTests : GameSceneTest
         var menu = Open();
         Hold(menu);
         Assert.True(EngineLoop.RunUntil(() => menu.ennemySP.ennemysMover.bullets.count > 0, 60));
-        menu.UIPause.GetComponent<AdvancedButton>().onClick.Invoke();
-        menu.pauseRetryClassic.GetComponent<AdvancedButton>().onClick.Invoke();
+        Tap(menu.UIPause.GetComponent<AdvancedButton>());
+        Tap(menu.pauseRetryClassic.GetComponent<AdvancedButton>());
         Assert.Equal(LoadingScreen.LoadingTo.InGame, LoadingScreen.loadingTo);
         menu = Loaded();
         Assert.Equal(0, menu.ennemySP.ennemysMover.bullets.count);
@@ -299,9 +299,8 @@ public class InGameTests : GameSceneTest
         Assert.Equal(0, Score.score);
         Assert.False(menu.timerBeforeStart.canPlay);
 
-        menu.UIPause.GetComponent<AdvancedButton>().onClick.Invoke();
-        menu.pause.transform.Find("Quit").GetComponent<AdvancedButton>().onClick.Invoke();
-        EngineLoop.Step();
+        Tap(menu.UIPause.GetComponent<AdvancedButton>());
+        Tap(menu.pause.transform.Find("Quit").GetComponent<AdvancedButton>());
         Assert.Equal("Loading", SceneManager.GetActiveScene().name);
         Assert.Equal(LoadingScreen.LoadingTo.LevelSelector, LoadingScreen.loadingTo);
     }

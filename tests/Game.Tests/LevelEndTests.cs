@@ -7,7 +7,7 @@ using Xunit;
 /// <summary>The end of a level in the InGame scene (example/Start's builder) on the shipped levels: good job, game over, SOS, infinite, daily.</summary>
 public class LevelEndTests : GameSceneTest
 {
-    static void Click(Menu menu, string path) { menu.transform.parent.Find(path).GetComponent<AdvancedButton>().onClick.Invoke(); }
+    static void Click(Menu menu, string path) { Tap(menu.transform.parent.Find(path).GetComponent<AdvancedButton>()); }
 
     [Fact]
     public void FinishingLevelZeroGivesTheComputedCoinsAndXpRecordsItsMedalAndUnlocksLevelOne()
@@ -30,7 +30,6 @@ public class LevelEndTests : GameSceneTest
         Assert.Equal(1, Data.I.pref_quests_total_level_done.val);
 
         Click(menu, "pan_goodJob/Next");
-        EngineLoop.Step();
         Assert.Equal(LoadingScreen.LoadingTo.LevelSelector, LoadingScreen.loadingTo);
     }
 
@@ -47,7 +46,6 @@ public class LevelEndTests : GameSceneTest
         Assert.True(end.activeSelf);
         Assert.False(GoodJobManager.instance.isActive);
         Click(menu, "EndScreen/Continue");
-        EngineLoop.Step();
         Assert.Equal(LoadingScreen.LoadingTo.LevelSelector, LoadingScreen.loadingTo);
     }
 
@@ -79,7 +77,6 @@ public class LevelEndTests : GameSceneTest
         Assert.False(menu.pan_game.activeSelf);
         EngineLoop.Run(300);  // the waves go on behind it
         Click(menu, "pan_gameOver/Retry");
-        EngineLoop.Step();
         Assert.Equal(LoadingScreen.LoadingTo.InGame, LoadingScreen.loadingTo);
         Assert.Null(PlayerStats.stats);  // the level's statistics went into the quests
         Assert.Equal(3, Data.I.pref_quests_death.val);
@@ -161,7 +158,7 @@ public class LevelEndTests : GameSceneTest
         Assert.True(EngineLoop.RunUntil(() => pan.Find("pan_chest").gameObject.activeSelf, 600), "the chest");
         int before = Data.I.pref_coins.val, crystals = Data.I.pref_crystals.val, cards = Data.I.pref_nb(Data.WeaponType.Ship)[card];
         EngineLoop.Run(40);
-        pan.Find("pan_chest/Chest/Touch").GetComponent<AdvancedButton>().onClick.Invoke();
+        Tap(pan.Find("pan_chest/Chest/Touch").GetComponent<AdvancedButton>());
         Assert.True(EngineLoop.RunUntil(() => pan.Find("pan_buttons").gameObject.activeSelf, 600), "the chest opened");
         Assert.Equal(before + coins, Data.I.pref_coins.val);
         Assert.Equal(crystals, Data.I.pref_crystals.val);
@@ -183,7 +180,7 @@ public class LevelEndTests : GameSceneTest
         Assert.Equal(SOSManager.RankC - 1, 15 - (int)typeof(GameOverSos).GetField("_rescueCountGone", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(over.GetComponent<GameOverSos>()));
 
         // the video watched to its end: the mission again, from its start
-        over.Find("Video").GetComponent<AdvancedButton>().onClick.Invoke();
+        Tap(over.Find("Video").GetComponent<AdvancedButton>());
         menu = Loaded();
         Assert.Single(AndroidPlugin.Adskit.videosShown);
         Assert.Equal(1, GameOverSos.nbRetrySOS);
@@ -244,10 +241,10 @@ public class LevelEndTests : GameSceneTest
 
         // the checkpoint paid: the run again from the stage after it
         int coins = Data.I.pref_coins.val += 5000;
-        over.Find("RetryFromCheckpoint").GetComponent<AdvancedButton>().onClick.Invoke();
+        Tap(over.Find("RetryFromCheckpoint").GetComponent<AdvancedButton>());
         Assert.True(menu.pan_confirmPayCheckpoint.activeSelf);
         Assert.Equal("5000", menu.txt_checkpointPrice.text);
-        menu.pan_confirmPayCheckpoint.transform.Find("Pay").GetComponent<AdvancedButton>().onClick.Invoke();
+        Tap(menu.pan_confirmPayCheckpoint.transform.Find("Pay").GetComponent<AdvancedButton>());
         Assert.Equal(coins - 5000, Data.I.pref_coins.val);
         menu = Loaded();
         Hold(menu);
@@ -308,8 +305,7 @@ public class LevelEndTests : GameSceneTest
         Assert.True(Data.I.pref_daily_level_Done[0]);
 
         // done: its button starts nothing; played again all the same, it gives nothing
-        menu.transform.parent.Find("pan_goodJobDaily/Next").GetComponent<AdvancedButton>().onClick.Invoke();
-        EngineLoop.Step();
+        Tap(menu.transform.parent.Find("pan_goodJobDaily/Next").GetComponent<AdvancedButton>());
         Assert.Equal("Loading", SceneManager.GetActiveScene().name);
         Data.I.pref_lastMode.val = IngameMode.Normal;
         DailyButton(0).startBtn.onClick.Invoke();
