@@ -75,12 +75,18 @@ public class LevelEndTests : GameSceneTest
         Assert.True(EngineLoop.RunUntil(() => GameOverManager.instance.isOnScreen, 600), "game over");
         Assert.True(menu.transform.parent.Find("pan_gameOver").gameObject.activeSelf);
         Assert.False(menu.pan_game.activeSelf);
-        EngineLoop.Run(300);  // the waves go on behind it
+        Assert.True(EngineLoop.RunUntil(() => ConfigIngame.levelEnded, 3000), "the waves go on behind it to their end");
         Click(menu, "pan_gameOver/Retry");
         Assert.Equal(LoadingScreen.LoadingTo.InGame, LoadingScreen.loadingTo);
         Assert.Null(PlayerStats.stats);  // the level's statistics went into the quests
         Assert.Equal(3, Data.I.pref_quests_death.val);
         Assert.False(Data.I.pref_missionsDone[0, 0, 0]);
+        // the level is played again, not ended at once
+        menu = Loaded();
+        Hold(menu);
+        Assert.True(EngineLoop.RunUntil(() => menu.ennemySP.ennemysMover.bullets.count > 0, 300), "its waves again");
+        Assert.False(ConfigIngame.levelEnded);
+        Assert.False(menu.pre_goodJob.alreadyPlayedAnim);
     }
 
     static SOSRewardFieldRange Range(float min, float max)

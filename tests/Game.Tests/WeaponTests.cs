@@ -354,12 +354,12 @@ public class WeaponTests : GameSceneTest
         }
     }
 
-    // J17: the damage given to the enemies, kills included, fills the rage bar; full, it turns every ship's gun on,
-    // in the rage colour, for the rage time.
+    // J17: the damage given to the enemies, kills included, fills the rage bar; full, it turns every ship's weapon on
+    // (the guns in the rage colour, the third ship's plasma laser beside the ship in play) for the rage time.
     [Fact]
     public void DamageFillsTheRageBarThenEveryShipFiresInTheRageColourForTheRageTime()
     {
-        Play(d => { });
+        Play(d => { d.pref_configMain3[0] = 4; d.pref_tiersShip[4] = 0; });
         var rage = RageMode.instance;
         var slider = rage.bar.GetComponentInChildren<UnityEngine.UI.Slider>(true);
         Assert.True(slider.gameObject.activeSelf);
@@ -384,9 +384,10 @@ public class WeaponTests : GameSceneTest
         float start = clock.time;
         Assert.Equal(rage.bulletColor, Player.Current.hitBox);
         var volley = Beat(pool, seen);
-        Assert.Equal(Player.players.Count, volley.Count); // the three ships' guns, from the one in play
+        Assert.Equal(2, volley.Count); // the two ships' guns, from the one in play
         foreach (var b in volley)
             Assert.Equal((Color32)rage.bulletColor, b.color);
+        Assert.IsType<plasmaSize>(Assert.Single(Player.Current.customWeaponsOnRage));
 
         Assert.True(EngineLoop.RunUntil(() => !rage.rageOn, 400), "the rage ends");
         Assert.InRange(clock.time - start, rage.rageTime, rage.rageTime + 0.05f);
@@ -394,6 +395,7 @@ public class WeaponTests : GameSceneTest
         volley = Beat(pool, seen);
         Assert.Single(volley);
         Assert.NotEqual((Color32)rage.bulletColor, volley[0].color);
+        Assert.Empty(Player.Current.customWeaponsOnRage);
     }
 
     // An enemy's explosion weapon that spares its enemy spares that enemy's parts too, and hits the others around.

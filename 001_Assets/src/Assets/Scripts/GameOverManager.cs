@@ -46,11 +46,13 @@ public class GameOverManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A new game starts: no game over screen, nothing counted yet.
+    /// A new game starts: no game over screen, nothing counted yet, the level not ended (the waves of the last one
+    /// may have ended behind its game over).
     /// </summary>
     public void Init()
     {
         _ended = false;
+        ConfigIngame.levelEnded = false;
         Hide();
         if (_gameOverSos)
             _gameOverSos.Init();

@@ -903,7 +903,7 @@ public partial class Player : MonoBehaviour, FXShooter
             if (players[i] != this)
             {
 
-                if(players[i].dead || RageMode.instance.useDeadShip)
+                if(!players[i].dead || RageMode.instance.useDeadShip)
                 TryToFireWithCustomWeaponOnRage(players[i]);
 
             }
