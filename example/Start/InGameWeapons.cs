@@ -16,8 +16,10 @@ public static partial class Scenes
         var missiles = Missiles(config, menu);
         ActiveWeapons(gw, ennemyBullets, missiles);
         Set(gw, "_wings", new[] { Wing(gw.transform), Wing(gw.transform), Wing(gw.transform) });
-        // the bonus shield's animation plays beside its (inactive) object, as long as the shield protects
+        // the bonus shield's animation plays beside its (inactive) object, as long as the shield protects: once broken,
+        // while it disappears (the bullet that broke it goes by)
         var shieldAnims = Wing(gw.transform);
+        ((AnimParts.AnimInfo)typeof(AnimParts).GetField("_disapear", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(shieldAnims)).duration = 0.5f;
         var parts = new List<AnimParts.Target>();
         foreach (var side in new[] { "_back", "_front" })
         {

@@ -236,9 +236,11 @@ public class WeaponTests : GameSceneTest
         Assert.True(gw.BonusShield.protecting);
         Assert.Empty(Player.FilterBonus(new IBonusItem[] { Bonus(BonusItem.BonusType.shield) }));
         EngineLoop.Run(120);
-        EnemyShot(Ship, Vector2.zero);
-        Assert.True(EngineLoop.RunUntil(() => !gw.BonusShield.protecting, 60), "the shield breaks");
-        Assert.False(ship.dead);
+        EnemyShot(Ship + new Vector2(0, 0.1f), new Vector2(0, -0.5f));
+        Assert.True(EngineLoop.RunUntil(() => !gw.BonusShield.active, 60), "the shield breaks");
+        Assert.True(EngineLoop.RunUntil(() => !gw.BonusShield.protecting, 60), "the shield is gone");
+        EngineLoop.Run(60);
+        Assert.False(ship.dead);  // the bullet that broke it went by
 
         // a life brings a lost ship back
         int lifes = PlayerLifes.GetLifes();
