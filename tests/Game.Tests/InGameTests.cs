@@ -11,10 +11,10 @@ public class InGameTests : GameSceneTest
     // the first wave: three enemies going straight down, shooting straight down; the ship stays between them
     static readonly float[] firstWave = { 0.2f, 0.35f, 0.8f };
 
-    static BulletWeaponMultiSeq Weapon(params (BulletWeaponScriptable shot, int times)[] items)
+    static BulletWeaponMultiSeq Weapon(params (BulletWeaponScriptableROOT shot, int times)[] items)
     {
         var seq = ScriptableObject.CreateInstance<BulletWeaponSeqScriptable>();
-        seq.items = System.Array.ConvertAll(items, i => (BulletWeaponScriptableROOT)i.shot);
+        seq.items = System.Array.ConvertAll(items, i => i.shot);
         seq.Length = System.Array.ConvertAll(items, i => i.times);
         var w = ScriptableObject.CreateInstance<BulletWeaponMultiSeq>();
         w.sequences = new[] { seq };
@@ -26,6 +26,13 @@ public class InGameTests : GameSceneTest
         var s = ScriptableObject.CreateInstance<BulletWeaponScriptable>();
         s.kind = kind; s.n = n; s.deltaTime = every; s.speedBullet = speed; s.angular = 0; s.damage = 1;
         return s;
+    }
+
+    static LaserScriptable Laser()
+    {
+        var l = ScriptableObject.CreateInstance<LaserScriptable>();
+        l.spawns = new[] { Vector2.zero }; l.angulars = new[] { 0f }; l.nHit = 1; l.periode = 1; l.tempsCharge = 0.3f; l.laserSize = 1;
+        return l;
     }
 
     static EnnemyWaveWithCurve Wave(EnnemyParam e, WaveCurve curve, params float[] xs)
@@ -42,7 +49,8 @@ public class InGameTests : GameSceneTest
         return w;
     }
 
-    // Level 0 as the level editor writes it: the waves' objects collected, their tables, then the level body.
+    // Level 0 as the level editor writes it: the waves' objects collected, their tables, then the level body. The last
+    // enemy fires a laser.
     static byte[] Level0()
     {
         var e = ScriptableObject.CreateInstance<EnnemyParam>();
@@ -54,7 +62,11 @@ public class InGameTests : GameSceneTest
             new Vector2(0, 0.7f), new Vector2(0, 0.3f), new Vector2(0, -0.1f), new Vector2(0, -0.4f) } } };
         var message = ScriptableObject.CreateInstance<MessageLevel>();
         message.Message = "WAVE 1";
-        var waves = new List<EnnemyWaveRoot> { message, Wave(e, down, firstWave), Wave(e, down, 0.8f) };
+        var gunner = ScriptableObject.CreateInstance<EnnemyParam>();
+        gunner.life = 300;
+        gunner.Weapons = Weapon((Laser(), 1));
+        gunner.explosionAudio = e.explosionAudio;
+        var waves = new List<EnnemyWaveRoot> { message, Wave(e, down, firstWave), Wave(gunner, down, 0.8f) };
 
         var mseq = new List<BulletWeaponMultiSeq>(); var dcurves = new List<DirectionCurve>(); var curves = new List<WaveCurve>();
         var anims = new List<AnimationCurve>(); var bonuses = new List<BonusItem>(); var weapons = new List<BulletWeaponScriptableROOT>();
@@ -193,6 +205,8 @@ public class InGameTests : GameSceneTest
         Assert.Contains(shot.x, firstWave);
         EngineLoop.Run(5);
         Assert.True(shots.bullets[0].center.y < shot.y);
+        var laser = esp.ennemysMover.bs.lb;
+        Assert.True(EngineLoop.RunUntil(() => laser.canvasRenderer.GetMesh()?.vertexCount > 0, 600), "the last enemy's laser is drawn");
 
         Assert.True(EngineLoop.RunUntil(() => ConfigIngame.levelEnded, 1200), "the level ends");
         Assert.False(Score.I.go_txtEvent.activeSelf);

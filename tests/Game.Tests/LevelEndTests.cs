@@ -38,8 +38,11 @@ public class LevelEndTests : GameSceneTest
     {
         var menu = Open(IngameMode.Normal, Data.nbLevels / Data.levelsPerWorld - 1, Data.levelsPerWorld - 1);
         Hold(menu);
-        Assert.True(EngineLoop.RunUntil(() => GoodJobManager.instance.isActive, 4000), "the good job screen");
+        Assert.True(EngineLoop.RunUntil(() => ConfigIngame.levelEnded, 4000), "the level ends");
+        int coins = GoodJobManager.instance.ComputeBaseCoins();
+        Assert.True(EngineLoop.RunUntil(() => GoodJobManager.instance.isActive, 600), "the good job screen");
         Assert.True(Data.I.pref_missionsDone[0, Data.nbLevels - 1, 0]);
+        Assert.Equal(coins + 50 * Data.nbLevels, Data.I.pref_coins.val);  // the level's mission reward
         var end = menu.transform.parent.Find("EndScreen/pan_end").gameObject;
         Assert.False(end.activeSelf);
         Click(menu, "pan_goodJob/Next");
