@@ -45,6 +45,25 @@ public static partial class Scenes
 
         Passives(menu, ennemyBullets);
         Rage(canvas);
+        Lightning(config, menu.ennemySP.ennemysMover);
+    }
+
+    // The lightning over the game area, switched on from its ship by the lightning ship's handler (the catalogue's
+    // prefab strikes through it): it strikes the enemies above the ship.
+    static void Lightning(ConfigIngame config, BulletMover ennemies)
+    {
+        var eclair = Add<Eclair>("Eclair", config.transform);
+        eclair.gameObject.SetActive(false);
+        eclair.bdm = ennemies;
+        eclair.toShotB = ennemies.bullets;
+        eclair.toShot = new List<GameObject>();
+        eclair.shader = Shader.Find("UI/Default");
+        eclair.s = Resources.Load<Sprite>("particles/eclair");
+        eclair.damage = 1000;
+        foreach (var ship in GameLib.I.l_weapons)
+            foreach (var prefab in ship.tiersLaser)
+                foreach (var handler in prefab.GetComponentsInChildren<eclairHandler>(true))
+                    handler.eclair = eclair;
     }
 
     // A wing (one per tier of the active weapon) opens around the ship while a weapon replaces its gun, and stays till it is stopped.
@@ -224,7 +243,9 @@ public static partial class Scenes
                 transfo = new[] { Resources.Load<Sprite>("actifs/" + i + "_0"), Resources.Load<Sprite>("actifs/" + i + "_1"), Resources.Load<Sprite>("actifs/" + i + "_2") } };
     }
 
-    // Ships 3 and 4 of the catalogue fire a custom weapon: a sword swinging above the ship, a plasma laser going up.
+    // Ships 3 to 6 of the catalogue fire a custom weapon: a sword swinging above the ship, a plasma laser going up, the
+    // lightning, a composite of a gun and the plasma laser moving from side to side. The last two are saved inactive, as
+    // the code that places them switches them on.
     static void CustomShips(GameLib lib)
     {
         var sword = new GameObject("Sword", typeof(RectTransform)).AsPrefab();
@@ -244,9 +265,26 @@ public static partial class Scenes
         Set(s, "_maxColliderSizeX", 0.1f); Set(s, "_speedTreshold", 1000f); Set(s, "_offsetRatio", 0.15f);
         var laser = new GameObject("PlasmaLaser", typeof(RectTransform)).AsPrefab();
         PlasmaLaser((RectTransform)laser.transform, false);
-        var shots = new[] { "sword", "laser" };
-        var prefabs = new[] { sword, laser };
-        for (int i = 0; i < 2; i++)
+        var lightning = new GameObject("Lightning", typeof(RectTransform)).AsPrefab();
+        lightning.SetActive(false);
+        Set(lightning.AddComponent<CompositeWeapon>(), "_customWeaponPrefabs", new List<GameObject>());
+        var handler = Add<eclairHandler>("Handler", lightning.transform);
+        handler.me = (RectTransform)handler.transform;
+        var moving = new GameObject("MovingLaser", typeof(RectTransform)).AsPrefab();
+        moving.SetActive(false);
+        var m = moving.AddComponent<MovingComposite>();
+        Set(m, "_moveX", new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0)));
+        Set(m, "_duration", 2f);
+        Set(m, "_range", new Vector2(-0.2f, 0.2f));
+        Set(m, "_customWeaponModel", laser);
+        var composite = new GameObject("Composite", typeof(RectTransform)).AsPrefab();
+        composite.SetActive(false);
+        var c = composite.AddComponent<CompositeWeapon>();
+        Set(c, "_multiSeq", Shots(BulletWeaponScriptable.Kind.Player, 0, 1, 1.5f));
+        Set(c, "_customWeaponPrefabs", new List<GameObject> { moving });
+        var shots = new[] { "sword", "laser", "lightning", "composite" };
+        var prefabs = new[] { sword, laser, lightning, composite };
+        for (int i = 0; i < prefabs.Length; i++)
             lib.l_weapons.Add(new GameLib.ShipWeapon { name = shots[i], ship = Resources.Load<Sprite>("ships/ship" + (3 + i)),
                 sound = new RefAudioClip { username = "ShipShot" }, tiersLaser = new[] { prefabs[i] } });
     }

@@ -283,7 +283,7 @@ public class WeaponTests : GameSceneTest
     [Fact]
     public void PassiveWeaponsActBesideTheShipAndCustomWeaponsHitInTheirShape()
     {
-        Play(d => { d.pref_configPassif[0] = 0; d.pref_configMain1[0] = 3; d.pref_tiersShip[3] = 0; d.pref_configMain2[0] = 4; d.pref_tiersShip[4] = 0; });
+        Play(d => { d.pref_configPassif[0] = 0; d.pref_configMain1[0] = 3; d.pref_configMain2[0] = 4; d.pref_configMain3[0] = 5; for (int s = 3; s <= 6; s++) d.pref_tiersShip[s] = 0; });
         var passifs = menu.passifs;
         Assert.Equal(new[] { true, false, false }, Array.ConvertAll(passifs, p => p.activeSelf));
 
@@ -342,6 +342,27 @@ public class WeaponTests : GameSceneTest
         EngineLoop.Run(60);
         Assert.True(Hp(first) < full);
         Assert.Equal(new[] { full, full, full }, new[] { Hp(behind), Hp(beside), Hp(under) });
+        ennemies.bullets.CleanBullets();
+
+        // the same ship equipped with the composite (as a new game does): its gun fires, its plasma laser goes from side to side
+        Data.I.pref_configMain2[0] = 6;
+        Player.Current.Reset();
+        var moving = (RectTransform)Player.Current.GetComponentInChildren<MovingComposite>().transform;
+        Assert.NotNull(moving.GetComponentInChildren<plasmaSize>());
+        NewShots(pool, seen);
+        float x = moving.anchoredPosition.x;
+        EngineLoop.Run(30);
+        Assert.NotEmpty(NewShots(pool, seen));
+        Assert.NotEqual(x, moving.anchoredPosition.x);
+
+        // the lightning of the third ship strikes the enemy above it
+        Player.Current.NextPlayer();
+        EngineLoop.Run(5);
+        Center();
+        Enemy(above = Ship + new Vector2(0, 0.3f));
+        EngineLoop.Run(30);
+        Assert.True(Hp(above) < full);
+        Assert.True(Player.Current.GetComponentInChildren<eclairHandler>().eclair.isActiveAndEnabled);
 
         // the passive shield stops its number of enemy bullets, then the next one reaches the ship
         var shield = passifs[2].GetComponent<PassiveShield>();
