@@ -7,7 +7,7 @@ using Xunit;
 /// <summary>The end of a level in the InGame scene (example/Start's builder) on the shipped levels: good job, game over, SOS, infinite, daily.</summary>
 public class LevelEndTests : GameSceneTest
 {
-    static void Click(Menu menu, string path) { menu.transform.parent.Find(path).GetComponent<AdvancedButton>().onClick.Invoke(); }
+    static void Click(Menu menu, string path) { Tap(menu.transform.parent.Find(path).GetComponent<AdvancedButton>()); }
 
     [Fact]
     public void FinishingLevelZeroGivesTheComputedCoinsAndXpRecordsItsMedalAndUnlocksLevelOne()
@@ -30,7 +30,6 @@ public class LevelEndTests : GameSceneTest
         Assert.Equal(1, Data.I.pref_quests_total_level_done.val);
 
         Click(menu, "pan_goodJob/Next");
-        EngineLoop.Step();
         Assert.Equal(LoadingScreen.LoadingTo.LevelSelector, LoadingScreen.loadingTo);
     }
 
@@ -39,15 +38,17 @@ public class LevelEndTests : GameSceneTest
     {
         var menu = Open(IngameMode.Normal, Data.nbLevels / Data.levelsPerWorld - 1, Data.levelsPerWorld - 1);
         Hold(menu);
-        Assert.True(EngineLoop.RunUntil(() => GoodJobManager.instance.isActive, 4000), "the good job screen");
+        Assert.True(EngineLoop.RunUntil(() => ConfigIngame.levelEnded, 4000), "the level ends");
+        int coins = GoodJobManager.instance.ComputeBaseCoins();
+        Assert.True(EngineLoop.RunUntil(() => GoodJobManager.instance.isActive, 600), "the good job screen");
         Assert.True(Data.I.pref_missionsDone[0, Data.nbLevels - 1, 0]);
+        Assert.Equal(coins + 50 * Data.nbLevels, Data.I.pref_coins.val);  // the level's mission reward
         var end = menu.transform.parent.Find("EndScreen/pan_end").gameObject;
         Assert.False(end.activeSelf);
         Click(menu, "pan_goodJob/Next");
         Assert.True(end.activeSelf);
         Assert.False(GoodJobManager.instance.isActive);
         Click(menu, "EndScreen/Continue");
-        EngineLoop.Step();
         Assert.Equal(LoadingScreen.LoadingTo.LevelSelector, LoadingScreen.loadingTo);
     }
 
@@ -77,13 +78,18 @@ public class LevelEndTests : GameSceneTest
         Assert.True(EngineLoop.RunUntil(() => GameOverManager.instance.isOnScreen, 600), "game over");
         Assert.True(menu.transform.parent.Find("pan_gameOver").gameObject.activeSelf);
         Assert.False(menu.pan_game.activeSelf);
-        EngineLoop.Run(300);  // the waves go on behind it
+        Assert.True(EngineLoop.RunUntil(() => ConfigIngame.levelEnded, 3000), "the waves go on behind it to their end");
         Click(menu, "pan_gameOver/Retry");
-        EngineLoop.Step();
         Assert.Equal(LoadingScreen.LoadingTo.InGame, LoadingScreen.loadingTo);
         Assert.Null(PlayerStats.stats);  // the level's statistics went into the quests
         Assert.Equal(3, Data.I.pref_quests_death.val);
         Assert.False(Data.I.pref_missionsDone[0, 0, 0]);
+        // the level is played again, not ended at once
+        menu = Loaded();
+        Hold(menu);
+        Assert.True(EngineLoop.RunUntil(() => menu.ennemySP.ennemysMover.bullets.count > 0, 300), "its waves again");
+        Assert.False(ConfigIngame.levelEnded);
+        Assert.False(menu.pre_goodJob.alreadyPlayedAnim);
     }
 
     static SOSRewardFieldRange Range(float min, float max)
@@ -161,7 +167,7 @@ public class LevelEndTests : GameSceneTest
         Assert.True(EngineLoop.RunUntil(() => pan.Find("pan_chest").gameObject.activeSelf, 600), "the chest");
         int before = Data.I.pref_coins.val, crystals = Data.I.pref_crystals.val, cards = Data.I.pref_nb(Data.WeaponType.Ship)[card];
         EngineLoop.Run(40);
-        pan.Find("pan_chest/Chest/Touch").GetComponent<AdvancedButton>().onClick.Invoke();
+        Tap(pan.Find("pan_chest/Chest/Touch").GetComponent<AdvancedButton>());
         Assert.True(EngineLoop.RunUntil(() => pan.Find("pan_buttons").gameObject.activeSelf, 600), "the chest opened");
         Assert.Equal(before + coins, Data.I.pref_coins.val);
         Assert.Equal(crystals, Data.I.pref_crystals.val);
@@ -183,7 +189,7 @@ public class LevelEndTests : GameSceneTest
         Assert.Equal(SOSManager.RankC - 1, 15 - (int)typeof(GameOverSos).GetField("_rescueCountGone", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(over.GetComponent<GameOverSos>()));
 
         // the video watched to its end: the mission again, from its start
-        over.Find("Video").GetComponent<AdvancedButton>().onClick.Invoke();
+        Tap(over.Find("Video").GetComponent<AdvancedButton>());
         menu = Loaded();
         Assert.Single(AndroidPlugin.Adskit.videosShown);
         Assert.Equal(1, GameOverSos.nbRetrySOS);
@@ -244,10 +250,10 @@ public class LevelEndTests : GameSceneTest
 
         // the checkpoint paid: the run again from the stage after it
         int coins = Data.I.pref_coins.val += 5000;
-        over.Find("RetryFromCheckpoint").GetComponent<AdvancedButton>().onClick.Invoke();
+        Tap(over.Find("RetryFromCheckpoint").GetComponent<AdvancedButton>());
         Assert.True(menu.pan_confirmPayCheckpoint.activeSelf);
         Assert.Equal("5000", menu.txt_checkpointPrice.text);
-        menu.pan_confirmPayCheckpoint.transform.Find("Pay").GetComponent<AdvancedButton>().onClick.Invoke();
+        Tap(menu.pan_confirmPayCheckpoint.transform.Find("Pay").GetComponent<AdvancedButton>());
         Assert.Equal(coins - 5000, Data.I.pref_coins.val);
         menu = Loaded();
         Hold(menu);
@@ -308,8 +314,7 @@ public class LevelEndTests : GameSceneTest
         Assert.True(Data.I.pref_daily_level_Done[0]);
 
         // done: its button starts nothing; played again all the same, it gives nothing
-        menu.transform.parent.Find("pan_goodJobDaily/Next").GetComponent<AdvancedButton>().onClick.Invoke();
-        EngineLoop.Step();
+        Tap(menu.transform.parent.Find("pan_goodJobDaily/Next").GetComponent<AdvancedButton>());
         Assert.Equal("Loading", SceneManager.GetActiveScene().name);
         Data.I.pref_lastMode.val = IngameMode.Normal;
         DailyButton(0).startBtn.onClick.Invoke();

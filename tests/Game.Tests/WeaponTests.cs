@@ -236,9 +236,11 @@ public class WeaponTests : GameSceneTest
         Assert.True(gw.BonusShield.protecting);
         Assert.Empty(Player.FilterBonus(new IBonusItem[] { Bonus(BonusItem.BonusType.shield) }));
         EngineLoop.Run(120);
-        EnemyShot(Ship, Vector2.zero);
-        Assert.True(EngineLoop.RunUntil(() => !gw.BonusShield.protecting, 60), "the shield breaks");
-        Assert.False(ship.dead);
+        EnemyShot(Ship + new Vector2(0, 0.1f), new Vector2(0, -0.5f));
+        Assert.True(EngineLoop.RunUntil(() => !gw.BonusShield.active, 60), "the shield breaks");
+        Assert.True(EngineLoop.RunUntil(() => !gw.BonusShield.protecting, 60), "the shield is gone");
+        EngineLoop.Run(60);
+        Assert.False(ship.dead);  // the bullet that broke it went by
 
         // a life brings a lost ship back
         int lifes = PlayerLifes.GetLifes();
@@ -281,7 +283,7 @@ public class WeaponTests : GameSceneTest
     [Fact]
     public void PassiveWeaponsActBesideTheShipAndCustomWeaponsHitInTheirShape()
     {
-        Play(d => { d.pref_configPassif[0] = 0; d.pref_configMain1[0] = 3; d.pref_tiersShip[3] = 0; d.pref_configMain2[0] = 4; d.pref_tiersShip[4] = 0; });
+        Play(d => { d.pref_configPassif[0] = 0; d.pref_configMain1[0] = 3; d.pref_configMain2[0] = 4; d.pref_configMain3[0] = 5; for (int s = 3; s <= 6; s++) d.pref_tiersShip[s] = 0; });
         var passifs = menu.passifs;
         Assert.Equal(new[] { true, false, false }, Array.ConvertAll(passifs, p => p.activeSelf));
 
@@ -340,6 +342,27 @@ public class WeaponTests : GameSceneTest
         EngineLoop.Run(60);
         Assert.True(Hp(first) < full);
         Assert.Equal(new[] { full, full, full }, new[] { Hp(behind), Hp(beside), Hp(under) });
+        ennemies.bullets.CleanBullets();
+
+        // the same ship equipped with the composite (as a new game does): its gun fires, its plasma laser goes from side to side
+        Data.I.pref_configMain2[0] = 6;
+        Player.Current.Reset();
+        var moving = (RectTransform)Player.Current.GetComponentInChildren<MovingComposite>().transform;
+        Assert.NotNull(moving.GetComponentInChildren<plasmaSize>());
+        NewShots(pool, seen);
+        float x = moving.anchoredPosition.x;
+        EngineLoop.Run(30);
+        Assert.NotEmpty(NewShots(pool, seen));
+        Assert.NotEqual(x, moving.anchoredPosition.x);
+
+        // the lightning of the third ship strikes the enemy above it
+        Player.Current.NextPlayer();
+        EngineLoop.Run(5);
+        Center();
+        Enemy(above = Ship + new Vector2(0, 0.3f));
+        EngineLoop.Run(30);
+        Assert.True(Hp(above) < full);
+        Assert.True(Player.Current.GetComponentInChildren<eclairHandler>().eclair.isActiveAndEnabled);
 
         // the passive shield stops its number of enemy bullets, then the next one reaches the ship
         var shield = passifs[2].GetComponent<PassiveShield>();
@@ -354,12 +377,12 @@ public class WeaponTests : GameSceneTest
         }
     }
 
-    // J17: the damage given to the enemies, kills included, fills the rage bar; full, it turns every ship's gun on,
-    // in the rage colour, for the rage time.
+    // J17: the damage given to the enemies, kills included, fills the rage bar; full, it turns every ship's weapon on
+    // (the guns in the rage colour, the third ship's plasma laser beside the ship in play) for the rage time.
     [Fact]
     public void DamageFillsTheRageBarThenEveryShipFiresInTheRageColourForTheRageTime()
     {
-        Play(d => { });
+        Play(d => { d.pref_configMain3[0] = 4; d.pref_tiersShip[4] = 0; });
         var rage = RageMode.instance;
         var slider = rage.bar.GetComponentInChildren<UnityEngine.UI.Slider>(true);
         Assert.True(slider.gameObject.activeSelf);
@@ -384,9 +407,10 @@ public class WeaponTests : GameSceneTest
         float start = clock.time;
         Assert.Equal(rage.bulletColor, Player.Current.hitBox);
         var volley = Beat(pool, seen);
-        Assert.Equal(Player.players.Count, volley.Count); // the three ships' guns, from the one in play
+        Assert.Equal(2, volley.Count); // the two ships' guns, from the one in play
         foreach (var b in volley)
             Assert.Equal((Color32)rage.bulletColor, b.color);
+        Assert.IsType<plasmaSize>(Assert.Single(Player.Current.customWeaponsOnRage));
 
         Assert.True(EngineLoop.RunUntil(() => !rage.rageOn, 400), "the rage ends");
         Assert.InRange(clock.time - start, rage.rageTime, rage.rageTime + 0.05f);
@@ -394,6 +418,7 @@ public class WeaponTests : GameSceneTest
         volley = Beat(pool, seen);
         Assert.Single(volley);
         Assert.NotEqual((Color32)rage.bulletColor, volley[0].color);
+        Assert.Empty(Player.Current.customWeaponsOnRage);
     }
 
     // An enemy's explosion weapon that spares its enemy spares that enemy's parts too, and hits the others around.
