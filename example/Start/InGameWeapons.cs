@@ -245,7 +245,7 @@ public static partial class Scenes
 
     // Ships 3 to 6 of the catalogue fire a custom weapon: a sword swinging above the ship, a plasma laser going up, the
     // lightning, a composite of a gun and the plasma laser moving from side to side. The last two are saved inactive, as
-    // the code that places them switches them on.
+    // the code that places them switches them on. Each is the same at the 3 tiers its card evolves through.
     static void CustomShips(GameLib lib)
     {
         var sword = new GameObject("Sword", typeof(RectTransform)).AsPrefab();
@@ -286,6 +286,6 @@ public static partial class Scenes
         var prefabs = new[] { sword, laser, lightning, composite };
         for (int i = 0; i < prefabs.Length; i++)
             lib.l_weapons.Add(new GameLib.ShipWeapon { name = shots[i], ship = Resources.Load<Sprite>("ships/ship" + (3 + i)),
-                sound = new RefAudioClip { username = "ShipShot" }, tiersLaser = new[] { prefabs[i] } });
+                sound = new RefAudioClip { username = "ShipShot" }, tiersLaser = new[] { prefabs[i], prefabs[i], prefabs[i] } });
     }
 }
