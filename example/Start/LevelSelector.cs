@@ -17,7 +17,8 @@ public static partial class Scenes
         // top bar, help popup, reward popup
         var help = k.Help(root);
         var popup = k.Popup(root);
-        var top = k.TopBar(root, help, popup);
+        var shop = k.TrueShop(root, popup, help, out var amounts, out var prices);
+        var top = k.TopBar(root, help, popup, amounts, prices);
 
         // main menu
         k.PreviewConfig();
@@ -33,8 +34,10 @@ public static partial class Scenes
         mm.pan_dailyGifts = k.Gifts(root).gameObject;
         mm.pan_quests = k.QuestScreen(root);
         mm.pan_buyCards = k.Shop(root).gameObject;
-        mm.pan_trueShop = k.Node(root, "TrueShop", false).gameObject;
+        mm.pan_trueShop = shop.gameObject;
         var nav = k.Navigation(mm.pan_dailyGifts, mm.pan_quests, mm.pan_config, mm.pan_buyCards, mm.pan_trueShop);
+        // the top bar's crystals popup leads to the shop screen
+        k.Btn(top.popup_buyCrystals.transform, "Shop", () => { top.Popup_BuyCrystals(false); top.EndAnimPopup(2); nav.sliderMenus.GetComponent<SliderWithMask>().SetPositionID(4); });
         mm.checkAds.adsSprites = new[] { nav.adsSprite };
         k.Wheel(root, popup);
 
@@ -52,7 +55,9 @@ public static partial class Scenes
                 k.Planet(map, i / Data.levelsPerWorld);
             ls.levels[i] = k.Level(map, i / Data.levelsPerWorld, i % Data.levelsPerWorld);
         }
-        k.Add<SOSManager>(root, "SOS");
+        k.Infinite(map, ls.preLevel);
+        k.Daily(map);
+        k.Sos(root);
         k.Done();
     }
 
@@ -368,7 +373,11 @@ public static partial class Scenes
             return shopItemPrefab = si;
         }
 
-        public TopUI TopBar(Transform p, HelpButton help, PopupReward popup)
+        /// <summary>
+        /// The top bar: avatar, XP, the coins and crystals popups. The amounts and prices of the in-apps are the shop
+        /// screen's when given, else texts of the crystals popup (an amount per crystals in-app, a price per in-app).
+        /// </summary>
+        public TopUI TopBar(Transform p, HelpButton help, PopupReward popup, Text[] amounts = null, Text[] prices = null)
         {
             var top = Add<TopUI>(p, "TopUI", false);
             var t = top.transform;
@@ -409,12 +418,15 @@ public static partial class Scenes
             top.txt_nbCrystals = Txt(bc, "Crystals");
             top.txt_nbCoinsToBuy = Txt(bc, "CoinsToBuy");
             top.coinSlider = Gauge(bc, "Slider");
+            top.coinSlider.onValueChanged.AddListener(v => top.CoinSlider());
+            Btn(bc, "More", () => top.ChangeCoinsAmount(true));
+            Btn(bc, "Less", () => top.ChangeCoinsAmount(false));
             top.btn_crystals = Btn(t, "BtnCrystals", () => top.Popup_BuyCrystals(true));
             top.popup_buyCrystals = Go(t, "BuyCrystals", false);
             top.cv_crystals = top.popup_buyCrystals.AddComponent<Canvas>();
             top.txt_buyCrystals = Txt(top.popup_buyCrystals.transform, "Title");
-            top.txt_inApp_nbCrystals = new Text[0];
-            top.txt_inAppPrices = new Text[0];
+            top.txt_inApp_nbCrystals = amounts ?? Array.ConvertAll(InAppManager.crystalsAmount, n => Txt(top.popup_buyCrystals.transform, "Crystals" + n));
+            top.txt_inAppPrices = prices ?? PluginScript.Instance.listInApp.ConvertAll(a => Txt(top.popup_buyCrystals.transform, "Price" + a.identifier)).ToArray();
             top.gameObject.SetActive(true);
             return top;
         }
@@ -461,6 +473,8 @@ public static partial class Scenes
                 drag.originParent = holder;
                 drag.surbrillance = Go(card.transform, "Highlight", false);
                 card.advBtn.OnClick.AddListener(drag.Go_ShipSelector);
+                // an empty slot (no passive yet) hides its card: the holder under it opens the selector
+                Clicks(holder.gameObject.AddComponent<AdvancedButton>(), drag.Go_ShipSelector);
                 mm.weapons.Add(holder);
             }
             mm.pan_shipSelector = Go(pan.transform, "ShipSelector", false);
@@ -476,6 +490,7 @@ public static partial class Scenes
             {
                 int c = i;
                 mm.btn_configs[i] = Btn(pan.transform, "Config" + i, () => mm.Select_Config(c));
+                mm.btn_configs[i].OnClickDisabled.AddListener(() => mm.Select_Config(c));
                 mm.configsLocker[i] = Go(mm.btn_configs[i].transform, "Locker");
                 mm.configsSelected[i] = Go(mm.btn_configs[i].transform, "Selected");
             }
@@ -731,8 +746,6 @@ public static partial class Scenes
             var paths = new string[Data.nbLevels / Data.levelsPerWorld];
             for (int i = 0; i < paths.Length; i++) paths[i] = "menus/planet" + i;
             Set(pl, "path_planetIllu", paths);
-            Set(pl, "path_infinitIllu", new string[0]);
-            pl.img_infinitIllu = new Image[0];
             Set(pl, "path_SOSillu", "menus/sos");
             pl.selectDifficulties = Add<SelectDifficulties>(pl.classicContent.transform, "Difficulties");
             var sd = pl.selectDifficulties;
@@ -755,6 +768,136 @@ public static partial class Scenes
             Btn(pl.sosContent.transform, "Play", pl.GoToInGame);
             pl.gameObject.SetActive(true);
             return pl;
+        }
+
+        /// <summary>
+        /// The infinite mode on the map: its button opens the popup (its illustration is the pre-level's), which starts
+        /// a run from the first stage, or from the last checkpoint for coins.
+        /// </summary>
+        public PreLevelInfinite Infinite(Transform map, PreLevel pl)
+        {
+            var pi = Add<PreLevelInfinite>(map, "Infinite", false);
+            var t = pi.transform;
+            pl.img_infinitIllu = new[] { Img(t, "Illu") };
+            Set(pl, "path_infinitIllu", new[] { "menus/infinite" });
+            Btn(t, "Open", () => { pi.UpdateState(); pi.ActionPopup(true); });
+            var popup = Node(t, "Popup", false);
+            Set(pi, "pan_popup", popup.gameObject);
+            foreach (var n in new[] { "basePopup", "popupToResize", "popupMaskToResize", "stageElem" })
+                Set(pi, n, Node(popup, n));
+            Set(pi, "txt_stageTitle", Txt(popup, "StageTitle"));
+            var checkpoint = Img(popup, "Checkpoint");
+            Set(pi, "bgCheckpoint", checkpoint);
+            Set(pi, "txt_checkpointDesc", Txt(checkpoint.transform, "Desc"));
+            var pay = Btn(checkpoint.transform, "Pay", pi.PayCoins_CheckPoint);
+            Set(pi, "txt_coinsPrice", Txt(pay.transform, "Price"));
+            Set(pi, "toDisableIfNoCheckpoint", new[] { pay.gameObject });
+            Set(pi, "toDisableIfCheckpoint", new[] { Go(popup, "NoCheckpoint") });
+            Set(pi, "toColorIfNoCheckpoint", new Graphic[] { Txt(checkpoint.transform, "Title") });
+            Btn(popup, "Play", pi.Click_GoInfiniteMode);
+            Btn(popup, "Close", () => pi.ActionPopup(false));
+            pi.gameObject.SetActive(true);
+            return pi;
+        }
+
+        /// <summary>The daily levels on the map, one per day of DailyLevelManager, in order, each with its start button.</summary>
+        public void Daily(Transform map)
+        {
+            var days = Node(map, "Daily");
+            for (int i = 0; i < DailyLevelManager.I.count_days; i++)
+            {
+                var d = Add<DailyLevel>(days, "Day" + i, false);
+                d.startBtn = Btn(d.transform, "Start");
+                d.gameObject.SetActive(true);
+            }
+        }
+
+        /// <summary>The SOS manager and what its missions' rewards are drawn from.</summary>
+        public SOSManager Sos(Transform p)
+        {
+            var sos = Add<SOSManager>(p, "SOS", false);
+            var reward = new SOSReward();
+            foreach (var (field, min, max) in new[] { ("_coinsRange", 1000, 2000), ("_tokensRange", 1, 3), ("_bonusRange", 1, 3), ("_cardCount", 1, 2), ("_crystalsRange", 10, 20) })
+            {
+                var range = new SOSRewardFieldRange();
+                Set(range, "_range", new Vector2(min, max));
+                Set(reward, field, range);
+            }
+            Set(reward, "_specificAvatarIndices", new[] { 3 });
+            Set(reward, "_mainWeaponRate", 1f);  // the cards are ships: a new player has no active weapon to draw from
+            Set(sos, "_reward", reward);
+            sos.gameObject.SetActive(true);
+            return sos;
+        }
+
+        /// <summary>
+        /// The in-app shop screen and its InAppManager: the crystals in-apps, the packs with their cards, restore; the
+        /// top bar shows their amounts and prices (in the order of PluginScript.listInApp: the crystals, then the packs).
+        /// </summary>
+        public InAppManager TrueShop(Transform p, PopupReward popup, HelpButton help, out Text[] amounts, out Text[] prices)
+        {
+            var shop = Add<InAppManager>(p, "TrueShop", false);
+            var t = shop.transform;
+            int crystals = InAppManager.crystalsAmount.Length, packs = 3;
+            var refs = new InAppRef[crystals + packs];
+            for (int i = 0; i < refs.Length; i++) refs[i] = new InAppRef { index = i };
+            Set(shop, "ref_crystals", refs[..crystals]);
+            Set(shop, "ref_packs", refs[crystals..]);
+            shop.giftsParam = popup;
+            shop.helpButton = help;
+            amounts = new Text[crystals];
+            prices = new Text[refs.Length];
+            for (int i = 0; i < crystals; i++)
+            {
+                int id = i;
+                var b = Btn(t, "Crystals" + i, () => shop.BuyCrystals(id));
+                amounts[i] = Txt(b.transform, "Amount");
+                prices[i] = Txt(b.transform, "Price");
+            }
+            shop.packs = Add<Packs>(t, "Packs", false);
+            shop.packs.exclusivesPacks = new ExclusivePack[packs];
+            shop.packs.packs = new Packs.PackSlot[packs];
+            shop.packs.packsMainColor = new[] { Color.green, Color.red, Color.yellow };
+            for (int i = 0; i < packs; i++)
+            {
+                int id = i;
+                var pack = Add<ExclusivePack>(shop.packs.transform, "Pack" + i, false);
+                pack.packBuyed = Field<ScriptFieldPlayerPreference>("Data", "I", "pref_pack" + (i + 1) + "Buyed");
+                // two ships, an active and a passive weapon, an avatar
+                var lots = new[] { (RouletteShop.ItemType.Ship, 4 * i + 2), (RouletteShop.ItemType.Ship, 4 * i + 3), (RouletteShop.ItemType.ActivWeapon, 3 * i + 1), (RouletteShop.ItemType.PassivWeapon, 2 * i + 1), (RouletteShop.ItemType.Avatar, Data.nbAvatars - 3 + i) };
+                pack.all_lots = Array.ConvertAll(lots, l => new ExclusivePack.Lot { itemType = l.Item1, itemID = l.Item2, linkedItem = UnityEngine.Object.Instantiate(ShopCard(), pack.transform) });
+                pack.go_obtained = Go(pack.transform, "Obtained", false);
+                var b = Btn(pack.transform, "Buy", () => shop.BuyPack(id));
+                prices[crystals + i] = Txt(b.transform, "Price");
+                shop.packs.exclusivesPacks[i] = pack;
+                shop.packs.packs[i] = new Packs.PackSlot { pack = pack, background = Img(pack.transform, "BG") };
+                pack.gameObject.SetActive(true);
+            }
+            shop.packs.gameObject.SetActive(true);
+            shop.packGiftsParam = PackPopup(p);
+            Btn(t, "Restore", shop.RestorePurchases);
+            return shop;
+        }
+
+        /// <summary>The popup that shows the cards of a pack bought, behind its door.</summary>
+        PopupPackReward PackPopup(Transform p)
+        {
+            var pp = Add<PopupPackReward>(p, "PopupPack", false);
+            var t = pp.transform;
+            pp.pan_PackGift = pp.gameObject;
+            pp.backgroundPack = Add<RawImage>(t, "BG");
+            Set(pp, "path_bg", "menus/packbg");
+            pp.items = new ShopItem[5];
+            for (int i = 0; i < pp.items.Length; i++) pp.items[i] = UnityEngine.Object.Instantiate(ShopCard(), t);
+            pp.anims = Add<Animations>(t, "Door", false);
+            pp.anims.anims = new[] { new Animations.Anim { type = Animations.AnimType.Scale, target = (RectTransform)pp.anims.transform, from = Vector3.one, to = Vector3.zero, duration = 0.3f } };
+            pp.anims.gameObject.SetActive(true);
+            pp.img_packName = Img(t, "Name");
+            pp.txt_packName = Txt(t, "NameText");
+            pp.halo = Node(t, "Halo");
+            pp.sfx_paf = pp.sfx_openDoors = new RefAudioClip { username = "click" };
+            Btn(t, "Close", pp.Hide_Popup);
+            return pp;
         }
 
         /// <summary>The name label of a planet of the map, shown while the planet is on screen.</summary>

@@ -32,6 +32,11 @@ public static partial class Scenes
         plugin.inAppAndroid = plugin.tracker = plugin.gameCenter = plugin.pub = plugin.interstitiel = plugin.cloud = true;
         plugin.interstitielAndroid = "interstitial";
         plugin.idApp = plugin.packageName = Application.identifier;
+        // the in-apps of the shop: the crystals (consumed), then the packs
+        foreach (int n in InAppManager.crystalsAmount)
+            plugin.listInApp.Add(new PluginProps.InApp { identifier = "crystals_" + n, consumable = true });
+        for (int i = 1; i <= 3; i++)
+            plugin.listInApp.Add(new PluginProps.InApp { identifier = "pack_" + i });
         plugin.listAds.Add(new PluginProps.AdConfig { name = "banner", identifierAndroid = "banner", identifierOnTabletAndroid = "banner", identifierOnSmallTabletAndroid = "banner", keywords = new string[0], type = PluginProps.AdUserType.BANNER, position = PluginProps.AdUserPos.BOTTOM });
         plugin.listVideoAds.Add(new PluginProps.AdVideoConfig { adcolonyAppID = "", adcolonyZoneID = "", facebookID = "", mediationID = "video" });
         m.AddComponent<Data>();

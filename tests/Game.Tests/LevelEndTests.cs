@@ -86,35 +86,42 @@ public class LevelEndTests : GameSceneTest
         Assert.False(Data.I.pref_missionsDone[0, 0, 0]);
     }
 
-    static SOSRewardFieldRange Range(float min, float max)
+    // A finger on a button, then the frames its click sound takes.
+    static void Press(Transform t, string path, int frames = 30)
     {
-        var r = new SOSRewardFieldRange();
-        Set(r, "_range", new Vector2(min, max));
-        return r;
+        t.Find(path).GetComponent<AdvancedButton>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
+        EngineLoop.Run(frames);
     }
 
-    // The level selector's SOS manager (that scene is built elsewhere): it rolls the next mission and its rewards on a
-    // level already finished, here level 1; the pre-level panel then starts it.
-    static Menu OpenSos()
+    // The level selector, as Home's Play opens it (the managers first, as the Loading scene leaves them).
+    static Transform Map()
     {
         Scenes.Register();
+        if (!Data.I) Scenes.Managers();
+        EngineLoop.LoadFirstScene("LevelSelector");
+        EngineLoop.Run(2);
+        return LevelSelector.I.transform;
+    }
+
+    // A button of the level selector that starts a level: the loading screen loads the game scene.
+    static Menu Start(Transform t, string path)
+    {
+        t.Find(path).GetComponent<AdvancedButton>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
+        Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "InGame" && Menu.I && Menu.I.pan_startPlaying.activeSelf, 300), "the level loaded");
+        return Menu.I;
+    }
+
+    // The SOS mission the level selector's SOS manager rolls, with its rewards, on the only level finished; its button
+    // and the pre-level panel start it. Every shipped level has its 15 astronauts.
+    static Menu OpenSos(int level = 1)
+    {
         Scenes.Managers();
-        Data.I.pref_missionsDone[0, 1, 0] = true;
-        var reward = new SOSReward();
-        foreach (var (f, r) in new[] { ("_coinsRange", Range(1000, 2000)), ("_tokensRange", Range(1, 3)), ("_bonusRange", Range(1, 3)), ("_cardCount", Range(1, 2)), ("_crystalsRange", Range(10, 20)) })
-            Set(reward, f, r);
-        Set(reward, "_specificAvatarIndices", new[] { 3 });
-        Set(reward, "_mainWeaponRate", 1f);
-        var sos = new GameObject("SOS").AddComponent<SOSManager>();
-        Set(sos, "_reward", reward);
-        EngineLoop.Step();
-        Assert.True(sos.IsSOS(0, 1));
-        Data.I.pref_lastLevel.val = 1;  // as PreLevel.Init on the level's button
-        var preLevel = new GameObject("PreLevel");
-        preLevel.SetActive(false);
-        preLevel.AddComponent<PreLevel>().GoToInGame();
-        Assert.False(sos.IsSOS(0, 1));
-        var menu = Loaded();
+        Data.I.pref_missionsDone[0, level, 0] = true;
+        var map = Map();
+        Assert.True(SOSManager.instance.IsSOS(0, level));
+        Press(map, "Map/Level0-" + level);
+        var menu = Start(LevelSelector.I.preLevel.pan_sos.transform, "Sos/Play");
+        Assert.True(Data.I.pref_next_sos_available_date.val > System.DateTime.Now);  // it left the map
         Assert.True(menu.ennemySP.isSos);
         Assert.Equal(15, Score.I.sosMaxScore);
         return menu;
@@ -134,7 +141,7 @@ public class LevelEndTests : GameSceneTest
     [Fact]
     public void SosAstronautsAreRescuedByHoveringLostOffScreenAndTheRankChestGivesTheRolledRewards()
     {
-        var menu = OpenSos();
+        var menu = OpenSos(0);
         int coins = Data.I.pref_sos_reward_coins.val, card = Data.I.pref_sos_reward_card_index[1], tokens = Data.I.pref_sos_reward_tokens.val;
         Assert.InRange(coins, 1000, 2000);
         Hold(menu);
@@ -214,7 +221,12 @@ public class LevelEndTests : GameSceneTest
     [Fact]
     public void InfiniteStagesFollowWithTheirDifficultyAPaidCheckpointRestartsThereAndStageRewardsAreCounted()
     {
-        Scenes.Managers();
+        // the map's infinite mode starts a run from the first stage
+        var map = Map();
+        Press(map, "Map/Infinite/Open");
+        Start(map, "Map/Infinite/Popup/Play");
+        Assert.Equal((IngameMode.Infinite, 0), (Data.I.pref_lastMode.val, Data.I.pref_lastStage.val));
+
         Data.I.pref_lastStage.val = 4;  // a run that reached stage 5
         var menu = Open(IngameMode.Infinite, 0, -1);
         InfiniteProgressionBar.instance.baseDuration = 3;
@@ -254,28 +266,6 @@ public class LevelEndTests : GameSceneTest
         StageBegun(6);
     }
 
-    // The level selector's daily level button of a day (that scene is built elsewhere), with the pre-level panel it starts.
-    static DailyLevel DailyButton(int day)
-    {
-        var list = new GameObject("DailyLevels");
-        DailyLevel d = null;
-        for (int i = 0; i <= day; i++)
-        {
-            d = new GameObject("Day" + i).AddComponent<DailyLevel>();
-            d.transform.SetParent(list.transform);
-            d.startBtn = d.gameObject.AddComponent<AdvancedButton>();
-            d.init();
-        }
-        if (!PreLevel.I)
-        {
-            var preLevel = new GameObject("PreLevel").AddComponent<PreLevel>();
-            Set(preLevel, "path_planetIllu", new string[0]);
-            Set(preLevel, "path_infinitIllu", new string[0]);
-            preLevel.img_SOSillu = preLevel.gameObject.AddComponent<Image>();
-        }
-        return d;
-    }
-
     // The app opened again: the daily manager of the new session.
     static int[] Reopen()
     {
@@ -295,10 +285,13 @@ public class LevelEndTests : GameSceneTest
         Assert.All(today, l => Assert.InRange(l, 0, 99));
         Assert.Equal(today, Reopen());
 
-        DailyButton(0).startBtn.onClick.Invoke();
+        // the map's first day starts it, the second waits for it
+        var map = Map();
+        Press(map, "Map/Daily/Day1/Start");
+        Assert.Equal("LevelSelector", SceneManager.GetActiveScene().name);
+        var menu = Start(map, "Map/Daily/Day0/Start");
         Assert.Equal(IngameMode.Daily, Data.I.pref_lastMode.val);
         Assert.Equal(today[0], Data.I.pref_lastLevel.val);
-        var menu = Loaded();
         Hold(menu);
         Assert.True(EngineLoop.RunUntil(() => ConfigIngame.levelEnded, 3000), "the level ends");
         int coins = GoodJobManager.instance.ComputeBaseCoins(), xp = GoodJobManager.instance.ComputeBaseXp();
@@ -312,7 +305,7 @@ public class LevelEndTests : GameSceneTest
         EngineLoop.Step();
         Assert.Equal("Loading", SceneManager.GetActiveScene().name);
         Data.I.pref_lastMode.val = IngameMode.Normal;
-        DailyButton(0).startBtn.onClick.Invoke();
+        Press(Map(), "Map/Daily/Day0/Start");
         Assert.Equal(IngameMode.Normal, Data.I.pref_lastMode.val);
         menu = Open(IngameMode.Daily, 0, today[0]);
         Hold(menu);

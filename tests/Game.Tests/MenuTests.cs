@@ -63,6 +63,20 @@ public class MenuTests : EngineTest
     {
         Open();
         var mm = MainMenu.I;
+        // a locked config says from which level it opens
+        Click(mm.btn_configs[1]);
+        Assert.Equal(0, Data.I.pref_currentConfig.val);
+        Assert.True(mm.helpButton.pan_helpPopup.activeSelf);
+        mm.helpButton.pan_helpPopup.SetActive(false);
+        // a fresh profile's empty passive slot opens the selector: its first passive is equipped
+        Assert.False(mm.weapons[4].GetComponentInChildren<SelectCard>(true).gameObject.activeSelf);
+        Data.AddWeapon(Data.WeaponType.Passif, 2);
+        Click(mm.weapons[4].GetComponent<AdvancedButton>());
+        Click(mm.gridSelector.GetComponentsInChildren<SelectCard>()[2].advBtn);
+        Assert.Equal(2, Data.I.pref_configPassif[0]);
+        mm.Close_ShipSelector();
+        Assert.True(mm.weapons[4].GetComponentInChildren<SelectCard>().gameObject.activeSelf);
+
         Data.AddWeapon(Data.WeaponType.Ship, 0, 4);
         mm.Go_Config();
         var card = mm.weapons[0].GetComponentInChildren<SelectCard>();
@@ -300,7 +314,11 @@ public class MenuTests : EngineTest
 
         Data.I.pref_crystals.val = 2;
         Click(top.btn_coins);
-        top.ChangeCoinsAmount(true);
+        top.coinSlider.value = 2;
+        Assert.Equal("2400", top.txt_nbCoins.text);
+        Click(top.popup_buyCoins.transform.Find("Less").GetComponent<AdvancedButton>());
+        Assert.Equal("1200", top.txt_nbCoins.text);
+        Click(top.popup_buyCoins.transform.Find("More").GetComponent<AdvancedButton>());
         Assert.Equal("2", top.txt_nbCrystals.text);
         Click(top.btn_buyCoinsWithCrystals);
         EngineLoop.Run(60);

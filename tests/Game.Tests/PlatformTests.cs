@@ -194,60 +194,59 @@ public class PlatformTests : EngineTest
         Assert.Empty(EngineLoop.exceptions);
     }
 
-    // The in-app shop: one crystals in-app and one pack of five avatars, with its cards and its reward popup.
-    static InAppManager InAppShop(PopupReward popup, HelpButton help)
+    static void Press(Transform t, string path, int frames = 60)
     {
-        var lots = new ExclusivePack.Lot[5];
-        for (int i = 0; i < 5; i++)
-            lots[i] = new ExclusivePack.Lot { itemType = RouletteShop.ItemType.Avatar, itemID = i + 1, linkedItem = Build<ShopItem>(null, 1) };
-        var pack = Make<ExclusivePack>(null, ("packBuyed", Field<ScriptFieldPlayerPreference>("pref_pack1Buyed")), ("all_lots", lots));
-        var packs = Make<Packs>(null, ("exclusivesPacks", new[] { pack }), ("packs", new[] { new Packs.PackSlot { pack = pack } }), ("packsMainColor", new[] { Color.red }));
-        var items = new ShopItem[5];
-        for (int i = 0; i < 5; i++) items[i] = Build<ShopItem>(null, 1);
-        var packPopup = Build<PopupPackReward>(p => p.items = items, 1);
-        return Make<InAppManager>(null, ("ref_crystals", new[] { new InAppRef { index = 0 } }), ("ref_packs", new[] { new InAppRef { index = 1 } }),
-            ("giftsParam", popup), ("packGiftsParam", packPopup), ("packs", packs), ("helpButton", help));
+        t.Find(path).GetComponent<AdvancedButton>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
+        EngineLoop.Run(frames);
+    }
+
+    // The level selector's in-app shop screen, reached from the top bar's crystals popup.
+    static Transform InAppShop()
+    {
+        Scenes.Register();
+        EngineLoop.LoadFirstScene("LevelSelector");
+        EngineLoop.Run(2);
+        var top = TopUI.I;
+        Press(top.transform, "BtnCrystals");
+        Press(top.popup_buyCrystals.transform, "Shop");
+        Assert.True(MainMenu.I.pan_trueShop.activeSelf);
+        return MainMenu.I.pan_trueShop.transform;
     }
 
     [Fact]
     public void PurchasesRewardOnlyWhenTheStoreSaysPaidAndRestoreBringsBackThePack()
     {
-        var d = SavedDataTests.Boot();
-        var (popup, help) = Shop();
-        var shop = InAppShop(popup, help);
-        EngineLoop.Run(2);
+        var shop = InAppShop();
+        var d = Data.I;
+        // the crystals in-apps with their amount and the store's price
+        Assert.Equal(new[] { "200", "900", "2200" }, Array.ConvertAll(new[] { 0, 1, 2 }, i => shop.Find("Crystals" + i + "/Amount").GetComponent<Text>().text));
+        Assert.Equal(TextManager.translate["res_pay"].Replace("%1s", Plugin.Inapp.PRICE), shop.Find("Crystals0/Price").GetComponent<Text>().text);
 
-        shop.BuyCrystals(0);
-        shop.BuyPack(0);
-        EngineLoop.Run(60);
+        Press(shop, "Crystals0");
+        Press(shop, "Packs/Pack0/Buy");
         Assert.Equal(0, d.pref_crystals.val);
-        Assert.Equal(0, d.pref_avatars[3]);
+        Assert.Equal(0, d.pref_avatars[21]);
         Assert.Equal(0, d.pref_inAppBuyed.val);
-        Assert.False(PluginScript.Instance.listInApp[1].paid);
+        Assert.False(PluginScript.Instance.listInApp[3].paid);
 
         Plugin.Inapp.testPaid = true;
-        shop.BuyCrystals(0);
-        EngineLoop.Run(60);
+        Press(shop, "Crystals0", 200);
         Assert.Equal(200, d.pref_crystals.val);
-        shop.BuyPack(0);
-        EngineLoop.Run(60);
-        Assert.Equal(1, d.pref_avatars[3]);
+        Press(shop, "Packs/Pack0/Buy");
+        Assert.Equal(1, d.pref_avatars[21]);
         Assert.Equal(1, d.pref_pack1Buyed.val);
         Assert.Equal(2, d.pref_inAppBuyed.val);
-        Assert.True(PluginScript.Instance.listInApp[1].paid);
-        Assert.Contains("InApp/BuyOk/pack_starter", Plugin.Analytics.tracked);
+        Assert.True(PluginScript.Instance.listInApp[3].paid);
+        Assert.Contains("InApp/BuyOk/pack_1", Plugin.Analytics.tracked);
 
         // A new phone: the store still holds the pack (the crystals were consumed); restore brings it back.
         SavedDataTests.NewRun(System.IO.Path.Combine(dataPath, "new"));
-        d = SavedDataTests.Boot();
-        (popup, help) = Shop();
-        shop = InAppShop(popup, help);
-        EngineLoop.Run(2);
-        Assert.False(PluginScript.Instance.listInApp[1].paid);
-        shop.RestorePurchases();
-        EngineLoop.Run(60);
-        Assert.True(PluginScript.Instance.listInApp[1].paid);
-        Assert.Equal(1, d.pref_avatars[3]);
+        shop = InAppShop();
+        d = Data.I;
+        Assert.False(PluginScript.Instance.listInApp[3].paid);
+        Press(shop, "Restore");
+        Assert.True(PluginScript.Instance.listInApp[3].paid);
+        Assert.Equal(1, d.pref_avatars[21]);
         Assert.Equal(0, d.pref_crystals.val);
         Assert.Empty(EngineLoop.exceptions);
     }
