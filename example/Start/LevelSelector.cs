@@ -421,10 +421,13 @@ public static partial class Scenes
             top.coinSlider.onValueChanged.AddListener(v => top.CoinSlider());
             Btn(bc, "More", () => top.ChangeCoinsAmount(true));
             Btn(bc, "Less", () => top.ChangeCoinsAmount(false));
+            // a popup closes with its button; the end of its closing animation lets the top bar open it again
+            Btn(bc, "Close", () => { top.Popup_BuyCoins(false); top.EndAnimPopup(1); });
             top.btn_crystals = Btn(t, "BtnCrystals", () => top.Popup_BuyCrystals(true));
             top.popup_buyCrystals = Go(t, "BuyCrystals", false);
             top.cv_crystals = top.popup_buyCrystals.AddComponent<Canvas>();
             top.txt_buyCrystals = Txt(top.popup_buyCrystals.transform, "Title");
+            Btn(top.popup_buyCrystals.transform, "Close", () => { top.Popup_BuyCrystals(false); top.EndAnimPopup(2); });
             top.txt_inApp_nbCrystals = amounts ?? Array.ConvertAll(InAppManager.crystalsAmount, n => Txt(top.popup_buyCrystals.transform, "Crystals" + n));
             top.txt_inAppPrices = prices ?? PluginScript.Instance.listInApp.ConvertAll(a => Txt(top.popup_buyCrystals.transform, "Price" + a.identifier)).ToArray();
             top.gameObject.SetActive(true);

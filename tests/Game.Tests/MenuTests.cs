@@ -332,6 +332,11 @@ public class MenuTests : EngineTest
         Click(top.btn_buyCoinsWithVideo.GetComponent<AdvancedButton>());
         EngineLoop.Run(60);
         Assert.Equal(12400, Data.I.pref_coins.val);
+        MainMenu.I.giftsParam.ClosePopup();
+        Click(top.popup_buyCoins.transform.Find("Close").GetComponent<AdvancedButton>());
+        Assert.False(top.popup_buyCoins.activeSelf);
+        Click(top.btn_coins); // closed, it opens again
+        Assert.True(top.popup_buyCoins.activeSelf);
         Assert.Empty(EngineLoop.exceptions);
     }
 
