@@ -530,7 +530,7 @@ public static partial class Scenes
             return dg;
         }
 
-        static T Field<T>(string singletonType, string instance, string field) where T : ScriptFieldRoot, new()
+        public static T Field<T>(string singletonType, string instance, string field) where T : ScriptFieldRoot, new()
         {
             return new T { isSingleton = true, singletonTy = singletonType, singletonInstance = instance, singletonField = field };
         }

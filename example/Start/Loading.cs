@@ -84,7 +84,7 @@ public static partial class Scenes
         lib.sosRescueCatching = R("sos_catching"); lib.sosRescueCatched = new[] { R("sos_catched") };
         lib.sosRescuePastilleOK = R("sos_pastilleOK"); lib.sosRescueFailed = R("sos_failed");
         // Game services: the levels done and the kills the game counts give an achievement and an event each.
-        T Pref<T>(string field) where T : ScriptFieldRoot, new() { return new T { isSingleton = true, singletonTy = "Data", singletonInstance = "I", singletonField = field }; }
+        T Pref<T>(string field) where T : ScriptFieldRoot, new() { return MenuKit.Field<T>("Data", "I", field); }
         plugin.listAchievements.Add(new PluginProps.Achievement { idIOS = "first_level", idAndroid = "CgkI_first_level" });
         plugin.listAchievements.Add(new PluginProps.Achievement { idIOS = "killer", idAndroid = "CgkI_killer" });
         plugin.listEvents.Add(new PluginProps.ServicesEvent { name = "levels_done", idAndroid = "CgkE_levels_done" });
@@ -137,7 +137,7 @@ public static partial class Scenes
         // Each time the loading screen comes (the player leaves a scene), the notification of the next SOS is scheduled.
         var sos = canvas.gameObject.AddComponent<NotificationSOS>();
         sos.notifString = "Astronauts need your help: a new SOS mission is open!";
-        typeof(NotificationSOS).GetField("_enable", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sos, true);
+        Set(sos, "_enable", true);
         canvas.gameObject.SetActive(true);
     }
 }

@@ -92,13 +92,6 @@ public class LevelEndTests : GameSceneTest
         Assert.False(menu.pre_goodJob.alreadyPlayedAnim);
     }
 
-    // A finger on a button, then the frames its click sound takes.
-    static void Press(Transform t, string path, int frames = 30)
-    {
-        t.Find(path).GetComponent<AdvancedButton>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
-        EngineLoop.Run(frames);
-    }
-
     // The level selector, as Home's Play opens it (the managers first, as the Loading scene leaves them).
     static Transform Map()
     {

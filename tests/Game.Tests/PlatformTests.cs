@@ -52,11 +52,6 @@ public class PlatformTests : GameSceneTest
         return c;
     }
 
-    static T Field<T>(string singletonField) where T : ScriptFieldRoot, new()
-    {
-        return new T { isSingleton = true, singletonTy = "Data", singletonInstance = "I", singletonField = singletonField };
-    }
-
     // A tap once the home screen's transitions are over.
     static void Click(string button)
     {
@@ -197,12 +192,6 @@ public class PlatformTests : GameSceneTest
             help.pan_helpPopup.SetActive(false);
         }
         Assert.Empty(EngineLoop.exceptions);
-    }
-
-    static void Press(Transform t, string path, int frames = 60)
-    {
-        t.Find(path).GetComponent<AdvancedButton>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
-        EngineLoop.Run(frames);
     }
 
     // The level selector's in-app shop screen, reached from the top bar's crystals popup.
