@@ -58,6 +58,8 @@ public static partial class Scenes
         k.Infinite(map, ls.preLevel);
         k.Daily(map);
         k.Sos(root);
+        // the back key, with no panel open above the map, goes back to Home
+        root.gameObject.AddComponent<BackButton>().vnt.AddListener(() => LoadingScreen.Go_LoadingScreen(LoadingScreen.LoadingTo.Home));
         k.Done();
     }
 
@@ -258,8 +260,17 @@ public static partial class Scenes
         {
             var h = Add<HelpButton>(p, "HelpButton");
             h.canvas = root;
-            h.pan_helpPopup = Go(h.transform, "Popup", false);
-            h.pivot_helpPopup = Node(h.transform, "Pivot");
+            // the popup opens through EnablePopup; a tap on it or the back key closes it, through DisablePopup
+            var pan = Panel(h.transform, "Popup");
+            h.pan_helpPopup = pan.gameObject;
+            var open = new Button.ButtonClickedEvent();
+            open.AddListener(h.EnablePopup);
+            var close = new Button.ButtonClickedEvent();
+            close.AddListener(h.DisablePopup);
+            pan.anim.Add(new Pan.Anim { mode = Pan.Transition.Action, active = Pan.Active.In, run = open });
+            pan.anim.Add(new Pan.Anim { mode = Pan.Transition.Action, active = Pan.Active.Out, run = close });
+            Clicks(pan.gameObject.AddComponent<AdvancedButton>(), () => h.pan_helpPopup.SetActive(false));
+            h.pivot_helpPopup = Node(pan.transform, "Pivot");
             h.txt_helpPopup = Txt(h.pivot_helpPopup, "Text");
             h.icn = Img(h.pivot_helpPopup, "Icon");
             Txt(h.icn.transform, "Extra");
@@ -481,6 +492,9 @@ public static partial class Scenes
                 mm.weapons.Add(holder);
             }
             mm.pan_shipSelector = Go(pan.transform, "ShipSelector", false);
+            // its close button and the back key put the card back in its slot
+            Btn(mm.pan_shipSelector.transform, "Close", mm.Close_ShipSelector);
+            mm.pan_shipSelector.AddComponent<BackButton>().vnt.AddListener(mm.Close_ShipSelector);
             mm.switchShip = Add<SwitchShip>(mm.pan_shipSelector.transform, "SwitchShip");
             mm.switchShip.swm = Switch(mm.switchShip.transform, 5, mm.switchShip.OnSwitch);
             mm.targetCardPos = Node(mm.pan_shipSelector.transform, "Target");

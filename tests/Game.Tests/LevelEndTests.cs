@@ -180,12 +180,16 @@ public class LevelEndTests : GameSceneTest
     {
         var menu = OpenSos();
         Hold(menu);
-        // none rescued: once fewer are left than rank C asks for, the mission fails
+        // 3 rescued, then none: once fewer are left, neither lost nor rescued, than rank C still asks for, the mission fails
+        var astronauts = menu.ennemySP.bulletRescue.bullets;
+        for (int n = 1; n <= 3; n++)
+            Assert.True(EngineLoop.RunUntil(() => Hover(astronauts) && Score.I.sosScore == n, 300), "rescued " + n);
+        Player.Current.transform.localPosition = new Vector3(0, -2f, 0);
         Assert.True(Play(() => GameOverManager.instance.isOnScreen, 6000), "game over");
         var over = menu.transform.parent.Find("GameOverSos");
         Assert.True(over.Find("pan_gameOverSos").gameObject.activeSelf);
         Assert.Equal("Too many astronauts lost!", over.Find("Intro").GetComponent<Text>().text);
-        Assert.Equal(0, Score.I.sosScore);
+        Assert.Equal(3, Score.I.sosScore);
         Assert.Equal(SOSManager.RankC - 1, 15 - (int)typeof(GameOverSos).GetField("_rescueCountGone", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(over.GetComponent<GameOverSos>()));
 
         // the video watched to its end: the mission again, from its start

@@ -20,6 +20,12 @@ public class MenuTests : EngineTest
         EngineLoop.Run(30);
     }
 
+    static void Back()
+    {
+        StartTests.Back();
+        EngineLoop.Run(30);
+    }
+
     [Fact]
     public void J25_LockedLevelDoesNotStart_UnlockedOneOpensPreLevelThatLoadsInGame()
     {
@@ -29,9 +35,18 @@ public class MenuTests : EngineTest
         Assert.True(ls.levels[1].locked);
         var pre = ls.preLevel;
 
+        Assert.True(PluginScript.Instance.listAds[0].shown);
         Click(ls.levels[1].GetComponent<AdvancedButton>());
         Assert.False(pre.pan_classic.gameObject.activeSelf);
-        Assert.True(MainMenu.I.helpButton.pan_helpPopup.activeSelf);
+        // the "Locked" help popup hides the banner; a tap on it closes it, and so does the back key
+        var popup = MainMenu.I.helpButton.pan_helpPopup;
+        Assert.True(popup.activeSelf);
+        Assert.False(PluginScript.Instance.listAds[0].shown);
+        Click(popup.GetComponent<AdvancedButton>());
+        Assert.False(popup.activeSelf);
+        Click(ls.levels[1].GetComponent<AdvancedButton>());
+        Back();
+        Assert.False(popup.activeSelf);
 
         Click(ls.levels[0].GetComponent<AdvancedButton>());
         Assert.True(pre.pan_classic.gameObject.activeSelf);
@@ -67,14 +82,15 @@ public class MenuTests : EngineTest
         Click(mm.btn_configs[1]);
         Assert.Equal(0, Data.I.pref_currentConfig.val);
         Assert.True(mm.helpButton.pan_helpPopup.activeSelf);
-        mm.helpButton.pan_helpPopup.SetActive(false);
+        Click(mm.helpButton.pan_helpPopup.GetComponent<AdvancedButton>());
         // a fresh profile's empty passive slot opens the selector: its first passive is equipped
         Assert.False(mm.weapons[4].GetComponentInChildren<SelectCard>(true).gameObject.activeSelf);
         Data.AddWeapon(Data.WeaponType.Passif, 2);
         Click(mm.weapons[4].GetComponent<AdvancedButton>());
         Click(mm.gridSelector.GetComponentsInChildren<SelectCard>()[2].advBtn);
         Assert.Equal(2, Data.I.pref_configPassif[0]);
-        mm.Close_ShipSelector();
+        Click(mm.pan_shipSelector.transform.Find("Close").GetComponent<AdvancedButton>());
+        Assert.False(mm.pan_shipSelector.activeSelf);
         Assert.True(mm.weapons[4].GetComponentInChildren<SelectCard>().gameObject.activeSelf);
 
         Data.AddWeapon(Data.WeaponType.Ship, 0, 4);
@@ -109,10 +125,15 @@ public class MenuTests : EngineTest
         Assert.Equal(Data.nbActifs, grid.Length);
         Click(grid[1].advBtn);
         Assert.Equal(0, Data.I.pref_configActif[0]);
+        Assert.True(mm.helpButton.pan_helpPopup.activeSelf);
+        Click(mm.helpButton.pan_helpPopup.GetComponent<AdvancedButton>());
         Click(grid[2].advBtn);
         Assert.Equal(2, Data.I.pref_configActif[0]);
-        // a main weapon already in another slot swaps with the slot's one
-        mm.Close_ShipSelector();
+        // the back key closes the selector too, the card back in its slot; a main weapon already in another slot swaps with the slot's one
+        Assert.Same(mm.targetCardPos, mm.weapons[3].parent);
+        Back();
+        Assert.False(mm.pan_shipSelector.activeSelf);
+        Assert.Equal("Slot3", mm.weapons[3].parent.name);
         Click(mm.weapons[0].GetComponentInChildren<SelectCard>().advBtn);
         Click(mm.gridSelector.GetComponentsInChildren<SelectCard>()[2].advBtn);
         Assert.Equal(new[] { 2, 1, 0 }, new[] { Data.I.pref_configMain1[0], Data.I.pref_configMain2[0], Data.I.pref_configMain3[0] });
@@ -281,6 +302,8 @@ public class MenuTests : EngineTest
         EngineLoop.Run(5);
         var kill = pan.GetComponentsInChildren<QuestsItem>().First(q => q.item.name == "kill");
         Assert.Equal("10 / 10", kill.txtNumber.text);
+        Assert.Equal("Kill 10 enemies", kill.txtTitle.text);
+        Assert.DoesNotContain(pan.GetComponentsInChildren<QuestsItem>(true), q => q.txtTitle.text.StartsWith("quests_"));
         int coins = Data.I.pref_coins.val;
         Click(kill.btn);
         EngineLoop.Run(60);
@@ -324,7 +347,7 @@ public class MenuTests : EngineTest
         EngineLoop.Run(60);
         Assert.Equal(0, Data.I.pref_crystals.val);
         Assert.Equal(2400, Data.I.pref_coins.val);
-        MainMenu.I.helpButton.pan_helpPopup.SetActive(false);
+        Click(MainMenu.I.helpButton.pan_helpPopup.GetComponent<AdvancedButton>());
         Click(top.btn_buyCoinsWithCrystals);
         Assert.Equal(2400, Data.I.pref_coins.val);
         Assert.True(MainMenu.I.helpButton.pan_helpPopup.activeSelf);
@@ -360,6 +383,7 @@ public class MenuTests : EngineTest
         Assert.True(Menu.I.topUI.helpButton.pan_helpPopup.activeSelf);
         Assert.Equal("Not enough coins!", Menu.I.topUI.helpButton.txt_helpPopup.text);
         Assert.Equal(999, Data.I.pref_coins.val);
+        Click(Menu.I.topUI.helpButton.pan_helpPopup.GetComponent<AdvancedButton>());
 
         // the free shield is put on for the level
         Click(help.advBtns[1]);

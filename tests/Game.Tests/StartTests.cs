@@ -53,7 +53,7 @@ public class StartTests : EngineTest
     }
 
     internal static void Click(string button) { GameObject.Find(button).GetComponent<AdvancedButton>().OnPointerClick(new PointerEventData()); }
-    static void Back() { Input.keysUp.Add(KeyCode.Escape); EngineLoop.Step(); Input.keysUp.Clear(); }
+    internal static void Back() { Input.keysUp.Add(KeyCode.Escape); EngineLoop.Step(); Input.keysUp.Clear(); }
 
     [Fact]
     public void J24_HomePanelsPlayTheirTransitionsLockInputAndCloseWithBack()
@@ -120,6 +120,20 @@ public class StartTests : EngineTest
         Assert.True(home.icn_sound[0].activeSelf);
         GameObject.Find("Sound").GetComponent<Slider>().value = 1;
         Assert.True(home.icn_sound[1].activeSelf && !home.icn_sound[0].activeSelf);
+
+        // Play, then the back key on the level map: Home again, as come from the level selector
+        EngineLoop.RunUntil(() => !Object.FindObjectOfType<UI>().inAnim, 120);
+        Back();
+        EngineLoop.RunUntil(() => !Object.FindObjectOfType<UI>().inAnim, 120);
+        Click("Play");
+        Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "LevelSelector", 60));
+        EngineLoop.RunUntil(() => !Object.FindObjectOfType<UI>().inAnim, 120);
+        Back();
+        Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Home", 60));
+        EngineLoop.Step();
+        Assert.Equal(LoadingScreen.LoadingTo.LevelSelector, LoadingScreen.comeFrom);
+        Assert.Contains("LevelSelector/Home", AndroidPlugin.Analytics.tracked);
+        Assert.Empty(EngineLoop.exceptions);
     }
 
     [Fact]
@@ -137,12 +151,17 @@ public class StartTests : EngineTest
             // the managers' FontPicker gives the labels the font of their language
             Assert.Same(Object.FindObjectOfType<FontPicker>().specials.Find(s => s.lang == SystemLanguage.French).font, settings.font);
 
-            // Every res_ key of the game's code and of the scene builders has its English and French text.
+            // Every res_ key of the game's code and of the scene builders has its English and French text,
             var root = System.AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "Game.csproj"))) root = Path.GetDirectoryName(root);
             var keys = new[] { "001_Assets/src", "002_part/src", "example/Start" }
                 .SelectMany(d => Directory.GetFiles(Path.Combine(root, d), "*.cs", SearchOption.AllDirectories))
-                .SelectMany(f => Regex.Matches(File.ReadAllText(f), "\"(res_\\w+)\"").Select(m => m.Groups[1].Value)).Distinct().ToList();
+                .SelectMany(f => Regex.Matches(File.ReadAllText(f), "\"(res_\\w+)\"").Select(m => m.Groups[1].Value)).ToList();
+            // and every key a TranslatedString of the builders names (the quests' keys: "quests_" and the quest's name)
+            var builders = string.Concat(Directory.GetFiles(Path.Combine(root, "example/Start"), "*.cs").Select(File.ReadAllText));
+            keys.AddRange(Regex.Matches(builders, "TranslatedString \\{ key = \"(\\w+)\" \\}").Select(m => m.Groups[1].Value));
+            keys.AddRange(Regex.Matches(builders, "Quest\\(\\w+\\.items, \"(\\w+)\"").Select(m => "quests_" + m.Groups[1].Value));
+            keys = keys.Distinct().ToList();
             Assert.True(keys.Count > 40);
             foreach (var lang in new[] { SystemLanguage.English, SystemLanguage.French })
                 Assert.DoesNotContain(keys, k => !TextManager.translate.find(lang)[0].contains(k));

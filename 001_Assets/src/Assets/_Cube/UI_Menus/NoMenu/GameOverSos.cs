@@ -34,7 +34,7 @@ public class GameOverSos : MonoBehaviour
     public void OnRescueGone()
     {
         _rescueCountGone++;
-        int nbRescueLeft = Score.I.sosMaxScore - _rescueCountGone;
+        int nbRescueLeft = Score.I.sosMaxScore - _rescueCountGone - Score.I.sosScore;
         int neededRescue = SOSManager.RankC - Score.I.sosScore;
         if (neededRescue > nbRescueLeft)
         {

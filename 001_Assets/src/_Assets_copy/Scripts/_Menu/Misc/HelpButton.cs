@@ -16,7 +16,7 @@ public class HelpButton : MonoBehaviour
     {
         if (txt_extra == null)
         {
-            txt_extra = icn.GetComponentInChildren<Text>();
+            txt_extra = icn.GetComponentInChildren<Text>(true);
         }
 
         if (needIcn != null) // icn version
