@@ -77,7 +77,7 @@ public static partial class Scenes
         Label("res_sound", settings);
         var sound = Ui<Slider>("Sound", settings);
         sound.wholeNumbers = true;
-        sound.gameObject.AddComponent<SliderPlayerPref>().preference = new ScriptFieldPlayerPreferenceFloat { isSingleton = true, singletonTy = "Data", singletonInstance = "I", singletonField = "pref_sfxVolume" };
+        sound.gameObject.AddComponent<SliderPlayerPref>().preference = MenuKit.Field<ScriptFieldPlayerPreferenceFloat>("Data", "I", "pref_sfxVolume");
         sound.onValueChanged.AddListener(v => home.CheckSoundValue(sound));
         home.icn_sound = new[] { Ui<Image>("IcnSoundOff", sound.transform).gameObject, Ui<Image>("IcnSoundOn", sound.transform).gameObject };
         Label("res_ui_side", settings);
@@ -85,7 +85,7 @@ public static partial class Scenes
         {
             var radio = Btn("UiSide" + side, settings, null).gameObject.AddComponent<RadioConfigUIMode>();
             radio.value = side;
-            radio.preference = new ScriptFieldPlayerPreferenceEnumConfigUIMode { isSingleton = true, singletonTy = "Data", singletonInstance = "I", singletonField = "pref_uiMode" };
+            radio.preference = MenuKit.Field<ScriptFieldPlayerPreferenceEnumConfigUIMode>("Data", "I", "pref_uiMode");
             Label(side == Data.ConfigUIMode.Gauche ? "res_left" : "res_right", radio.transform);
         }
         Label("res_mover_mode", settings);
@@ -93,7 +93,7 @@ public static partial class Scenes
         {
             var radio = Btn("Mover" + mode, settings, null).gameObject.AddComponent<RadioMoverDigitMode>();
             radio.value = mode;
-            radio.preference = new ScriptFieldPlayerPreferenceEnumMoverDigitMode { isSingleton = true, singletonTy = "Data", singletonInstance = "I", singletonField = "pref_movingMode" };
+            radio.preference = MenuKit.Field<ScriptFieldPlayerPreferenceEnumMoverDigitMode>("Data", "I", "pref_movingMode");
             Label(mode == PlayerMoverDigit.Mode.Dynamique ? "res_mover_dynamic" : "res_mover_normal", radio.transform);
         }
         Label("res_credits", Btn("Credits", settings, home.GoCredits).transform);

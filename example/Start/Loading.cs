@@ -58,7 +58,7 @@ public static partial class Scenes
         };
         // Every sound event by name; its clip is Resources/Sounds/<name>, its volume the sound setting.
         var sounds = m.AddComponent<SoundEventManager>();
-        var volume = new ScriptFieldPlayerPreferenceFloat { isSingleton = true, singletonTy = "Data", singletonInstance = "I", singletonField = "pref_sfxVolume" };
+        var volume = MenuKit.Field<ScriptFieldPlayerPreferenceFloat>("Data", "I", "pref_sfxVolume");
         sounds.defaultPreferenceVolumeScaler = volume;
         string[] inGame = { "Ammo", "BallShieldActivated", "Card", "Checkpoint", "Coins", "Crystals", "EarnCollectible", "EarnMedal", "EarnTampon",
             "Life", "MegaBomb", "MessagePowerUp", "MessageScore", "PlayerExplosion", "ShieldActivated", "ShieldDestroyed", "ShipArriving", "SwitchShip",
