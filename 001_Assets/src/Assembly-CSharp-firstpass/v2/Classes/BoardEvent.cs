@@ -74,7 +74,7 @@ public class BoardEvent : MonoBehaviour, IEventSystemHandler, IPointerDownHandle
         }
         else if (newtouch.phase == TouchPhase.Ended || newtouch.phase == TouchPhase.Canceled)
         {
-            positionReleased(lastInputPos);
+            positionReleased(curInputPos);
         }
         else if (newtouch.phase == TouchPhase.Moved)
         {
