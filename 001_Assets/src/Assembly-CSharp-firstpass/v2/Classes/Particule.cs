@@ -284,6 +284,11 @@ public class Particule : MonoBehaviour
     public class ParticuleData
     {
         private const float Epsilon = 0.005f;
+
+        private static float EndTime(AnimationCurve c)
+        {
+            return c.length == 0 ? 0f : c[c.length - 1].time;
+        }
         public float scaleF, timeScale;
         public float dangular;
         public float d2angular;
@@ -306,7 +311,7 @@ public class Particule : MonoBehaviour
         {
             get
             {
-                return alpha.length < lifetime || scale.length < lifetime || scalef <= Epsilon
+                return EndTime(alpha) < lifetime || EndTime(scale) < lifetime || scalef <= Epsilon
                     || (pt1.ColorRendered(this).a <= Epsilon && pt2.ColorRendered(this).a <= Epsilon && pt3.ColorRendered(this).a <= Epsilon);
             }
         }
