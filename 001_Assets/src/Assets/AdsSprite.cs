@@ -32,7 +32,8 @@ public class AdsSprite : MonoBehaviour
         }
         else if (indexPubPluginScript != -1 && declancherPub)
             PluginScript.Instance.showPub(indexPubPluginScript, 0, 0);
-        Size();
+        if (indexPubPluginScript != -1)
+            Size();
     }
 
     void Size()
