@@ -70,7 +70,7 @@ namespace CustomParticle
                     }
                     else
                     {
-                        int count = (int)(_currentTime / _timeBetweenSpawn) + 1;
+                        int count = Mathf.Min((int)(localTime / _timeBetweenSpawn) + 1, _count);
                         while (count > _emitted)
                         {
                             Emit(_emitted, infos);
