@@ -235,7 +235,7 @@ public class BulletLife : BulletMoverInfo
 				if(sub_ennemy [i] != null) { 
 					int countShooted = Player.BulletShotData0<BulletWeaponMultiSeq>.CircleShoot(weapons[i], ConfigIngame.I.ennemyBulletSpawnConfig[targetIndex [i]], 
 						0, b.bullets[i].center, b.bullets[i].angular, 0, sub_ennemy[i], sub_ennemy_wave [i], null);
-					if (is_ennemy && sub_ennemy [i].count_killed) {
+					if (is_ennemy && sub_ennemy [i].count_killed && PlayerStats.stats != null) {
 						PlayerStats.stats.countEnnemySpawned += countShooted;
 					}
 				}
