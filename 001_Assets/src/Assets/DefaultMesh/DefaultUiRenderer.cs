@@ -181,6 +181,11 @@ public class DefaultUiRenderer : MaskableGraphic, IDefaultRenderer, IDefaultUiRe
         }
         
 
+        if (_currentVertexCount + Mathf.Max(4, vertexQuad.Length) > VERTEX_COUNT)
+        {
+            return;
+        }
+
         _uvs[_currentVertexCount] = renderInfo.renderBuffer.uv00;
         _uvs[_currentVertexCount + 1] = renderInfo.renderBuffer.uv01;
         _uvs[_currentVertexCount + 2] = renderInfo.renderBuffer.uv11;
