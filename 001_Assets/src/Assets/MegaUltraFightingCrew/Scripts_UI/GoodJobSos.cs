@@ -139,8 +139,8 @@ public class GoodJobSos : MonoBehaviour
 		if (score >= SOSManager.RankB)
 		{
 			equateRank = 1;
-			Data.WeaponType weaponType = (Data.WeaponType)Data.I.pref_sos_reward_card_type[(score != SOSManager.RankA) ? 1 : 2];
-			int id = Data.I.pref_sos_reward_card_index[(score != SOSManager.RankA) ? 1 : 2];
+			Data.WeaponType weaponType = (Data.WeaponType)Data.I.pref_sos_reward_card_type[(score < SOSManager.RankA) ? 1 : 2];
+			int id = Data.I.pref_sos_reward_card_index[(score < SOSManager.RankA) ? 1 : 2];
 			RouletteShop.ItemConfig itemConfig5 = new RouletteShop.ItemConfig();
 			itemConfig5.itemType = RouletteShop.Convert(weaponType);
 			itemConfig5.itemID = id;
@@ -203,8 +203,8 @@ public class GoodJobSos : MonoBehaviour
 			}
 			return;
 		}
-		Data.WeaponType fixedType = (Data.WeaponType)Data.I.pref_sos_reward_card_type[(score != SOSManager.RankA) ? 1 : 2];
-		int fixedWeapon = Data.I.pref_sos_reward_card_index[(score != SOSManager.RankA) ? 1 : 2];
+		Data.WeaponType fixedType = (Data.WeaponType)Data.I.pref_sos_reward_card_type[(score < SOSManager.RankA) ? 1 : 2];
+		int fixedWeapon = Data.I.pref_sos_reward_card_index[(score < SOSManager.RankA) ? 1 : 2];
 		Data.AddWeapon(fixedType, fixedWeapon);
 		if (score < SOSManager.RankA)
 		{
