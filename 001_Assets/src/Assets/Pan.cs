@@ -277,6 +277,8 @@ public class Pan : MonoBehaviour
     public void SetReadyToShow()
     {
         testInit();
+        if (!ui)
+            ui = FindObjectOfType<UI>();
         if (!gameObject.activeInHierarchy)
         {
             foreach (var a in anim)
