@@ -1264,9 +1264,12 @@ public class Cloud : MonoBehaviour
 		public void sync(byte[] b, int index, int l,DataVersion exVersion) {
 			int nbElement1=Mathf.Min(sizeX, BitConverter.ToInt32(b, index));
 			index+=4;
-			int nbElement2=Mathf.Min(sizeY, BitConverter.ToInt32(b, index));
+			int remote2=BitConverter.ToInt32(b, index);
+			int nbElement2=Mathf.Min(sizeY, remote2);
 			index+=4;
+			int rowStart=index;
 			for (int i=0;i<nbElement1;++i) {
+				index=rowStart+i*4*remote2;
 				for (int j=0;j<nbElement2;++j) {
 					int o=BitConverter.ToInt32(b, index);
 					index+=4;
@@ -1328,9 +1331,12 @@ public class Cloud : MonoBehaviour
 		public void sync(byte[] b, int index, int l,DataVersion exVersion) {
 			int nbElement1=Mathf.Min(sizeX, BitConverter.ToInt32(b, index));
 			index+=4;
-			int nbElement2=Mathf.Min(sizeY, BitConverter.ToInt32(b, index));
+			int remote2=BitConverter.ToInt32(b, index);
+			int nbElement2=Mathf.Min(sizeY, remote2);
 			index+=4;
+			int rowStart=index;
 			for (int i=0;i<nbElement1;++i) {
+				index=rowStart+i*remote2;
 				for (int j=0;j<nbElement2;++j) {
 					bool o=(b[index++]==1);
 					switch (solve)
