@@ -214,7 +214,7 @@ public	class ConfigIngame : MonoBehaviour{
 				for(int i=0;i<p.Count;i++)
 				{
 					Vector2	seg=DistanceBetweenPointAndSeg(v,new Segment(p[i],p[(i+1)%p.Count]));
-					float	d=seg.sqrMagnitude;
+					float	d=seg.magnitude;
 					if(d<currentMin)
 					{
 						currentMin=d;
