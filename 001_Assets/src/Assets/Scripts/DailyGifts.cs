@@ -42,7 +42,7 @@ public class DailyGifts : MonoBehaviour {
 	public int period {get {return 60 *60* 24;}}
 
     PluginScript.Task task;
-	public bool have_to_reset { get { return Today - Data.I.pref_last_day.val >= 2 || Data.I.pref_last_pick.val >= nbr_continuous; } }
+	public bool have_to_reset { get { return Today - Data.I.pref_last_day.val >= 2 || (Data.I.pref_last_pick.val >= nbr_continuous - 1 && Today > Data.I.pref_last_day.val); } }
 
     void OnDisable()
     {
