@@ -151,6 +151,7 @@ public class GlobalWeapons : MonoBehaviour {
 		_items.Add(BombMissileItem);
 		_items.Add(FragmentationItem);
 		_items.Add(TurtleTargetItem);
+		_items.Add(BombItem);
 	}
 	#endregion
 	#region Wings
