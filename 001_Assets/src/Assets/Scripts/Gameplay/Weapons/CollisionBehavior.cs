@@ -58,15 +58,27 @@ public static class CollisionBehavior {
 
 	#region Molotov
 	private static IEnumerator Molotov(PapierAMusique.Mode mode, IList<BulletSEnnemyConfig> ennemies, IList<BulletMoverDirection> bullets, Vector2 position, bool hitEnnemis, bool hitBullets, int damagePerSecond, float range, float timeScale, AnimationCurve progress, Action<int, int> onHit = null, Action<float> onProgress = null) {
+		Dictionary<int, float> _ennemyCarry = new Dictionary<int, float>();
+		Dictionary<int, float> _bulletCarry = new Dictionary<int, float>();
 		Action<int, int> onEnnemyHit = (ie, ib) => {
 			if (onHit != null)
 				onHit(ie, ib);
-			int damage = Mathf.CeilToInt(damagePerSecond * PapierAMusique.I(mode).deltaTime);
+			int id = ennemies[ie].bm.bullets.bullets[ib].uniqId;
+			float carry;
+			_ennemyCarry.TryGetValue(id, out carry);
+			carry += damagePerSecond * PapierAMusique.I(mode).deltaTime;
+			int damage = Mathf.FloorToInt(carry);
+			_ennemyCarry[id] = carry - damage;
 			ennemies[ie].bm.HasBeenHit(ib, damage, BulletMoverInfo.HitStatus.Hit);
 		};
 
 		Action<int, int> onBulletHit = (ie, ib) => {
-			int damage = Mathf.CeilToInt(damagePerSecond * PapierAMusique.I(mode).deltaTime);
+			int id = bullets[ie].bullets.bullets[ib].uniqId;
+			float carry;
+			_bulletCarry.TryGetValue(id, out carry);
+			carry += damagePerSecond * PapierAMusique.I(mode).deltaTime;
+			int damage = Mathf.FloorToInt(carry);
+			_bulletCarry[id] = carry - damage;
 			bullets[ie].HasBeenHit(ib, damage, BulletMoverInfo.HitStatus.Destroyed);
 		};
 
