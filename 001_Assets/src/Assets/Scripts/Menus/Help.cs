@@ -43,6 +43,14 @@ public class HelpItems : MonoBehaviour
 		Data.I.pref_coins.onchange += UpdateFirstBtn;
 	}
 
+	private void OnDisable()
+	{
+		if (Data.I)
+		{
+			Data.I.pref_coins.onchange -= UpdateFirstBtn;
+		}
+	}
+
 	private void OnDestroy()
 	{
 		if (Data.I)
