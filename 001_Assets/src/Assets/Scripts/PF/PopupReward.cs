@@ -458,6 +458,7 @@ public class PopupReward :MonoBehaviour
     public void ForceClosePopup(){
         if(animDelay != null){
             StopCoroutine(animDelay);
+            AddReward();
             animDelay = null;
         }
         if (Data.I.Lib.gaugeAnim.inAnim)
