@@ -179,7 +179,8 @@ public class Eclair : MaskableGraphic
 			float angular = Mathf.Atan2(p.p.y - l.orig.y, p.p.x - l.orig.x);
 			if (p.p.y > l.orig.y && Mathf.Abs(angular - prevangular) < (limalpha*Mathf.PI)/180) {
 				toshot.RemoveAt(i);
-				shotted.Add(p.index);
+				if (p.index >= 0)
+					shotted.Add(p.index);
 				Line l2 = new Line(p.p, findDec(l.orig, p.p, depth));
 				l2.apres = new List<Line>();
 				construct(l2, toshot, limalpha, angular, shotted, depth+1);
