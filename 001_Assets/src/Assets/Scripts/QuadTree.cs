@@ -149,6 +149,8 @@ public class QuadTree
                             add(liefs[j], b.bullets[liefs[j]].center, b);
                         add(i, p, b);
                         nliefs = 0;
+                        Count = computeCount();
+                        return;
                     }
                 }
                 else
