@@ -64,7 +64,7 @@ public class SOSManager : MonoBehaviour
         _reward.Init();
 
         // On coming back to the map: none drawn yet, or the last one was played: draw the next one.
-        bool played = Data.I.pref_sos_started.val && DateTime.Now < Data.I.pref_next_sos_available_date.val;
+        bool played = Data.I.pref_sos_started.val;
         if (Data.I.pref_sos_type.val == (int)SOSSequenceType.None || played)
             Spawn();
 
