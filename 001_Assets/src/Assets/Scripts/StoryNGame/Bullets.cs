@@ -262,10 +262,23 @@ public class Bullets : MonoBehaviour {
 
 		public bool Enabled { get{return enabled;} set { enabled = value;} }
 
+		Material _ownMaterial;
+
+		protected override void OnDestroy() {
+			if(_ownMaterial != null) {
+				Destroy(_ownMaterial);
+				_ownMaterial = null;
+			}
+			base.OnDestroy();
+		}
+
 		public override Material defaultMaterial {
 			get {
 				if(_alphaTexture == null) {
-					return new Material(MaterialSharing.get(_bullets.shader, _alphaTexture));
+					if(_ownMaterial == null) {
+						_ownMaterial = new Material(MaterialSharing.get(_bullets.shader, _alphaTexture));
+					}
+					return _ownMaterial;
 				}
 				return MaterialSharing.get(_bullets.shader, _alphaTexture);
 			}
@@ -458,6 +471,14 @@ public class Bullets : MonoBehaviour {
 
 
 	void OnDestroy() {
+		if(meshRenderers != null) {
+			foreach(var brm in meshRenderers.Values) {
+				if(brm) {
+					brm.proxys.RemoveAll(p => p.Bullets == this);
+					brm.SetVerticesDirty();
+				}
+			}
+		}
 		if(cache != null) {
 			cache.Destroy();
 			cache = null;
