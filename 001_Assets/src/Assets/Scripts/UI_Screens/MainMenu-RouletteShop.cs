@@ -288,9 +288,11 @@ public class RouletteShop : MonoBehaviour
             allAvatars.Clear();
             cardsDropPercent.Clear();
             maskCanvas.overrideSorting = false;
-            InitLists();
             if (!needToInit())
+            {
+                InitLists();
                 SelectItems();
+            }
 			Init(needToInit(),true);
             if (firstCardPosition != Vector3.zero)
             {
