@@ -31,7 +31,7 @@ public class pointillés : MaskableGraphic
     {
         get
         {
-            return sprite.texture;
+            return sprite == null ? s_WhiteTexture : sprite.texture;
         }
     }
     public RectTransform me
@@ -140,7 +140,7 @@ public class pointillés : MaskableGraphic
         int spriteW = Mathf.RoundToInt(size.x);
         int spriteH = Mathf.RoundToInt(size.y);
 
-        Vector4 v = new Vector4(
+        Vector4 v = sprite == null ? new Vector4(0, 0, 1, 1) : new Vector4(
                     padding.x / spriteW,
                     padding.y / spriteH,
                     (spriteW - padding.z) / spriteW,
