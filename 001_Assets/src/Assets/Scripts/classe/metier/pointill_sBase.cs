@@ -78,7 +78,7 @@ public class pointillésBase : MaskableGraphic
         int spriteW = Mathf.RoundToInt(size.x);
         int spriteH = Mathf.RoundToInt(size.y);
 
-        Vector4 v = new Vector4(
+        Vector4 v = this.s == null ? new Vector4(0, 0, 1, 1) : new Vector4(
                     padding.x / spriteW,
                     padding.y / spriteH,
                     (spriteW - padding.z) / spriteW,
