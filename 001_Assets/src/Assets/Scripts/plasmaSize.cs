@@ -157,6 +157,9 @@ public class plasmaSize : PlayerComponent, ICustomWeapon
 
         pL.activeWeapon = this._activeWeapon;
 
+        if (ennemys == null || ennemys.Count == 0)
+            return;
+
         Vector3 playerPos = ennemys[0].bm.bullets.to01Position(player.transform.localPosition + this.transform.localPosition);
 
         Rect rect = new Rect(playerPos.x - scaledDx, playerPos.y, scaledDx * 2f, 2f);
