@@ -337,8 +337,8 @@ public class Sword : MonoBehaviour, ICustomWeapon
         float testAngle = Mathf.Cos(rectAngleInRadiant);
         float testAngle2 = Mathf.Sin(rectAngleInRadiant);
         Vector2 test = circlePos - rectCenter;
-        float testX = testAngle * test.x - testAngle2 * test.y + rectCenter.x;
-        float testY = testAngle2 * test.x + testAngle * test.y + rectCenter.y;
+        float testX = testAngle * test.x + testAngle2 * test.y + rectCenter.x;
+        float testY = -testAngle2 * test.x + testAngle * test.y + rectCenter.y;
 
         float final_calc_X;
         if (testX < rectCenter.x - (rectSize.x / 2f))
