@@ -65,7 +65,7 @@ public class plasmaLine : MaskableGraphic {
 
         if (shader != null)
         {
-            MaterialSharing.SetMat(this, shader, s.associatedAlphaSplitTexture);
+            MaterialSharing.SetMat(this, shader, s != null ? s.associatedAlphaSplitTexture : null);
         }
         base.Awake();
 
@@ -292,7 +292,7 @@ public class plasmaLine : MaskableGraphic {
         int spriteW = Mathf.RoundToInt(size.x);
         int spriteH = Mathf.RoundToInt(size.y);
 
-        var v = new Vector4(padding.x / spriteW,
+        var v = s == null ? new Vector4(0f, 0f, 1f, 1f) : new Vector4(padding.x / spriteW,
                 padding.y / spriteH,
                 (spriteW - padding.z) / spriteW,
                 (spriteH - padding.w) / spriteH);
