@@ -39,7 +39,8 @@ public class BulletWeaponSpawnEnnemyScriptable : BulletWeaponScriptableROOT, IBu
 
     public override void MarkActiveEnnemies(bool[] buffer)
     {
-        ennemyWave.MarkActiveEnnemies(buffer);
+        if (ennemyWave != null)
+            ennemyWave.MarkActiveEnnemies(buffer);
     }
 
 
@@ -116,7 +117,8 @@ public class FlatBulletWeaponSpawnEnnemyScriptable : FlatBulletWeaponScriptableR
 
     public override void MarkActiveEnnemies(bool[] buffer)
     {
-        ennemyWave.MarkActiveEnnemies(buffer);
+        if (ennemyWave != null)
+            ennemyWave.MarkActiveEnnemies(buffer);
         
     }
 
