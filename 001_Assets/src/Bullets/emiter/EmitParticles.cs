@@ -284,7 +284,7 @@ public class EmitParticles : ScriptableObject
         float oldtime = keysa[keysa.Length - 1].time - keysa[0].time;
         float newtime = keysb[keysb.Length - 1].time - keysb[0].time;
 
-        float fnewta = newtime - oldtime;
+        float fnewta = keysb[0].time - newtime / oldtime * keysa[0].time;
         float fnewat = newtime / oldtime;
 
         float dt = oldtime / (sampling + 1);
