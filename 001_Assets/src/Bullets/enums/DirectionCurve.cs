@@ -117,6 +117,7 @@ public class DirectionCurve : ScriptableObject,IDirectionCurve
 
 
 
+        futurAngular -= nturne * Mathf.PI * 2;
         switch (curve.rotationType)
         {
             case DirectionCurve.RotationType.Lerp:
