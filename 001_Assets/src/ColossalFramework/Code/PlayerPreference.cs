@@ -372,7 +372,7 @@ public class PlayerPreferenceDateTime : PlayerPreferenceRoot
 	}
 
 	public void Reset() { val = defaultValue.d; }
-	public long longval { get { init(); return val_.longval; } set { init(); val_.longval = value; } }
+	public long longval { get { init(); return val_.longval; } set { init(); val_.longval = value; PlayerPreferenceRoot.SetInt(crypt,key+".i1",val_.i1); PlayerPreferenceRoot.SetInt(crypt,key+".i2",val_.i2); PlayerPreferenceRoot.Save(crypt); onchange(val_.d); } }
 	public DateTime val
 	{
 		get
