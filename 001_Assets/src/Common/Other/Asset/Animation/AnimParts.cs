@@ -86,8 +86,15 @@ public class AnimParts : MonoBehaviour
 	{
 		_onEnd = onEnd;
 		var t = PapierAMusique.I(PapierAMusique.Mode.Normal).time;
-		_disapear.Start(t , GetCurrent());
+		var current = GetCurrent();
 		_ending = true;
+		if (current == null)
+		{
+			if (_onEnd != null)
+				_onEnd();
+			return;
+		}
+		_disapear.Start(t , current);
 	}
 	#endregion
 
