@@ -11,7 +11,7 @@ public class SoundGestion
 
 	[SerializeField, Range(0 , 1)] private float _startEnding = 0.8f;
 
-	private bool _isInLoop, _ending;
+	private bool _isInLoop, _ending, _starting;
 	#endregion
 
 	#region PUBLIC METHOD
@@ -27,6 +27,7 @@ public class SoundGestion
 		_isInLoop = false;
 		_ending = false;
 
+		_starting = true;
 		SoundEventManager.I.PlayLocked(_start , 0 , StartLoop);
 	}
 
@@ -40,10 +41,14 @@ public class SoundGestion
 
 		_isInLoop = false;
 		_ending = false;
+		_starting = false;
 	}
 
 	private void StartLoop ()
 	{
+		if (!_starting)
+			return;
+		_starting = false;
 		_isInLoop = true;
 		SoundEventManager.I.PlayLoop(_loop , 0 , 0);
 	}
