@@ -226,6 +226,10 @@ public class AppOfTheDayU5 : MonoBehaviour {
             tex.LoadImage(data);
             onloaded.Invoke(tex);
             texture = tex;
+            if (target != null && !string.IsNullOrEmpty(callback))
+            {
+                target.SendMessage(callback, SendMessageOptions.DontRequireReceiver);
+            }
         }
         else
         {
