@@ -273,7 +273,7 @@ public class EnnemyWaveWithCurve : EnnemyWave, IEnnemyWaveRoot, IEnnemyWaveWithC
         {
             if (Weapons != null)
                 ((WeaponFlat)Weapons).Complete(all_ennemis, all_bonusses, all_weapons, all_waves);
-            Array.ForEach(WeaponsDifficulty, x => ((WeaponFlat)x).Complete(all_ennemis, all_bonusses, all_weapons, all_waves));
+            Array.ForEach(WeaponsDifficulty, x => { if (x != null) ((WeaponFlat)x).Complete(all_ennemis, all_bonusses, all_weapons, all_waves); });
         }
     }
 
