@@ -9,6 +9,7 @@ public class RadioPlayerPref : MonoBehaviour
 	public AdvancedButton btn;
 	bool initialized;
 	bool selected_;
+	PlayerPreference subscribedPref;
 
 	void Start ()
 	{
@@ -28,9 +29,19 @@ public class RadioPlayerPref : MonoBehaviour
 			p.val = value;
 		});
 		selected = p.val == value;
-		p.onchange += delegate(int i) {
-			selected = i == value;
-		};
+		subscribedPref = p;
+		p.onchange += OnPrefChange;
+	}
+
+	private void OnPrefChange (int i)
+	{
+		selected = i == value;
+	}
+
+	void OnDestroy ()
+	{
+		if (subscribedPref != null)
+			subscribedPref.onchange -= OnPrefChange;
 	}
 
 	public bool selected {
