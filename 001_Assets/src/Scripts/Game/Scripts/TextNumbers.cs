@@ -44,7 +44,7 @@ public class TextNumbers : MaskableGraphic
 			font = Resources.GetBuiltinResource<Font>("Arial.ttf");
 		Font.textureRebuilt += OnTextureRebuilt;
 
-		font.RequestCharactersInTexture(prefix+"0123456789");
+		font.RequestCharactersInTexture(prefix+"0123456789",fontSize,fontStyle);
 		OnTextureRebuilt (font);
 		base.OnEnable();
 	}
@@ -71,7 +71,11 @@ public class TextNumbers : MaskableGraphic
 			return;
 		cachedTexture=font.material.mainTexture as Texture2D;
 
-		numbersInfos=new CharacterInfo[256];
+		int infosSize=256;
+		foreach(char p in prefix)
+			if(p>=infosSize)
+				infosSize=p+1;
+		numbersInfos=new CharacterInfo[infosSize];
 		for(char d='0';d<='9';d++)
 		{
 			if(!font.GetCharacterInfo(d,out numbersInfos[d],fontSize,fontStyle))
@@ -90,8 +94,6 @@ public class TextNumbers : MaskableGraphic
 				return;
 			}
 		}
-
-		Font.textureRebuilt-=OnTextureRebuilt;
 
 		SetVerticesDirty ();
 		SetMaterialDirty ();
