@@ -79,7 +79,7 @@ public class TextPlayerPreference : MonoBehaviour
 	
 	void set (int a)
 	{
-		set (mstring,mint);
+		set (mstring,a);
 	}
 	
 	void set (string a)
