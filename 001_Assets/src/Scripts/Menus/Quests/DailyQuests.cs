@@ -63,7 +63,7 @@ public class DailyQuests : QuestsEngine<DailyQuests.ItemAddon> {
         Data.I.pref_reward_coins_multiplier.val = 1f+ lvl_unlocked / Data.levelsPerWorld * 0.5f;
 
         propa.shuffle();
-        for (int i = 0; i < NumberAvailable; i++)
+        for (int i = 0; i < NumberAvailable && propa.Count > 0; i++)
         {
             
 
