@@ -28,7 +28,7 @@ public class MapPlayerPrefTransaction : IObservable<int>
 		observable.onchangeSpent += (m, s) => onchange(f(m,s));
 	}
 	
-	event Action<int> onchange;
+	event Action<int> onchange = _ => {};
 	public void addObserver(Action<int> act)		{ onchange += act; }
 	public int Get()								{ return f(observable.Get(),observable.spent); }
 	public void removeObserver(Action<int> act) 	{ onchange -= act; }
@@ -45,7 +45,7 @@ public class ObservableArrayIntOfArray2DInt_indice1 : IPlayerPreferenceArrayInt
 		pp2d.onchange += (i1, i2, v) => { if (i1 == indice) onchange(i2, v); };
 	}
 
-	public event Action<int,int> onchange;
+	public event Action<int,int> onchange = (_1, _2) => {};
 	public int this[int index]
 	{
 		get { return pp2d[indice, index]; }
@@ -67,7 +67,7 @@ public class ObservableArrayIntOfArray2DInt_indice2 : IPlayerPreferenceArrayInt
 		pp2d.onchange += (i1, i2, v) => { if (i2 == indice) onchange(i1, v); };
 	}
 	
-	public event Action<int,int> onchange;
+	public event Action<int,int> onchange = (_1, _2) => {};
 	public int this[int index]
 	{
 		get { return pp2d[index, indice]; }
