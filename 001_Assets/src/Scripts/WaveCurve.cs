@@ -133,7 +133,7 @@ public static int Length(IWaveCurve wave)
     {
         if (p.infinit)
         {
-            return p.len;
+            return acc + p.len;
         }
         acc += p.len;
     }
