@@ -81,12 +81,12 @@ public class Tuple<T1,T2,T3> {
 		if(! (obj is Tuple<T1,T2,T3>)) { return false; }
 		Tuple<T1,T2,T3> o = (Tuple<T1,T2,T3>) obj;
 		
-		return o.f1.Equals(f1) && o.f2.Equals(f2) && o.f3.Equals(f3);
+		return (f1 == null ? o.f1 == null : f1.Equals(o.f1)) && (f2 == null ? o.f2 == null : f2.Equals(o.f2)) && (f3 == null ? o.f3 == null : f3.Equals(o.f3));
 	}
 	
 	public override int GetHashCode ()
 	{
-		return f1.GetHashCode() ^ f2.GetHashCode() ^ f3.GetHashCode();
+		return (f1 == null ? 0 : f1.GetHashCode()) ^ (f2 == null ? 0 : f2.GetHashCode()) ^ (f3 == null ? 0 : f3.GetHashCode());
 	}
 }
 public struct Tuple3i {
