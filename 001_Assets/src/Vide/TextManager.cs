@@ -37,6 +37,7 @@ public class TextManager : MonoBehaviour {
 			dynamicTexts = new Dictionary<Text, Func<string>>();
 		}
 		OnLanguageChanged();
+		foreach(var dead in dynamicTexts.Keys.Where(k => k == null).ToList()) dynamicTexts.Remove(dead);
 		foreach(var kp in dynamicTexts) {
 			kp.Key.text = kp.Value();
 		}
