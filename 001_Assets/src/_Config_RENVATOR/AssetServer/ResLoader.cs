@@ -120,7 +120,7 @@ public class ResLoader : MonoBehaviour
         while (!request.isDone)
             yield return false;
 
-        cache.Add(name, new WeakReference(request.asset));
+        cache[name] = new WeakReference(request.asset);
         action((T)request.asset);
     }
 }
