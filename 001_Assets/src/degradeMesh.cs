@@ -151,7 +151,7 @@ public class degradeMesh : MonoBehaviour
             int spriteW = Mathf.RoundToInt(size.x);
             int spriteH = Mathf.RoundToInt(size.y);
 
-            var spriteBorder = new Vector4(padding.x / spriteW, padding.y / spriteH, (spriteW - padding.z) / spriteW, (spriteH - padding.w) / spriteH);
+            var spriteBorder = dm.s == null ? new Vector4(0, 0, 1, 1) : new Vector4(padding.x / spriteW, padding.y / spriteH, (spriteW - padding.z) / spriteW, (spriteH - padding.w) / spriteH);
                 spriteBorder = new Vector4(r.x + r.width * spriteBorder.x, r.y + r.height * spriteBorder.y,
                                             r.x + r.width * spriteBorder.z, r.y + r.height * spriteBorder.w);
             return spriteBorder;
