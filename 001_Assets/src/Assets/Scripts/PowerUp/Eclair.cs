@@ -26,7 +26,7 @@ public class Eclair : MaskableGraphic
 	private void Start()
 	{
 		base.Start();
-		MaterialSharing.SetMat(this, shader, s.associatedAlphaSplitTexture);
+		MaterialSharing.SetMat(this, shader, s != null ? s.associatedAlphaSplitTexture : null);
 	}
 
 	public int PowerUplevel {
