@@ -75,7 +75,7 @@ public class BG_Planisphere : MaskableGraphic {
 
 	private Vector4 GetDrawingDimensions() {
 		Vector4 padding = (s == null) ? Vector4.zero : DataUtility.GetPadding(s);
-		Vector2 size = (s == null) ? Vector2.zero : new Vector2(s.rect.width, s.rect.height);
+		Vector2 size = (s == null) ? Vector2.one : new Vector2(s.rect.width, s.rect.height);
 		var r = GetPixelAdjustedRect();	
 		
 		int spriteW = Mathf.RoundToInt(size.x);
