@@ -12,6 +12,11 @@ public class CheckBoxPlayerPref : MonoBehaviour
         onChange(preference.f.val);
     }
 
+    void OnDestroy()
+    {
+        preference.f.onchange -= onChange;
+    }
+
     void onChange(bool val)
     {
         GetComponent<Image>().enabled = val == valueToEnable;
