@@ -173,6 +173,13 @@ public class LevelEndTests : GameSceneTest
         Assert.Equal(crystals, Data.I.pref_crystals.val);
         Assert.Equal(tokens, Data.I.pref_nbFreeShop.val);
         Assert.Equal(cards + 1, Data.I.pref_nb(Data.WeaponType.Ship)[card]);
+
+        // back on the map once the waiting time has passed: the mission played gives way to a new one
+        Data.I.pref_next_sos_available_date.val = System.DateTime.Now.AddMinutes(-1);
+        Tap(pan.Find("pan_buttons/Next").GetComponent<AdvancedButton>());
+        Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "LevelSelector", 600), "the map");
+        EngineLoop.Run(2);
+        Assert.False(Data.I.pref_sos_started.val);
     }
 
     [Fact]

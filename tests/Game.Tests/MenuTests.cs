@@ -254,6 +254,11 @@ public class MenuTests : EngineTest
         nextDay();
         Assert.Equal(0, dg.CurrentItem.pickIndice);
         Assert.Equal(-1, Data.I.pref_last_pick.val);
+
+        // the whole row claimed day after day (the gift shown for each day): the day after the last one starts a new row
+        for (int day = 0; day < dg.nbr_continuous; day++) { Click(dg.GetComponentsInChildren<GiftItem>().Single(g => g.pickIndice == day).btn); nextDay(); }
+        Assert.Equal(-1, Data.I.pref_last_pick.val);
+        Assert.Equal(0, dg.CurrentItem.pickIndice);
         Assert.Empty(EngineLoop.exceptions);
     }
 

@@ -184,6 +184,10 @@ public class WeaponTests : GameSceneTest
         float done = full - Hp(burning);
         EngineLoop.Run(60);
         Assert.Equal(done, full - Hp(burning));
+
+        // the bomb, equipped as the others are: it is the weapon shown, and a tap fires it
+        Assert.Same(gw.BombItem, Equip(9));
+        Assert.True(Tap(gw.BombItem));
     }
 
     // A bonus falling where the ship is, as BonusSpawner drops one.
