@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
-// The InGame scene's weapons (J14-J17), apart from the rest of the scene: what the active weapons hold (their
+// The InGame scene's weapons, apart from the rest of the scene: what the active weapons hold (their
 // explosions, shots, sounds, the mono laser and the wings), the missiles' pool, the ships' bonus hit boxes, the
 // in-game reward notification, the passive weapons and the rage mode with its bar.
 public static partial class Scenes

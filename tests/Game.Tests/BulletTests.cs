@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J11 and J13 in the InGame scene (example/Start's builder) on the shipped level 0: the bullet pools, their
+/// <summary>Bullets and hits in the InGame scene (example/Start's builder) on the shipped level 0: the bullet pools, their
 /// movers, the QuadTree and the hit chain. Once the game runs its waves are stopped and the ships hold their fire: the
 /// tests place the enemies and shoot.</summary>
 public class BulletTests : GameSceneTest
@@ -24,7 +24,7 @@ public class BulletTests : GameSceneTest
         foreach (var pool in menu.ingameBullets) pool.CleanBullets();
     }
 
-    // ---- J11 ----
+    // ---- Bullets ----
 
     [Fact]
     public void BulletsMoveByTheirDirectionsLeaveOffScreenAndTheQuadTreeFindsThem()
@@ -72,7 +72,7 @@ public class BulletTests : GameSceneTest
         Assert.Equal(inside, found.Take(n).OrderBy(i => i));
     }
 
-    // ---- J13 ----
+    // ---- Hits ----
 
     static BulletWeaponScriptable Weapon(BulletWeaponScriptable.Kind kind)
     {

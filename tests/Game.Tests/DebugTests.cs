@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>The debug tools (J44) as the release scripts have them, in the Home and InGame scenes.</summary>
+/// <summary>The debug tools as the release scripts have them, in the Home and InGame scenes.</summary>
 public class DebugTests : GameSceneTest
 {
     [Fact]

@@ -27,7 +27,7 @@ public class MenuTests : EngineTest
     }
 
     [Fact]
-    public void J25_LockedLevelDoesNotStart_UnlockedOneOpensPreLevelThatLoadsInGame()
+    public void LockedLevelDoesNotStart_UnlockedOneOpensPreLevelThatLoadsInGame()
     {
         Open();
         var ls = LevelSelector.I;
@@ -74,7 +74,7 @@ public class MenuTests : EngineTest
     }
 
     [Fact]
-    public void J26_CardGaugeFollowsCount_EvolutionRaisesTier_SelectorEquips()
+    public void CardGaugeFollowsCount_EvolutionRaisesTier_SelectorEquips()
     {
         Open();
         var mm = MainMenu.I;
@@ -141,7 +141,7 @@ public class MenuTests : EngineTest
     }
 
     [Fact]
-    public void J27_RouletteShopPaysSpinsGrantsAndRefills()
+    public void RouletteShopPaysSpinsGrantsAndRefills()
     {
         Open();
         // today's 8 lots, saved: all the starter avatar, which the player owns already
@@ -196,7 +196,7 @@ public class MenuTests : EngineTest
     }
 
     [Fact]
-    public void J28_WheelSpinsOncePerPeriodGivesItsSegmentAndShowsTimeLeft()
+    public void WheelSpinsOncePerPeriodGivesItsSegmentAndShowsTimeLeft()
     {
         LastSpin(-13);
         Open();
@@ -228,7 +228,7 @@ public class MenuTests : EngineTest
     }
 
     [Fact]
-    public void J29_DailyGiftClaimedTodayNextOneTomorrowMissedDayResetsTheRow()
+    public void DailyGiftClaimedTodayNextOneTomorrowMissedDayResetsTheRow()
     {
         Open();
         var mm = MainMenu.I;
@@ -263,7 +263,7 @@ public class MenuTests : EngineTest
     }
 
     [Fact]
-    public void J30_QuestProgressFromPrefsClaimedOnce_DailyQuestsResetAfter12HoursOrPaid()
+    public void QuestProgressFromPrefsClaimedOnce_DailyQuestsResetAfter12HoursOrPaid()
     {
         Open();
         MainMenu.I.Go_Quests();
@@ -322,7 +322,7 @@ public class MenuTests : EngineTest
     }
 
     [Fact]
-    public void J31_TopBarAvatarXpGaugeAndCoinsForCrystals()
+    public void TopBarAvatarXpGaugeAndCoinsForCrystals()
     {
         Open();
         var top = TopUI.I;
@@ -369,7 +369,7 @@ public class MenuTests : EngineTest
     }
 
     [Fact]
-    public void J32_HelpShopSellsForCoinsVideoOrFreeItemsForTheLevel()
+    public void HelpShopSellsForCoinsVideoOrFreeItemsForTheLevel()
     {
         // the help shop of the level start, in the game scene, before the finger starts the level
         Scenes.Register();

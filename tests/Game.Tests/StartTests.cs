@@ -28,7 +28,7 @@ public class StartTests : EngineTest
     }
 
     [Fact]
-    public void J1_TheLoadingSceneBringsUpTheManagersAndLoadsHomeWithItsBar()
+    public void TheLoadingSceneBringsUpTheManagersAndLoadsHomeWithItsBar()
     {
         var values = new List<float>();
         var screen = StartToHome(values);
@@ -56,7 +56,7 @@ public class StartTests : EngineTest
     internal static void Back() { Input.keysUp.Add(KeyCode.Escape); EngineLoop.Step(); Input.keysUp.Clear(); }
 
     [Fact]
-    public void J24_HomePanelsPlayTheirTransitionsLockInputAndCloseWithBack()
+    public void HomePanelsPlayTheirTransitionsLockInputAndCloseWithBack()
     {
         StartToHome();
         var home = Object.FindObjectOfType<Home>();
@@ -137,7 +137,7 @@ public class StartTests : EngineTest
     }
 
     [Fact]
-    public void J37_TextsShowTheSystemLanguageThenEnglishThenTheKey()
+    public void TextsShowTheSystemLanguageThenEnglishThenTheKey()
     {
         var language = Application.systemLanguage;
         Application.systemLanguage = SystemLanguage.French;
@@ -175,7 +175,7 @@ public class StartTests : EngineTest
     }
 
     [Fact]
-    public void J38_SoundEventsPlayLoopFadeAndLockAndTheLibraryPlaysTheMenuMusic()
+    public void SoundEventsPlayLoopFadeAndLockAndTheLibraryPlaysTheMenuMusic()
     {
         StartToHome();
         var sounds = SoundEventManager.I;
@@ -216,7 +216,7 @@ public class StartTests : EngineTest
     }
 
     [Fact]
-    public void J39_ResLoaderKeepsWhatItLoadedAndRunsQueuedLoadsInTurn()
+    public void ResLoaderKeepsWhatItLoadedAndRunsQueuedLoadsInTurn()
     {
         Scenes.Register();
         EngineLoop.LoadFirstScene("Loading");

@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-/// <summary>J14-J17 in the InGame scene (example/Start's builder) on the shipped level 0, its waves stopped once the
-/// game runs: the tests place the enemies and their bullets.</summary>
+/// <summary>Bonuses and active, passive and rage weapons in the InGame scene (example/Start's builder) on the shipped
+/// level 0, its waves stopped once the game runs: the tests place the enemies and their bullets.</summary>
 public class WeaponTests : GameSceneTest
 {
     Menu menu;
@@ -80,7 +80,7 @@ public class WeaponTests : GameSceneTest
         return GlobalWeapons.I.current;
     }
 
-    // J15: the equipped active weapon is the one shown; a tap fires it once and its button reloads before the next one.
+    // The equipped active weapon is the one shown; a tap fires it once and its button reloads before the next one.
     [Fact]
     public void TheAbilityButtonFiresTheEquippedActiveWeaponAndReloads()
     {
@@ -112,7 +112,7 @@ public class WeaponTests : GameSceneTest
         Assert.Equal(ammo - 2, bomb.ammo);
     }
 
-    // J15: each weapon's own effect, equipped in turn as a new level would equip it.
+    // Each weapon's own effect, equipped in turn as a new level would equip it.
     [Fact]
     public void ActiveWeaponsClearBulletsExplodeOnContactReplaceTheGunForTheirTimeAndBurn()
     {
@@ -204,7 +204,7 @@ public class WeaponTests : GameSceneTest
 
     static BonusItem Bonus(BonusItem.BonusType type) { var b = ScriptableObject.CreateInstance<BonusItem>(); b.type = type; return b; }
 
-    // J14: each kind of bonus the ship touches gives its effect; a wave's random bonuses lose the ones that would be useless.
+    // Each kind of bonus the ship touches gives its effect; a wave's random bonuses lose the ones that would be useless.
     [Fact]
     public void PickedUpBonusesGiveTheirEffectAndUselessOnesAreFilteredOut()
     {
@@ -283,7 +283,7 @@ public class WeaponTests : GameSceneTest
         return shots;
     }
 
-    // J16: the equipped passive weapon acts beside the ship; the ships' custom weapons hit the enemies in their shape.
+    // The equipped passive weapon acts beside the ship; the ships' custom weapons hit the enemies in their shape.
     [Fact]
     public void PassiveWeaponsActBesideTheShipAndCustomWeaponsHitInTheirShape()
     {
@@ -381,7 +381,7 @@ public class WeaponTests : GameSceneTest
         }
     }
 
-    // J17: the damage given to the enemies, kills included, fills the rage bar; full, it turns every ship's weapon on
+    // The damage given to the enemies, kills included, fills the rage bar; full, it turns every ship's weapon on
     // (the guns in the rage colour, the third ship's plasma laser beside the ship in play) for the rage time.
     [Fact]
     public void DamageFillsTheRageBarThenEveryShipFiresInTheRageColourForTheRageTime()
