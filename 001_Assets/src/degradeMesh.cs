@@ -144,14 +144,14 @@ public class degradeMesh : MonoBehaviour
         Vector4 GetDrawingDimensions()
         {
             var padding = dm.s == null ? Vector4.zero : DataUtility.GetPadding(dm.s);
-            var size = dm.s == null ? Vector2.zero : new Vector2(dm.s.rect.width, dm.s.rect.height);
+            var size = dm.s == null ? Vector2.one : new Vector2(dm.s.rect.width, dm.s.rect.height);
 
             Rect r = GetPixelAdjustedRect();
 
             int spriteW = Mathf.RoundToInt(size.x);
             int spriteH = Mathf.RoundToInt(size.y);
 
-            var spriteBorder = dm.s == null ? new Vector4(0, 0, 1, 1) : new Vector4(padding.x / spriteW, padding.y / spriteH, (spriteW - padding.z) / spriteW, (spriteH - padding.w) / spriteH);
+            var spriteBorder = new Vector4(padding.x / spriteW, padding.y / spriteH, (spriteW - padding.z) / spriteW, (spriteH - padding.w) / spriteH);
                 spriteBorder = new Vector4(r.x + r.width * spriteBorder.x, r.y + r.height * spriteBorder.y,
                                             r.x + r.width * spriteBorder.z, r.y + r.height * spriteBorder.w);
             return spriteBorder;

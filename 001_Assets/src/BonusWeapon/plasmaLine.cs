@@ -286,13 +286,13 @@ public class plasmaLine : MaskableGraphic {
     private Vector4 GetDrawingDimensions()
     {
         var padding = s == null ? Vector4.zero : DataUtility.GetPadding(s);
-        var size = s == null ? Vector2.zero : new Vector2(s.rect.width, s.rect.height);
+        var size = s == null ? Vector2.one : new Vector2(s.rect.width, s.rect.height);
 
         Rect r = GetPixelAdjustedRect();
         int spriteW = Mathf.RoundToInt(size.x);
         int spriteH = Mathf.RoundToInt(size.y);
 
-        var v = s == null ? new Vector4(0f, 0f, 1f, 1f) : new Vector4(padding.x / spriteW,
+        var v = new Vector4(padding.x / spriteW,
                 padding.y / spriteH,
                 (spriteW - padding.z) / spriteW,
                 (spriteH - padding.w) / spriteH);

@@ -133,14 +133,14 @@ public class pointillés : MaskableGraphic
     Vector4 GetDrawingDimensions()
     {
         Vector4 padding = sprite == null ? Vector4.zero : UnityEngine.Sprites.DataUtility.GetPadding(sprite);
-        Vector2 size = sprite == null ? Vector2.zero : new Vector2(sprite.rect.width, sprite.rect.height);
+        Vector2 size = sprite == null ? Vector2.one : new Vector2(sprite.rect.width, sprite.rect.height);
 
         Rect r = GetPixelAdjustedRect();
 
         int spriteW = Mathf.RoundToInt(size.x);
         int spriteH = Mathf.RoundToInt(size.y);
 
-        Vector4 v = sprite == null ? new Vector4(0, 0, 1, 1) : new Vector4(
+        Vector4 v = new Vector4(
                     padding.x / spriteW,
                     padding.y / spriteH,
                     (spriteW - padding.z) / spriteW,

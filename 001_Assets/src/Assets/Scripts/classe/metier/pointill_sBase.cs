@@ -71,14 +71,14 @@ public class pointillésBase : MaskableGraphic
     Vector4 GetDrawingDimensions()
     {
         Vector4 padding = this.s == null ? Vector4.zero : UnityEngine.Sprites.DataUtility.GetPadding(this.s);
-        Vector2 size = this.s == null ? Vector2.zero : new Vector2(this.s.rect.width, this.s.rect.height);
+        Vector2 size = this.s == null ? Vector2.one : new Vector2(this.s.rect.width, this.s.rect.height);
 
         Rect r = GetPixelAdjustedRect();
 
         int spriteW = Mathf.RoundToInt(size.x);
         int spriteH = Mathf.RoundToInt(size.y);
 
-        Vector4 v = this.s == null ? new Vector4(0, 0, 1, 1) : new Vector4(
+        Vector4 v = new Vector4(
                     padding.x / spriteW,
                     padding.y / spriteH,
                     (spriteW - padding.z) / spriteW,
