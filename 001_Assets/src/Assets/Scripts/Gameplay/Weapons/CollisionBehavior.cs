@@ -57,28 +57,28 @@ public static class CollisionBehavior {
 	}
 
 	#region Molotov
+	// The whole damage points of this frame's share; the fraction left is carried to the bullet's next frame.
+	private static int CarriedDamage(Dictionary<int, float> carries, int id, float damage) {
+		float carry;
+		carries.TryGetValue(id, out carry);
+		carry += damage;
+		int whole = Mathf.FloorToInt(carry);
+		carries[id] = carry - whole;
+		return whole;
+	}
+
 	private static IEnumerator Molotov(PapierAMusique.Mode mode, IList<BulletSEnnemyConfig> ennemies, IList<BulletMoverDirection> bullets, Vector2 position, bool hitEnnemis, bool hitBullets, int damagePerSecond, float range, float timeScale, AnimationCurve progress, Action<int, int> onHit = null, Action<float> onProgress = null) {
 		Dictionary<int, float> _ennemyCarry = new Dictionary<int, float>();
 		Dictionary<int, float> _bulletCarry = new Dictionary<int, float>();
 		Action<int, int> onEnnemyHit = (ie, ib) => {
 			if (onHit != null)
 				onHit(ie, ib);
-			int id = ennemies[ie].bm.bullets.bullets[ib].uniqId;
-			float carry;
-			_ennemyCarry.TryGetValue(id, out carry);
-			carry += damagePerSecond * PapierAMusique.I(mode).deltaTime;
-			int damage = Mathf.FloorToInt(carry);
-			_ennemyCarry[id] = carry - damage;
+			int damage = CarriedDamage(_ennemyCarry, ennemies[ie].bm.bullets.bullets[ib].uniqId, damagePerSecond * PapierAMusique.I(mode).deltaTime);
 			ennemies[ie].bm.HasBeenHit(ib, damage, BulletMoverInfo.HitStatus.Hit);
 		};
 
 		Action<int, int> onBulletHit = (ie, ib) => {
-			int id = bullets[ie].bullets.bullets[ib].uniqId;
-			float carry;
-			_bulletCarry.TryGetValue(id, out carry);
-			carry += damagePerSecond * PapierAMusique.I(mode).deltaTime;
-			int damage = Mathf.FloorToInt(carry);
-			_bulletCarry[id] = carry - damage;
+			int damage = CarriedDamage(_bulletCarry, bullets[ie].bullets.bullets[ib].uniqId, damagePerSecond * PapierAMusique.I(mode).deltaTime);
 			bullets[ie].HasBeenHit(ib, damage, BulletMoverInfo.HitStatus.Destroyed);
 		};
 
