@@ -51,14 +51,6 @@ public class HelpItems : MonoBehaviour
 		}
 	}
 
-	private void OnDestroy()
-	{
-		if (Data.I)
-		{
-			Data.I.pref_coins.onchange -= UpdateFirstBtn;
-		}
-	}
-
 
 	bool haveFreeConso(int id)
 	{
