@@ -29,6 +29,7 @@ public class SwitchMenus : MonoBehaviour, IPointerUpHandler {
 		if (slider.positionID == lastPositionID)
 			return;
 		lastPositionID = slider.positionID;
+		SwitchMenu ();
 	}
 
 	void SwitchMenu()
